@@ -1,0 +1,44 @@
+using UnityEngine;
+
+public class RestartGameHudAction : BaseAction
+{
+
+    public RestartGameHudAction() {}
+
+    public override bool CanStart ()
+    {
+        return true;
+    }
+
+    public override bool Start()
+    {
+        base.Start();
+
+        ShowHUDs();
+
+        return true;
+    }
+
+    public void ShowHUDs()
+    {
+        DialogManager.Instance.Show("GameHUD", EndShowHuds);
+        GameInfoController controller = (GameInfoController)DialogManager.Instance.Show("GameInfoHUD");
+        controller.ResetScoreBar();
+
+        if(controller != null)
+        {
+            controller.PlayDeActivate();
+        }
+
+        if(Globals.DebugTiles)
+        {
+            DialogManager.Instance.Show("DebugActionsDisplay");
+        }
+    }
+
+    public void EndShowHuds()
+    {
+        Logger.Log("Finish Show Resart HUDs.", 2, LogTag.Dialogs);
+        End();
+    }
+}

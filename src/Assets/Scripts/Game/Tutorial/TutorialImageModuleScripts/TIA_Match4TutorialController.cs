@@ -1,0 +1,111 @@
+using UnityEngine;
+using System.Collections.Generic;
+using UnityEngine.UI;
+
+public class TIA_Match4TutorialController : TutorialImageModuleController {
+
+    public Image Outline;
+    public GameObject MovingTile;
+    public List<GameObject> NormalTiles;
+    public List<GameObject> LightFlash;
+    public GameObject LineClear;
+
+    Dictionary<RectTransform, Vector2> mPositions = new Dictionary<RectTransform, Vector2>();
+    Dictionary<RectTransform, Vector2> mScales = new Dictionary<RectTransform, Vector2>();
+    bool mSetScales;
+    TweenComp mCurrentComp;
+    bool mActive = true;
+
+	public override void Play(){
+        
+	    if(!mActive)
+            return;
+
+		if(!mSetScales) {
+			SetInitialValues();
+		}
+
+		if(mCurrentComp != null) {
+			mCurrentComp.Stop();
+		}
+
+		foreach(RectTransform key in mPositions.Keys) {
+			key.localScale = mScales[key];
+			key.anchoredPosition = mPositions[key];
+		}
+
+        mCurrentComp = Tween.CreateComp("FadeOutLine");
+        mCurrentComp
+            .AddSequence(this.gameObject, AniMoveTile, 0.4f)
+            .AddClip(Tween.OnUpdate(FadeInOutline, 0.3f, EaseType.Linear));
+        mCurrentComp.Play();
+	}
+	
+	public override void Stop(){
+        Logger.Log("Stop Template Animation...", 1, LogTag.Default);
+        mActive = false;
+        if(mCurrentComp != null) {
+            mCurrentComp.Stop();
+        }
+	}
+
+	public void SetInitialValues() {
+		mSetScales = true;
+
+		List<RectTransform> transforms = new List<RectTransform>();
+		transforms.Add(MovingTile.GetComponent<RectTransform>());
+		transforms.Add(LineClear.GetComponent<RectTransform>());
+		
+		for(int i = 0; i < NormalTiles.Count; i++){
+			transforms.Add(NormalTiles[i].GetComponent<RectTransform>());
+		}
+		
+		for(int i = 0; i < LightFlash.Count; i++){
+			transforms.Add(LightFlash[i].GetComponent<RectTransform>());
+		}
+
+		for(int i = 0; i < transforms.Count; i++) {
+			mPositions.Add(transforms[i], transforms[i].anchoredPosition);
+			mScales.Add(transforms[i], transforms[i].localScale);
+		}
+	}
+	
+	public void AniMoveTile(){
+        mCurrentComp = Tween.CreateComp("MoveTile");
+        TweenSequence seq = mCurrentComp.AddSequence(MovingTile, AniShrinkTiles, 0.3f);
+        seq.AddClip(Tween.MoveTo(new Vector3(0, -75 * mScale, 0), 0.6f, EaseType.EaseInOutQuad));
+        mCurrentComp.Play();
+	}
+	
+	public void AniShrinkTiles(){
+        mCurrentComp = Tween.CreateComp("ShrinkTiles");
+
+	    for(int i = 0; i < NormalTiles.Count; i++){
+            mCurrentComp.AddSequence(NormalTiles[i], null, 0).AddClip(Tween.ScaleTo(Vector3.zero, 0.4f, EaseType.EaseInBack));
+	    }
+        mCurrentComp.AddSequence(this.gameObject, null, 0).AddClip(Tween.OnUpdate(FadeOutOutline, 0.3f, EaseType.Linear, 0));
+
+	    for(int i = 0; i < LightFlash.Count; i++){
+	        TweenSequence seq = mCurrentComp.AddSequence(LightFlash[i], null, 0.2f);
+	        seq.AddClip(Tween.ScaleTo(Vector3.one, 0.1f, EaseType.EaseOutQuad));
+            seq.AddClip(Tween.ScaleTo(Vector3.zero, 0.1f, EaseType.EaseInQuad, 0.1f));
+
+	        Vector3 rotation = LightFlash[i].transform.eulerAngles;
+            float angle = (i == 0) ? 0 : (i == 1) ? 180 : -90;
+	        mCurrentComp.AddSequence(LightFlash[i], null, 0.2f).AddClip(Tween.RotateTo(new Vector3(rotation.x, rotation.y, rotation.z + angle), 0.3f, EaseType.Linear));
+	    }
+	    
+	    TweenSequence seq2 = mCurrentComp.AddSequence(LineClear, Play, 0.3f);
+        seq2.AddClip(Tween.ScaleTo(Vector3.one, 0, EaseType.Linear));
+        seq2.AddClip(Tween.ScaleTo(Vector3.one, 0, EaseType.Linear, 1.5f));
+        mCurrentComp.Play();
+	}
+
+	public void FadeInOutline(float f) {
+		Outline.color = new Color(1, 1, 1, f);
+	}
+
+	public void FadeOutOutline(float f) {
+		Outline.color = new Color(1, 1, 1, 1-f);
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+	public class IntroData
+	{
+		public int Id;
+		public string Prefab;
+	}

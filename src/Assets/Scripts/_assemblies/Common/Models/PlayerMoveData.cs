@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+	public class PlayerMoveData
+	{
+		public int SourceIndex;
+		public int SwapIndex;
+	}

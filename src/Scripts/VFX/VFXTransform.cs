@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class VFXTransform
+{
+    public GameObject mGameObject;
+    public VFXTransform mNext;
+}
