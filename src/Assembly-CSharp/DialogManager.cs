@@ -128,6 +128,8 @@ public class DialogManager
 		return (T)dialog; 
 	}
 
+	public DialogController Show( DialogType type ) { return Show( type.ToString() ); }
+
 	public DialogController Show( string name, System.Action onComplete = null ) {
 
 		if (mActiveDialogs.ContainsKey( name ) && !mActiveDialogs[name].IsExiting) {
@@ -169,6 +171,8 @@ public class DialogManager
 		return null;
 
 	}
+
+	public DialogController AddModule( DialogType type, DialogController dc, GameObject panel ) { return AddModule( type.ToString(), dc, panel ); }
 
 	public DialogController AddModule( string name, DialogController dc, GameObject panel )
 	{
@@ -379,6 +383,8 @@ public class DialogManager
 		return mActiveDialogs.ContainsKey( dialog.Name );
 	}
 
+	public bool IsActiveUI( DialogType type ) { return IsActiveUI( type.ToString() ); }
+
 	public bool IsActiveUI( string name ) {
 		return mActiveDialogs.ContainsKey( name );
 	}
@@ -387,6 +393,8 @@ public class DialogManager
 
 		return null;
 	}
+
+	public void Hide( DialogType type ) { Hide( type.ToString() ); }
 
 	public void Hide( string name, System.Action onComplete = null ) {
 
@@ -428,6 +436,8 @@ public class DialogManager
 		dc.Exit(false);
 	}
 	
+	public void Remove( DialogType type ) { Remove( type.ToString() ); }
+
 	public void Remove( string name, System.Action onComplete = null ) {
 		
 		if( !mDialogs.ContainsKey( name ) ) {

@@ -68,7 +68,7 @@ public class SpineAnim
 	}
 	
 	//plays an animation by name and calls the end action when its finished
-	public void PlayAnimation(string name, bool loop, System.Action endAction = null)
+	public void PlayAnimation(string name, bool loop = false, System.Action endAction = null)
 	{
 		mEndAction = endAction;
 		

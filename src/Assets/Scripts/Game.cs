@@ -1016,7 +1016,7 @@ public class Game
 
     //------------------------------------------------------
     // Called only by level selector to start a level by UI 
-    public void StartLevel( int i, System.Action loadAction, System.Action initAction )
+    public void StartLevel( int i, System.Action loadAction = null, System.Action initAction = null )
     {
         // Kill the current level if it's running
         if( mLevel != null )
@@ -1395,7 +1395,7 @@ public class Game
 
 
     //------------------------------------------------------
-    public void CollectTile( GameTile tile, int count )
+    public void CollectTile( GameTile tile, int count = 1 )
     {
         Logger.Log("Collected Tile " + tile.Type.ToString(), 1, LogTag.Default);
         Signal.Send(SigType.TileCollected, tile.Type, count);

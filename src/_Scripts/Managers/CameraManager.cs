@@ -161,7 +161,7 @@ public class CameraManager : MonoBehaviour
 		mCameras[cam].Cam.transform.position = new Vector3(0.0f, 0.0f, -3f);
 	}
 
-	public Vector3 ScreenToWorldPos(Vector2 pos, string cam)
+	public Vector3 ScreenToWorldPos(Vector2 pos, string cam = "Game")
 	{
 		if(!mCameras.ContainsKey(cam))
 		{

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ZalneNo.TouchScroll;
 using UnityEngine.UI;
 
 public class LevelMarkerEditorController : MonoBehaviour {

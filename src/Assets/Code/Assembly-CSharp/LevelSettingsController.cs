@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ZalneNo.TouchScroll;
 using JsonFx.Json;
 
 public class LevelSettingsController : DialogController {

@@ -62,7 +62,7 @@ public class TileUnselectAction : BaseAction
 
     private float StartingShadowAlpha;
 
-    public TileUnselectAction(GameTile tile, System.Action endAction)
+    public TileUnselectAction(GameTile tile, System.Action endAction = null)
     {
         mTile = tile;
         mEndAction = endAction;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Dalravik;
 using UnityEngine.UI;
 
 public class DispenserOptionsController : DialogController

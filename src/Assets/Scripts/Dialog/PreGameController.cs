@@ -178,7 +178,7 @@ public class PreGameController : DialogController
 		DialogManager.Instance.Remove(DialogType.PreGameDialog);
 
 		
-		if(Game.Instance.CurrentState == LevelState.Map)
+		if(Game.Instance.CurrentState == GameState.Map)
 		{
 			Game.Instance.CurrentMapManager.Rest();
 		}

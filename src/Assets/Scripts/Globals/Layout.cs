@@ -689,7 +689,7 @@ public class Layout
         return tile;
     }
 
-    public ObstacleTile CreateObstacleOnGrid(int index, BoardTileType type, int settings)
+    public ObstacleTile CreateObstacleOnGrid(int index, BoardTileType type, int settings = 0)
     {
         GameTileData data = new GameTileData(type, GameTileType.None, BoardTileType.Normal, BoostType.Normal, false, settings);
         return CreateObstacleOnGrid(data, index);
@@ -763,7 +763,7 @@ public class Layout
         return tile;
     }
 
-    public GameTile CreateTileOnGrid(GameTileType t, int i, BoostType boost, bool rand)
+    public GameTile CreateTileOnGrid(GameTileType t, int i, BoostType boost, bool rand = false)
     {
         GameTile tile = CreateTile(t, mGrid.GetPositionOf(i), i, boost, rand);
         tile.Arm();

@@ -284,7 +284,7 @@ public class Level
 
             TelemetryManager.StartLevelSession();
 
-            SaveLoadField _sD = SaveLoadManager.Instance.GetSaveLoadFile().GetSaveLoadRecord("Player", true).GetSaveLoadField("DoomedToLoseLife", true);
+            SaveLoadManager.SaveLoadField _sD = SaveLoadManager.Instance.GetSaveLoadFile().GetSaveLoadRecord("Player", true).GetSaveLoadField("DoomedToLoseLife", true);
 
             _sD.Boolean = true;
 

@@ -213,7 +213,7 @@ public static int ContinueMoves
         get { return Game.Instance; }
     }
 
-    public static TriggerActions.ActionManager TileActions
+    public static ActionManager TileActions
     {
         get { return Game.Instance.TileActions; }
     }

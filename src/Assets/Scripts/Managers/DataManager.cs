@@ -755,6 +755,8 @@ public class DataManager
 	/// <summary>
 	/// Saves a new version of this data object at path + datatype
 	/// </summary>
+	public void SerializeAndSaveNewVersion(DataType type, DataFile dataObject, string tag = "1") { SerializeAndSaveNewVersion<DataFile>(type, dataObject, tag); }
+
 	public void SerializeAndSaveNewVersion<T>(DataType type, DataFile dataObject, string tag = "1") where T:class
 	{
 		if(mDataTypeNames.ContainsKey(type) == false)

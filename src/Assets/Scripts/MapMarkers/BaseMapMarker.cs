@@ -222,7 +222,7 @@ public class BaseMapMarker : MonoBehaviour
         }
     }
 
-    public virtual void Hide( float time, float delay )
+    public virtual void Hide( float time = 0.0f, float delay = 0.0f )
     {
         if ( !mVisible )
         {
@@ -239,7 +239,7 @@ public class BaseMapMarker : MonoBehaviour
         sequence.Play();
     }
 
-    public virtual void Show( float time, float delay, Action endAction )
+    public virtual void Show( float time, float delay, Action endAction = null )
     {
         if ( mVisible )
         {

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using CustomMiniJSON;
 using System.Net.NetworkInformation;
 using System;
-using Fabric.Answers;
 using Facebook.Unity;
 
 using System.Linq;

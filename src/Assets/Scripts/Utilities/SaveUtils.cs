@@ -128,7 +128,7 @@ public class SaveUtils
 
         return new System.DateTime();
     }
-    public static Texture2D GetCurrentPictureTexture(bool large)
+    public static Texture2D GetCurrentPictureTexture(bool large = false)
     {
         Texture2D texture = null;
         if (FacebookManager.Instance.HasAvatarTexture)

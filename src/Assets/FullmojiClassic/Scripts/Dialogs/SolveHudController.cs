@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Fullmoji.Stores;
 
 public class SolveHudController : LetterHudController {
 

@@ -335,7 +335,7 @@ public class SaveLoadManager
             }
         }
         
-        public SaveLoadField GetSaveLoadField(string name, bool createIfNotPresent)
+        public SaveLoadField GetSaveLoadField(string name, bool createIfNotPresent = true)
         {
             if (mFields == null)
             {
@@ -487,7 +487,7 @@ public class SaveLoadManager
             mDirty = false;
         }
 
-        public SaveLoadRecord GetSaveLoadRecord(string name, bool createIfNotPresent)
+        public SaveLoadRecord GetSaveLoadRecord(string name, bool createIfNotPresent = true)
         {
             if (mRecords == null)
             {

@@ -436,7 +436,7 @@ public class ObjectiveManager
 	/// </summary>
 	/// <param name="type">The type of objective to change</param>
 	/// <param name="amount">The amount to change the objective by</param>
-	public void ChangeClearAllTarget(ObjectiveType type, int amount)
+	public void ChangeClearAllTarget(ObjectiveType type, int amount = 1)
 	{
 		if(!mObjectives.ContainsKey(type))
 		{
@@ -455,7 +455,7 @@ public class ObjectiveManager
 		mObjectiveHUD.ObjectiveParticleArrived(type);
 	}
 
-	public void ObjectiveCollected(ObjectiveType type, int qty)
+	public void ObjectiveCollected(ObjectiveType type, int qty = 1)
 	{
 		if(!mObjectives.ContainsKey(type))
 		{

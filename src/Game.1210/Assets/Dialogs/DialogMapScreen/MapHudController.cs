@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
- using Smart.Localization;
 
 public class MapHudController : DialogController
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
- using Smart.Localization;
 
 public class MapQuoteController : DialogController
 {

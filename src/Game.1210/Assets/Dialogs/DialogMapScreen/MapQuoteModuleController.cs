@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using UnityEngine.UI;
 using Spine;
- using Smart.Localization;
 
 public class MapQuoteModuleController : DialogController
 {

@@ -681,7 +681,7 @@ public class ActionGetters
 		return affected;
 	}
 		
-	public static List<int> GetBombActions(int bombIndex, ActionGroup actionGroup, int radius)
+	public static List<int> GetBombActions(int bombIndex, ActionGroup actionGroup, int radius = 1)
 	{
 		List<int> affected = new List<int> ();
 		affected = Globals.Board.Grid.GetIndicesSurrounding (bombIndex, radius);
@@ -706,7 +706,7 @@ public class ActionGetters
 		return affected;
 	}
 
-	public static List<int> BurstSurroundingTiles(int center, ActionGroup actionGroup, int radius)
+	public static List<int> BurstSurroundingTiles(int center, ActionGroup actionGroup, int radius = 1)
 	{
 		GameTile burstTile = Globals.Grid.GetGameTileAt (center);
 		burstTile.Unlock ();  // bypass the power up restriction
@@ -1304,7 +1304,7 @@ public class ActionGetters
 		blossomActions.AddAction (new BlossomBreakAction (tile));
 	}
 
-	public static List<GameTile> GetFallingCactusBreakActions(int cactusIndex, ActionGroup actionGroup, bool quick)
+	public static List<GameTile> GetFallingCactusBreakActions(int cactusIndex, ActionGroup actionGroup, bool quick = false)
 	{
 		List<GameTile> allNewCacti = new List<GameTile> ();
 		ActionSet cactusActions = actionGroup.AddActionSetToBack ();

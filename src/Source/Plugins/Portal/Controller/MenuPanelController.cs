@@ -338,7 +338,7 @@ public class MenuPanelController : DialogController
     }
   }
 
-  public void ForceClose(Action onComplete)
+  public void ForceClose(Action onComplete = null)
   {
     if (mShowing)
     {

@@ -805,7 +805,7 @@ public class ChapterEditorController : DialogController
     
     void ChapterEditSetUp(EditChapterInfoController ctrl)
     {
-        ctrl.SetWindowType(ChapterEditorWindowTypes.ChapterInfo);
+        ctrl.SetWindowType(ChapterEditorWindowTypes.ChapterEdit);
         ctrl.PopulateFields(CurrentAreaIndex, Game.Instance.Areas[CurrentAreaIndex]);
     }
     

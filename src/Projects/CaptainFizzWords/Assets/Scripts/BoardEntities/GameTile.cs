@@ -379,7 +379,7 @@ public class GameTile : BaseTile
 		mArmed = true;
 	}
 
-	public void SetLetter(LetterType t, bool letterTile = false)
+	public void SetLetter(LetterType t = LetterType.None, bool letterTile = false)
 	{
 		// No letters on color purge
 		if (Type == GameTileType.ColorPurge ||

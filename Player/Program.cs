@@ -1,0 +1,107 @@
+// The start: a short console program that does Unity's part and no more. It loads the scene's Main object (the prefab
+// "Game/Objects/Main", with GameControl on it), runs the engine stand-in's frame loop, and feeds it input from a script
+// (a file, or standard input), one command a line:
+//   frames N            run N frames
+//   down X Y / move X Y / up X Y    a finger down, moving, up at a screen point (one frame each)
+//   tap X Y             down and up
+//   swipe X1 Y1 X2 Y2   down, four moves, up
+//   click PATH          press the Button (or Toggle, or EventTrigger) of the object at that path
+//   type PATH TEXT      type into the InputField at that path
+//   key NAME            press a key (a UnityEngine.KeyCode name, e.g. Escape)
+//   pause / resume      the app goes to the background and comes back
+//   screen              print the screen as text
+//   quit                quit
+using System;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+		int sleep = int.Parse(Environment.GetEnvironmentVariable("PLAYER_FRAME_SLEEP_MS") ?? "1");
+
+		EngineHost.Spawn("Game/Objects/Main", "Main");
+
+		string line;
+		while ((line = input.ReadLine()) != null && !Application.QuitRequested)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#"))
+			{
+				continue;
+			}
+			Console.WriteLine("> " + line);
+			string[] p = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			string error = null;
+			switch (p[0])
+			{
+				case "frames":
+					for (int i = int.Parse(p[1]); i > 0 && !Application.QuitRequested; i--)
+					{
+						EngineHost.Frames(1);
+						Thread.Sleep(sleep);
+					}
+					break;
+				case "down":
+					EngineHost.TouchDown(F(p[1]), F(p[2]));
+					break;
+				case "move":
+					EngineHost.TouchMove(F(p[1]), F(p[2]));
+					break;
+				case "up":
+					EngineHost.TouchUp(F(p[1]), F(p[2]));
+					break;
+				case "tap":
+					EngineHost.TouchDown(F(p[1]), F(p[2]));
+					EngineHost.TouchUp(F(p[1]), F(p[2]));
+					break;
+				case "swipe":
+					EngineHost.TouchDown(F(p[1]), F(p[2]));
+					for (int i = 1; i <= 4; i++)
+					{
+						EngineHost.TouchMove(F(p[1]) + (F(p[3]) - F(p[1])) * i / 4f, F(p[2]) + (F(p[4]) - F(p[2])) * i / 4f);
+					}
+					EngineHost.TouchUp(F(p[3]), F(p[4]));
+					break;
+				case "click":
+					error = EngineHost.Click(line.Substring(5).Trim());
+					break;
+				case "type":
+					string rest = line.Substring(4).Trim();
+					int space = rest.IndexOf(' ');
+					error = EngineHost.Type(space < 0 ? rest : rest.Substring(0, space), space < 0 ? "" : rest.Substring(space + 1));
+					break;
+				case "key":
+					EngineHost.Key((KeyCode)Enum.Parse(typeof(KeyCode), p[1], true));
+					break;
+				case "pause":
+					EngineHost.Pause(true);
+					break;
+				case "resume":
+					EngineHost.Pause(false);
+					break;
+				case "screen":
+					Console.Write(EngineHost.Screen());
+					break;
+				case "quit":
+					EngineHost.Quit();
+					return 0;
+				default:
+					error = "unknown command " + p[0];
+					break;
+			}
+			if (error != null)
+			{
+				Console.WriteLine("! " + error);
+			}
+		}
+		EngineHost.Quit();
+		return 0;
+	}
+
+	private static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+}

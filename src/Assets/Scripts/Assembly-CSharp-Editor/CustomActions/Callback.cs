@@ -1,0 +1,4 @@
+/// <summary>
+/// A signal listener that takes no arguments.
+/// </summary>
+public delegate void Callback();

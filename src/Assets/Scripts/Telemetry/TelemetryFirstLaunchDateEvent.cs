@@ -1,0 +1,15 @@
+using System;
+
+/// <summary>
+/// The date the game was first launched on this device.
+/// </summary>
+public class TelemetryFirstLaunchDateEvent : TelemetryEvent
+{
+	public DateTime FirstLaunchDate;
+
+	public TelemetryFirstLaunchDateEvent (DateTime firstLaunchDate)
+	{
+		TelemetryCategory = TelemetryType.FirstLaunchDate;
+		FirstLaunchDate = firstLaunchDate;
+	}
+}

@@ -1,0 +1,15 @@
+/// <summary>
+/// The player gained gems, and where from.
+/// </summary>
+public class TelemetryGainedGemEvent : TelemetryEvent
+{
+	public int GemAmount;
+	public ItemSource Source;
+
+	public TelemetryGainedGemEvent (int amount, ItemSource source)
+	{
+		TelemetryCategory = TelemetryType.GainedGems;
+		GemAmount = amount;
+		Source = source;
+	}
+}

@@ -1,0 +1,13 @@
+/// <summary>
+/// A group of tiles was matched.
+/// </summary>
+public class TelemetryMatchEvent : TelemetryEvent
+{
+	public MatchGroup MatchData;
+
+	public TelemetryMatchEvent (MatchGroup match)
+	{
+		TelemetryCategory = TelemetryType.Match;
+		MatchData = match;
+	}
+}

@@ -1,0 +1,15 @@
+/// <summary>
+/// The player made a move (a swap), and whether a cascade was still running.
+/// </summary>
+public class TelemetryMoveEvent : TelemetryEvent
+{
+	public Move MoveData;
+	public bool DuringCascade;
+
+	public TelemetryMoveEvent (Move move, bool duringCascade)
+	{
+		TelemetryCategory = TelemetryType.Move;
+		MoveData = move;
+		DuringCascade = duringCascade;
+	}
+}

@@ -1,0 +1,13 @@
+/// <summary>
+/// A power-up was used during the level.
+/// </summary>
+public class TelemetryPowerUpEvent : TelemetryEvent
+{
+	public PowerUpType Type;
+
+	public TelemetryPowerUpEvent (PowerUpType type)
+	{
+		TelemetryCategory = TelemetryType.UsePowerup;
+		Type = type;
+	}
+}

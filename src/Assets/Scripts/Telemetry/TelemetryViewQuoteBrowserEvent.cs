@@ -1,0 +1,10 @@
+/// <summary>
+/// The quote browser was opened.
+/// </summary>
+public class TelemetryViewQuoteBrowserEvent : TelemetryEvent
+{
+	public TelemetryViewQuoteBrowserEvent ()
+	{
+		TelemetryCategory = TelemetryType.ViewQuoteBrowser;
+	}
+}

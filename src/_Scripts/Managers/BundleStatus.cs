@@ -1,0 +1,8 @@
+/// <summary>
+/// Why the last asset bundle batch of the AssetBundleManager failed.
+/// </summary>
+public enum BundleStatus
+{
+	AssetError,
+	NoConnection
+}
