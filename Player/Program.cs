@@ -11,9 +11,15 @@
 //   pause / resume      the app goes to the background and comes back
 //   screen              print the screen as text
 //   quit                quit
+// With `--convert TYPE CLASS JSON OUT` it makes a binary data file from its JSON instead, with the game's own converter
+// (DataManager.ConvertJSONFileToBinary), e.g. `--convert Levels LevelsData src/Assets/DataSource/LevelsData.json
+// src/Assets/Resources/Data/LevelsData.bytes`.
+// It starts the game server and data CDN stand-in (stubs/GameServer) with the files of GAME_SERVER_DATA (default: the
+// shipped data, src/Assets/Resources/Data), and points the game at it unless GAME_SERVER_URL / GAME_CDN_URL are set.
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 
@@ -21,8 +27,15 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
+		if (args.Length == 5 && args[0] == "--convert")
+		{
+			return Convert(args[1], args[2], args[3], args[4]);
+		}
 		TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
 		int sleep = int.Parse(Environment.GetEnvironmentVariable("PLAYER_FRAME_SLEEP_MS") ?? "1");
+		string server = GameServer.Server.Start(Environment.GetEnvironmentVariable("GAME_SERVER_DATA") ?? Path.Combine(Application.dataPath, "Resources", "Data"));
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? server);
+		Environment.SetEnvironmentVariable("GAME_CDN_URL", Environment.GetEnvironmentVariable("GAME_CDN_URL") ?? server + "/");
 
 		EngineHost.Spawn("Game/Objects/Main", "Main");
 
@@ -89,6 +102,7 @@ public static class Program
 					break;
 				case "quit":
 					EngineHost.Quit();
+					GameServer.Server.Stop();
 					return 0;
 				default:
 					error = "unknown command " + p[0];
@@ -100,6 +114,30 @@ public static class Program
 			}
 		}
 		EngineHost.Quit();
+		GameServer.Server.Stop();
+		return 0;
+	}
+
+	private static int Convert(string type, string className, string json, string output)
+	{
+		DataManager.Instance.Init();
+		string folder = DataManager.Instance.PATH;
+		Directory.CreateDirectory(folder);
+		foreach (string old in Directory.GetFiles(folder, "*_BIN.bytes"))
+		{
+			File.Delete(old);
+		}
+		File.Copy(json, folder + Path.GetFileName(json), true);
+		typeof(DataManager).GetMethod("ConvertJSONFileToBinary").MakeGenericMethod(typeof(DataManager).Assembly.GetType(className))
+			.Invoke(DataManager.Instance, new object[] { Enum.Parse(typeof(DataType), type), Path.GetFileName(json) });
+		string made = Directory.GetFiles(folder, "*_BIN.bytes").FirstOrDefault();
+		if (made == null)
+		{
+			Console.Error.WriteLine("The converter made nothing: see the log above.");
+			return 1;
+		}
+		File.Copy(made, output, true);
+		Console.WriteLine(output);
 		return 0;
 	}
 

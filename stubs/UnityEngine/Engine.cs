@@ -383,6 +383,7 @@ namespace UnityEngine
 		{
 			Time.Advance();
 			Input.BeginFrame();
+			Canvas.RefreshAll();
 
 			List<MonoBehaviour> live;
 			lock (sLock) { live = sBehaviours.ToList(); }

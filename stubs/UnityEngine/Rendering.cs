@@ -262,9 +262,14 @@ namespace UnityEngine
 			}
 		}
 
-		private void Update() { Refresh(); }
-
-		private void LateUpdate() { Refresh(); }
+		/// <summary>Lays out every root canvas; the player loop calls it each frame.</summary>
+		internal static void RefreshAll()
+		{
+			foreach (Canvas c in Object.FindObjectsOfType<Canvas>())
+			{
+				c.Refresh();
+			}
+		}
 
 		internal void Refresh()
 		{

@@ -29,7 +29,7 @@ namespace REST
         /// Network details
         /// </summary>
         private const float cRequestTimeout = 10.0f;
-        private static string sURL = "https://prod.game-server.example";
+        private static string sURL = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "https://prod.game-server.example";
         private static string sNetworkUser = "NETWORK_USER_PLACEHOLDER";
         private static string sNetworkPass = "NETWORK_PASSWORD_PLACEHOLDER";
         private static int sTimeout = 5000;                             // How long to wait for another request

@@ -36,7 +36,7 @@ public class Globals
 	
     public const string UnassignedTag = "u";
 
-	public static string URL = "https://cdn.example/";	
+	public static string URL = Environment.GetEnvironmentVariable("GAME_CDN_URL") ?? "https://cdn.example/";	
 	public static string AssetURL = (URL + "android_");
 	
 	

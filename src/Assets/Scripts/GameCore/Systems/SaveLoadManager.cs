@@ -38,7 +38,7 @@ public class SaveLoadManager
 
         public SaveId(string stringId)
         {
-            mIdHash = stringId.GetHashCode();
+            mIdHash = System.Linq.Enumerable.Aggregate(stringId, 17, (h, c) => h * 31 + c);	// string.GetHashCode changes from run to run on .NET
             mIdString = stringId;
         }
 

@@ -1,0 +1,66 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Runs the program as a user runs it: the Player, with a script of input, in its own process with its own save
+/// folder. Holds what it printed (the screens) and its log.
+/// </summary>
+public class PlayerRun
+{
+	public string DataFolder { get; private set; }
+	public string Output { get; private set; }
+	public string Log { get; private set; }
+
+	public PlayerRun(string dataFolder = null)
+	{
+		DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "bold-moves-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(DataFolder);
+	}
+
+	/// <summary>Runs the Player on the script (commands separated by newlines) and waits for it to quit.</summary>
+	public PlayerRun Run(string script, int timeoutSeconds = 240)
+	{
+		string scriptFile = Path.Combine(DataFolder, "script.txt");
+		File.WriteAllText(scriptFile, script);
+		ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" \"" + scriptFile + "\"");
+		info.RedirectStandardOutput = true;
+		info.RedirectStandardError = true;
+		info.UseShellExecute = false;
+		info.WorkingDirectory = AppContext.BaseDirectory;
+		info.Environment["UNITY_PERSISTENT_DATA"] = DataFolder;
+		info.Environment["UNITY_LOG"] = "all";
+		using (Process p = Process.Start(info))
+		{
+			System.Threading.Tasks.Task<string> err = p.StandardError.ReadToEndAsync();
+			Output = p.StandardOutput.ReadToEnd();
+			Assert.True(p.WaitForExit(timeoutSeconds * 1000), "the Player did not quit in time");
+			Log = err.Result;
+		}
+		return this;
+	}
+
+	/// <summary>A field of the save the run left (GameSave/Save01.rbd), read with the game's own SaveLoadManager; null
+	/// when the record or the field is not there.</summary>
+	public SaveLoadManager.SaveLoadField SaveField(string record, string field)
+	{
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", DataFolder);
+		SaveLoadManager.Instance.Initialize();
+		SaveLoadManager.Instance.Parse();
+		SaveLoadManager.SaveLoadRecord r = SaveLoadManager.Instance.GetSaveLoadFile().GetSaveLoadRecord(record, false);
+		return r == null ? null : r.GetSaveLoadField(field, false);
+	}
+
+	/// <summary>The screen printed by the n-th `screen` command (0-based), or the last one.</summary>
+	public string Screen(int n = -1)
+	{
+		string[] parts = Output.Split(new[] { "> screen\n" }, StringSplitOptions.None);
+		int i = n < 0 ? parts.Length - 1 : n + 1;
+		string s = parts[i];
+		int next = s.IndexOf("\n> ", StringComparison.Ordinal);
+		return next < 0 ? s : s.Substring(0, next + 1);
+	}
+}
