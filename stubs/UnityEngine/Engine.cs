@@ -413,6 +413,7 @@ namespace UnityEngine
 
 			RunInvokes();
 			RunCoroutines();
+			Animator.UpdateAll();
 
 			foreach (MonoBehaviour mb in live)
 			{

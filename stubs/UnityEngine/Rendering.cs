@@ -226,11 +226,58 @@ namespace UnityEngine
 		public void SetParticles(Particle[] particles, int size) { mParticles = particles.Take(size).ToArray(); }
 	}
 
+	/// <summary>An event of an animation clip: when the clip passes its time, the method of that name is called on the
+	/// object's scripts.</summary>
+	[Serializable]
+	public class AnimationEvent
+	{
+		public float time;
+		public string functionName;
+	}
+
 	public class Animator : Behaviour
 	{
 		private readonly Dictionary<string, object> mParameters = new Dictionary<string, object>();
 
 		public float speed = 1f;
+
+		/// <summary>The events of the clip that the controller's default state plays from when the object is enabled
+		/// (the prefab's animation data, given in the view).</summary>
+		[SerializeField] private AnimationEvent[] events = new AnimationEvent[0];
+		private float mTime;
+		private int mLastFrame = -2;
+
+		/// <summary>Plays the clips on by a frame and raises the events they pass; the player loop calls it after
+		/// Update, as Unity evaluates its animators.</summary>
+		internal static void UpdateAll()
+		{
+			foreach (Animator a in Object.FindObjectsOfType<Animator>())
+			{
+				a.Step();
+			}
+		}
+
+		private void Step()
+		{
+			if (!enabled || events == null || events.Length == 0)
+			{
+				return;
+			}
+			if (mLastFrame != Time.frameCount - 1)
+			{
+				mTime = 0f;
+			}
+			mLastFrame = Time.frameCount;
+			float from = mTime;
+			mTime += Time.deltaTime * speed;
+			foreach (AnimationEvent e in events)
+			{
+				if (e.time >= from && e.time < mTime)
+				{
+					gameObject.SendMessage(e.functionName);
+				}
+			}
+		}
 
 		public void SetBool(string name, bool value) { mParameters[name] = value; }
 

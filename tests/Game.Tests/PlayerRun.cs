@@ -33,6 +33,7 @@ public class PlayerRun
 		info.WorkingDirectory = AppContext.BaseDirectory;
 		info.Environment["UNITY_PERSISTENT_DATA"] = DataFolder;
 		info.Environment["UNITY_LOG"] = "all";
+		info.Environment["UNITY_ASSETS"] = AssetsFolder();
 		using (Process p = Process.Start(info))
 		{
 			System.Threading.Tasks.Task<string> err = p.StandardError.ReadToEndAsync();
@@ -41,6 +42,12 @@ public class PlayerRun
 			Log = err.Result;
 		}
 		return this;
+	}
+
+	/// <summary>The project's src/Assets, found from this source file's place (the tests may be built elsewhere).</summary>
+	public static string AssetsFolder([System.Runtime.CompilerServices.CallerFilePath] string source = "")
+	{
+		return Environment.GetEnvironmentVariable("UNITY_ASSETS") ?? Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", "..", "src", "Assets"));
 	}
 
 	/// <summary>A field of the save the run left (GameSave/Save01.rbd), read with the game's own SaveLoadManager; null

@@ -79,8 +79,9 @@ public class ShopController : DialogController
 	public void SetData(StoreItem item, StoreButtonDelegate successDelegate, StoreButtonDelegate failDelegate, SpendPath path)
 	{
 		mItem = item;
-		mSuccessDelegate = successDelegate;
-		mFailDelegate = failDelegate;
+		// Opened again for an item one of its rows could not afford: whoever opened it still gets its action after the item's
+		mSuccessDelegate = successDelegate + mSuccessDelegate;
+		mFailDelegate = failDelegate + mFailDelegate;
 		Path = path;
 
 		FillShop(StoreManager.Instance.Shop.ShortDisplayList);
