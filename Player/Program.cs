@@ -5,6 +5,7 @@
 //   down X Y / move X Y / up X Y    a finger down, moving, up at a screen point (one frame each)
 //   tap X Y             down and up
 //   swipe X1 Y1 X2 Y2   down, four moves, up
+//   fingers N X Y       N fingers down together from a screen point (a four- or five-finger touch), then up
 //   click PATH          press the Button (or Toggle, or EventTrigger) of the object at that path
 //   type PATH TEXT      type into the InputField at that path
 //   key NAME            press a key (a UnityEngine.KeyCode name, e.g. Escape)
@@ -79,6 +80,9 @@ public static class Program
 						EngineHost.TouchMove(F(p[1]) + (F(p[3]) - F(p[1])) * i / 4f, F(p[2]) + (F(p[4]) - F(p[2])) * i / 4f);
 					}
 					EngineHost.TouchUp(F(p[3]), F(p[4]));
+					break;
+				case "fingers":
+					EngineHost.Fingers(int.Parse(p[1]), F(p[2]), F(p[3]));
 					break;
 				case "click":
 					error = EngineHost.Click(line.Substring(5).Trim());

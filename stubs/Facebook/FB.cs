@@ -1,7 +1,7 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): FB (init, app events, login and logout, Graph API calls,
 // feed share, app requests, app invites), AccessToken, Utilities and the SDK's delegates. Login succeeds as the
 // stand-in user of StandInGraph, whose table also answers the Graph API calls. Everything the game sends is kept in
-// FB's public lists. Callbacks are called at once, before the call returns.
+// FB's public lists (app events are also logged, Debug.Log). Callbacks are called at once, before the call returns.
 using System;
 using System.Collections.Generic;
 
@@ -26,6 +26,16 @@ namespace Facebook.Unity
 			public string Name;
 			public float? ValueToSum;
 			public Dictionary<string, object> Parameters;
+
+			public override string ToString()
+			{
+				List<string> parts = new List<string>();
+				foreach (KeyValuePair<string, object> p in Parameters)
+				{
+					parts.Add(p.Key + "=" + p.Value);
+				}
+				return Name + (ValueToSum.HasValue ? " " + ValueToSum.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) : string.Empty) + " {" + string.Join(", ", parts) + "}";
+			}
 		}
 
 		/// <summary>A post that the game shared through the feed dialog.</summary>
@@ -99,6 +109,7 @@ namespace Facebook.Unity
 			appEvent.ValueToSum = valueToSum;
 			appEvent.Parameters = parameters == null ? new Dictionary<string, object>() : new Dictionary<string, object>(parameters);
 			AppEvents.Add(appEvent);
+			UnityEngine.Debug.Log("[Facebook] app event " + appEvent);
 		}
 
 		/// <summary>Logs a purchase as the SDK's purchase app event, with the currency among its parameters.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for the GameAnalytics SDK for Unity (GameAnalyticsSDK): the design, progression, business and resource
-// events. Each event the game sends is kept in GameAnalytics.Events, in order.
+// events. Each event the game sends is kept in GameAnalytics.Events, in order, and logged (Debug.Log).
 using System.Collections.Generic;
 
 namespace GameAnalyticsSDK
@@ -66,6 +66,7 @@ namespace GameAnalyticsSDK
 			gaEvent.Id = id;
 			gaEvent.Value = value;
 			Events.Add(gaEvent);
+			UnityEngine.Debug.Log("[GameAnalytics] " + gaEvent);
 		}
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for the local notifications plug-in (global LocalNotification): scheduled notifications and toasts. The
 // notifications still pending are kept in LocalNotification.Scheduled (a new one replaces the pending one of the same
-// id; cancelling removes it), and each toast shown in LocalNotification.Toasts.
+// id; cancelling removes it), and each toast shown in LocalNotification.Toasts. Each is also logged (Debug.Log).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -47,20 +47,26 @@ public static class LocalNotification
 		notification.BigIcon = bigIcon;
 		notification.ExecuteMode = executeMode;
 		Scheduled.Add(notification);
+		Debug.Log("[LocalNotification] scheduled " + id + " in " + delay + " s: " + title + ": " + message);
 	}
 
 	public static void CancelNotification(int id)
 	{
-		Scheduled.RemoveAll(n => n.Id == id);
+		if (Scheduled.RemoveAll(n => n.Id == id) > 0)
+		{
+			Debug.Log("[LocalNotification] cancelled " + id);
+		}
 	}
 
 	public static void SendCustomToast(string message)
 	{
 		Toasts.Add(message);
+		Debug.Log("[LocalNotification] toast: " + message);
 	}
 
 	public static void SendDefaultToast(string message)
 	{
 		Toasts.Add(message);
+		Debug.Log("[LocalNotification] toast: " + message);
 	}
 }

@@ -17,6 +17,7 @@ namespace UnityEngine
 		private static readonly List<Coroutine> sCoroutines = new List<Coroutine>();
 		private static readonly List<KeyValuePair<Object, float>> sPendingDestroy = new List<KeyValuePair<Object, float>>();
 		private static readonly List<InvokeTimer> sInvokes = new List<InvokeTimer>();
+		private static readonly List<AsyncOperation> sOperations = new List<AsyncOperation>();
 		private static readonly Dictionary<string, MethodInfo> sMethods = new Dictionary<string, MethodInfo>();
 
 		[ThreadStatic] private static int sBuildingAsset;
@@ -453,8 +454,19 @@ namespace UnityEngine
 			}
 		}
 
+		internal static void AddOperation(AsyncOperation op) { lock (sLock) { sOperations.Add(op); } }
+
 		private static void RunCoroutines()
 		{
+			List<AsyncOperation> ops;
+			lock (sLock) { ops = sOperations.ToList(); }
+			foreach (AsyncOperation op in ops)
+			{
+				if (op.Complete())
+				{
+					lock (sLock) { sOperations.Remove(op); }
+				}
+			}
 			List<Coroutine> running;
 			lock (sLock) { running = sCoroutines.ToList(); }
 			foreach (Coroutine co in running)
@@ -508,6 +520,7 @@ namespace UnityEngine
 				sCoroutines.Clear();
 				sPendingDestroy.Clear();
 				sInvokes.Clear();
+				sOperations.Clear();
 			}
 		}
 		#endregion

@@ -77,6 +77,21 @@ namespace UnityEngine
 		/// <summary>The finger lifts at a screen point; one frame runs.</summary>
 		public static void TouchUp(float x, float y) { Touch(TouchPhase.Ended, x, y); }
 
+		/// <summary>Several fingers (a four- or five-finger touch) go down together in a row from a screen point, 40
+		/// pixels apart, and lift the frame after; two frames run.</summary>
+		public static void Fingers(int count, float x, float y)
+		{
+			foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
+			{
+				for (int i = 0; i < count; i++)
+				{
+					Input.QueueTouch(new Touch { fingerId = i, position = new Vector2(x + 40f * i, y), phase = phase, tapCount = 1 });
+				}
+				sTouchQueued = true;
+				Frames(1);
+			}
+		}
+
 		/// <summary>A key goes down and up over two frames.</summary>
 		public static void Key(KeyCode key)
 		{
@@ -281,7 +296,8 @@ namespace UnityEngine
 		}
 
 		/// <summary>Where an object stands on the screen, in pixels from the lower left: a UI object by its canvas (the
-		/// canvas fills the screen at its scaler's reference resolution), any other object through the main camera.</summary>
+		/// canvas fills the screen at its scaler's reference resolution), any other object through the nearest camera in
+		/// the scene around it (a map's own camera), else the main camera.</summary>
 		private static Vector2 ScreenPoint(Transform t)
 		{
 			Canvas canvas = t.GetComponentInParent<Canvas>();
@@ -293,7 +309,12 @@ namespace UnityEngine
 				float scale = scaler == null ? 1f : UnityEngine.Screen.height / Math.Max(1f, scaler.referenceResolution.y);
 				return new Vector2(UnityEngine.Screen.width / 2f + local.x * scale, UnityEngine.Screen.height / 2f + local.y * scale);
 			}
-			Camera cam = Camera.main;
+			Camera cam = null;
+			for (Transform a = t.parent; a != null && cam == null; a = a.parent)
+			{
+				cam = a.GetComponentInChildren<Camera>();
+			}
+			cam = cam ?? Camera.main;
 			return cam == null ? (Vector2)t.position : (Vector2)cam.WorldToScreenPoint(t.position);
 		}
 		#endregion

@@ -122,13 +122,33 @@ namespace UnityEngine
 		public static void UnloadUnusedAssets() { }
 	}
 
+	/// <summary>A load that completes on a later frame: the player loop completes it (running its activation, e.g. a
+	/// scene's objects joining the scene) just before the coroutines that wait on it resume, as Unity does.</summary>
 	public class AsyncOperation : YieldInstruction
 	{
 		internal int mReadyFrame;
+		internal Action mActivate;
+		private bool mDone;
 
 		public bool allowSceneActivation = true;
 
-		public bool isDone { get { return Time.frameCount >= mReadyFrame; } }
+		internal AsyncOperation() { Engine.AddOperation(this); }
+
+		/// <summary>Completes the operation if its frame has come; true when it is done.</summary>
+		internal bool Complete()
+		{
+			if (!mDone && Time.frameCount >= mReadyFrame)
+			{
+				mDone = true;
+				if (mActivate != null)
+				{
+					mActivate();
+				}
+			}
+			return mDone;
+		}
+
+		public bool isDone { get { return mDone; } }
 
 		public float progress { get { return isDone ? 1f : 0.5f; } }
 	}
@@ -169,8 +189,8 @@ namespace UnityEngine
 	#region Art: blank placeholders
 	public class Texture : Object
 	{
-		internal int mWidth = 2;
-		internal int mHeight = 2;
+		internal int mWidth = 100;
+		internal int mHeight = 100;
 
 		public int width { get { return mWidth; } set { mWidth = value; } }
 		public int height { get { return mHeight; } set { mHeight = value; } }
@@ -184,7 +204,7 @@ namespace UnityEngine
 		private Color[] mPixels;
 		private byte[] mEncoded;
 
-		public Texture2D() : this(2, 2) { }
+		public Texture2D() : this(100, 100) { }
 
 		public Texture2D(int width, int height) { Resize(width, height); }
 
@@ -273,7 +293,8 @@ namespace UnityEngine
 		private Texture2D mTexture;
 		private Rect mRect;
 
-		public Sprite() { mTexture = new Texture2D(2, 2); mRect = new Rect(0, 0, 2, 2); }
+		/// <summary>A blank placeholder: 100 pixels square, a unit in the world.</summary>
+		public Sprite() { mTexture = new Texture2D(100, 100); mRect = new Rect(0, 0, 100, 100); }
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{

@@ -23,15 +23,12 @@ namespace UnityEngine.SceneManagement
 					Object.Destroy(root);
 				}
 			}
-			if (Resources.SceneExists(sceneName))
-			{
-				View.LoadScene(sceneName);
-			}
-			else
+			if (!Resources.SceneExists(sceneName))
 			{
 				Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings.");
+				return new AsyncOperation { mReadyFrame = Time.frameCount + 1 };
 			}
-			return new AsyncOperation { mReadyFrame = Time.frameCount + 1 };
+			return new AsyncOperation { mReadyFrame = Time.frameCount + 1, mActivate = delegate { View.LoadScene(sceneName); } };
 		}
 
 		public static void UnloadScene(string sceneName)

@@ -14,7 +14,7 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0>(T0 arg0);
 
 	/// <summary>An event with the calls the prefab bound (persistent: a target object, a method and an optional
-	/// argument) and the listeners added in code.</summary>
+	/// argument, a value or an object) and the listeners added in code.</summary>
 	public abstract class UnityEventBase
 	{
 		private class PersistentCall
@@ -22,13 +22,14 @@ namespace UnityEngine.Events
 			public Object Target;
 			public string Method;
 			public string Argument;
+			public Object ObjectArgument;
 		}
 
 		private readonly List<PersistentCall> mPersistent = new List<PersistentCall>();
 
-		internal void AddPersistent(Object target, string method, string argument)
+		internal void AddPersistent(Object target, string method, string argument, Object objectArgument = null)
 		{
-			mPersistent.Add(new PersistentCall { Target = target, Method = method, Argument = argument });
+			mPersistent.Add(new PersistentCall { Target = target, Method = method, Argument = argument, ObjectArgument = objectArgument });
 		}
 
 		public int GetPersistentEventCount() { return mPersistent.Count; }
@@ -41,7 +42,12 @@ namespace UnityEngine.Events
 			foreach (PersistentCall c in mPersistent)
 			{
 				Object target;
-				copy.mPersistent.Add(new PersistentCall { Target = map.TryGetValue(c.Target, out target) ? target : c.Target, Method = c.Method, Argument = c.Argument });
+				Object objectArgument = null;
+				if (!Object.IsNull(c.ObjectArgument) && !map.TryGetValue(c.ObjectArgument, out objectArgument))
+				{
+					objectArgument = c.ObjectArgument;
+				}
+				copy.mPersistent.Add(new PersistentCall { Target = map.TryGetValue(c.Target, out target) ? target : c.Target, Method = c.Method, Argument = c.Argument, ObjectArgument = objectArgument });
 			}
 			return copy;
 		}
@@ -68,7 +74,7 @@ namespace UnityEngine.Events
 				if (ps.Length == 1)
 				{
 					Type pt = ps[0].ParameterType;
-					args = new[] { c.Argument == null ? dynamicArg : pt.IsEnum ? Enum.Parse(pt, c.Argument) : Convert.ChangeType(c.Argument, pt, System.Globalization.CultureInfo.InvariantCulture) };
+					args = new[] { c.ObjectArgument != null ? c.ObjectArgument : c.Argument == null ? dynamicArg : pt.IsEnum ? Enum.Parse(pt, c.Argument) : Convert.ChangeType(c.Argument, pt, System.Globalization.CultureInfo.InvariantCulture) };
 				}
 				try
 				{

@@ -753,6 +753,7 @@ public class Game
         i_loadingScreen.AllowInteractible();
 
         Signal.AddListener<Move>(SigType.Move, HandleMove, true);
+        Signal.AddListener(SigType.FourFingerTouch, HandleFourFingerTouch, true);
         mInitialized = true;
         
     }

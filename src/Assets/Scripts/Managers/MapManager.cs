@@ -175,6 +175,7 @@ public class MapManager : MonoBehaviour
 		Signal.AddListener<Vector2>(SigType.Click, HandleClick, true);
 		mTrackerModifier = 0.2f;
 		Signal.AddListener(SigType.BackButton, HandleBackButtonPress, true);
+		Signal.AddListener(SigType.FiveFingerTouch, HandleFiveFingerTouch, true);
 		
 		ScrollSpeed = 0.4f;
 		

@@ -72,6 +72,7 @@ public static class TelemetryManager
 
 	public static void TrackGameBegin()
 	{
+		ActivateFacebook();
 	}
 
 	static void ActivateFacebook()
@@ -393,6 +394,12 @@ public static class TelemetryManager
 
 	public static void ProcessDevBuild ()
 	{
+		if ( !Active )
+		{
+			return;
+		}
+
+		AddTelemetryEvent(new TelemetryDevBuildEvent(Debug.isDebugBuild));
 	}
 
 	public static void ProcessAllowNotifications ( string token )

@@ -365,7 +365,7 @@ public class SaveUtils
             }
             stats.GetSaveLoadField("RatedBefore").Boolean = false;
             SaveLoadManager.Instance.RequestSave();
-            return false;         
+            alreadyRated = false;
         }
 
         if (!alreadyRated && i_rated)

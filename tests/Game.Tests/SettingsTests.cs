@@ -1,0 +1,171 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>
+/// Job: settings, menus, help, pause and quit, the theme of the next slice, rate the app, notifications.
+/// </summary>
+public class SettingsTests
+{
+	private const string OpenSettings = "click UI/MenuPanelDialog/Content/Handle\nframes 60\nclick UI/MenuPanelDialog/OtherTabs/SettingsTab\nframes 60\n";
+	private const string Settings = "UI/MenuPanelDialog/Content/ModulePanel/MP_SettingsModule/";
+	// The map rests on the marker to play next (on a fresh install, on the chapter's intro marker: the first tap slides
+	// it to level 1); a tap on the focused level marker selects it.
+	private const string TapTwice = "tap 320 568\nframes 100\ntap 320 568\nframes 100\n";
+	private const string Pause = "click UI/GameHUD/TopPanel/Pause\nframes 60\n";
+
+	[Fact]
+	public void TheSettingsTurnTheMusicOffForGoodShowHelpTheAccountAndAnotherAvatarAndTheBackKeyAsksBeforeQuitting()
+	{
+		PlayerRun run = new PlayerRun().Run("frames 600\n" + OpenSettings
+			+ "click " + Settings + "Music\nframes 10\nclick " + Settings + "NextPic\nframes 10\nscreen\n"
+			+ "click " + Settings + "Help\nframes 60\nscreen\n"
+			+ "click UI/InstructionDialog/Scroll/ScrollContent/INST_ContactUs/ContactUs\nclick UI/InstructionDialog/ExitButton\nframes 60\n"
+			+ "click " + Settings + "AccountInfo\nframes 60\nscreen\nclick UI/AccountFieldDialog/Content/OK\nframes 60\n"
+			// the back key first closes the open panel, then asks whether to quit
+			+ "key Escape\nframes 60\nkey Escape\nframes 30\nscreen\nclick UI/GenericChoiceDialog/Panel/Cancel\nframes 30\nscreen\n"
+			+ "key Escape\nframes 30\nclick UI/GenericChoiceDialog/Panel/Confirm\nframes 30\nscreen\nquit\n");
+
+		string settings = run.Screen(0);
+		Assert.Contains("MusicInactiveImage [Settings_MusicOff]", settings);
+		Assert.DoesNotContain("MusicImage [", settings);
+		Assert.Contains("SoundsImage [Settings_SoundOn]", settings);
+		Assert.Contains("ProfilePicture [Default2_large]", settings);
+		Assert.True(run.SaveField("Music", "Enabled").Boolean);	// "Enabled" holds the muted state
+
+		Assert.Contains("Title \"HOW TO PLAY\"", run.Screen(1));
+		Assert.Contains("[Application] OpenURL https://support.example/", run.Log);
+
+		string account = run.Screen(2);
+		string id = Regex.Match(settings, "ClientID \"CLIENT ID: (\\w+)\"").Groups[1].Value;
+		Assert.NotEqual("", id);
+		Assert.Contains("AccountField (input \"" + id + "\")", account);
+
+		string asked = run.Screen(3);
+		Assert.Contains("TitleText \"Exit Bold Moves?\"", asked);
+		Assert.Contains("MapHUD", asked);		// the panel closed
+		string declined = run.Screen(4);
+		Assert.DoesNotContain("GenericChoiceDialog", declined);
+		Assert.Contains("MapHUD", declined);
+		// confirmed: the app quits before the last screen
+		Assert.Equal(5, Regex.Matches(run.Output, "> screen\n").Count);
+		Assert.Contains("[Application] Quit", run.Log);
+
+		PlayerRun second = new PlayerRun(run.DataFolder).Run("frames 600\n" + OpenSettings + "screen\nquit\n");
+		Assert.Contains("MusicInactiveImage [Settings_MusicOff]", second.Screen());
+		Assert.Contains("ProfilePicture [Default2_large]", second.Screen());
+	}
+
+	[Fact]
+	public void InALevelPauseResumesARestartGivesItsLifeBackAQuitTakesOneAndTheBackgroundedAppSchedulesItsReturn()
+	{
+		PlayerRun run = new PlayerRun().Run("frames 600\n" + TapTwice + "click UI/PreGameDialog/MainContainer/ButtonPlay\nframes 300\n"
+			+ "click Tutorials/UICanvas/TutorialSkipDialog/Content/Skip\nframes 30\n"
+			+ Pause + "screen\nclick UI/PauseDialog/Content/Resume\nframes 60\nscreen\n"
+			+ Pause + "click UI/PauseDialog/Content/Replay\nframes 60\nscreen\nclick UI/QuitConfirmDialog/Content/Continue\nframes 60\nscreen\n"
+			+ Pause + "click UI/PauseDialog/Content/Quit\nframes 60\nscreen\nclick UI/QuitConfirmDialog/Content/Quit\nframes 300\nscreen\n"
+			+ "pause\nframes 10\nresume\nframes 30\nquit\n");
+
+		Assert.Contains("PauseDialog", run.Screen(0));
+		Assert.DoesNotContain("GameHUD", run.Screen(0));
+		Assert.DoesNotContain("PauseDialog", run.Screen(1));
+		Assert.Contains("GameHUD", run.Screen(1));
+		Assert.Contains("DestinationText \"RESTART\"", run.Screen(2));
+		Assert.DoesNotContain("QuitConfirmDialog", run.Screen(3));
+		Assert.Contains("GameHUD", run.Screen(3));
+		Assert.Contains("DestinationText \"QUIT\"", run.Screen(4));
+		// back on the map with one life less: the restart's life came back
+		Assert.Contains("MapHUD", run.Screen(5));
+		Assert.Contains("LivesCount \"4\"", run.Screen(5));
+
+		// In the background: the lives are full again in half an hour, and nine come-back notices a day apart; back in
+		// the foreground all are cancelled.
+		string log = run.Log.Substring(run.Log.IndexOf("[LocalNotification]", StringComparison.Ordinal));
+		System.Text.RegularExpressions.Match full = Regex.Match(log, @"\[LocalNotification\] scheduled 1 in (\d+) s: BoldMoves: (Your lives are full|All your lives are back)");
+		Assert.True(full.Success, log);
+		Assert.InRange(int.Parse(full.Groups[1].Value), 29 * 60, 30 * 60);
+		for (int id = 8; id <= 16; id++)
+		{
+			System.Text.RegularExpressions.Match comeBack = Regex.Match(log, @"\[LocalNotification\] scheduled " + id + @" in (\d+) s: BoldMoves: ");
+			Assert.True(comeBack.Success, log);
+			Assert.InRange(int.Parse(comeBack.Groups[1].Value), (id - 7) * 86400 - 60, (id - 7) * 86400);
+			Assert.True(log.IndexOf("[LocalNotification] cancelled " + id + "\n", StringComparison.Ordinal) > comeBack.Index, log);
+		}
+		Assert.True(log.IndexOf("[LocalNotification] cancelled 1\n", StringComparison.Ordinal) > full.Index, log);
+	}
+
+	[Fact]
+	public void ASaveWithTwoLevelsWonPicksTheNextThemeAndAsksForARatingOnceAndRemembersIt()
+	{
+		WithServer(delegate
+		{
+			PlayerRun run = new PlayerRun().Run("frames 300\nquit\n");
+
+			// Level 1 won: the next level is the second; no condition is met without three stars earned in this session.
+			EditSave(run, delegate { SaveUtils.SaveLevelResults(1001, 1000, 3); });
+			run = new PlayerRun(run.DataFolder).Run("frames 600\n" + TapTwice + "screen\nquit\n");
+			Assert.Contains("Title \"LEVEL 2\"", run.Screen());
+			Assert.DoesNotContain("RateAppDialog", run.Screen());
+
+			// Level 2 won too: the first slice completes and the player picks the next one's theme; then the third
+			// level is more than two levels past the last prompt (none), so it asks for a rating, once.
+			EditSave(run, delegate { SaveUtils.SaveLevelResults(1002, 1000, 3); });
+			run = new PlayerRun(run.DataFolder).Run("frames 600\n" + TapTwice + "frames 300\nscreen\n"
+				+ "click UI/ThemeSelectionDialog/Content/Container3/ThemeSelectModule/Rect/Envelope\nframes 400\n"
+				+ TapTwice + "screen\nclick UI/RateAppDialog/Contents/Rate\nframes 100\nscreen\n"
+				+ "click UI/PreGameDialog/Close\nframes 100\ntap 320 568\nframes 100\nscreen\nquit\n");
+			File.WriteAllText("/tmp/settings-test.out", run.Output); File.WriteAllText("/tmp/settings-test.err", run.Log);
+			Assert.Contains("Title \"CHOOSE YOUR NEXT FOCUS\"", run.Screen(0));
+			Assert.Contains("Title \"GROWTH\"", run.Screen(0));
+			Assert.Equal((int)LifeFocusType.Nature, run.SaveField("Slice_00_1", "Theme").Integer);
+			Assert.Equal((int)LifeFocusType.Nature, GameServer.Server.Accounts.Values.Single().Packs["0:1"]);
+
+			Assert.Contains("RateAppDialog", run.Screen(1));
+			Assert.DoesNotContain("PreGameDialog", run.Screen(1));
+			Assert.Contains("[Application] OpenURL https://play.example/store/apps/details?id=red.slc.matcho", run.Log);
+			Assert.Contains("Title \"LEVEL 3\"", run.Screen(2));
+			Assert.DoesNotContain("RateAppDialog", run.Screen(2));
+			Assert.Contains("Title \"LEVEL 3\"", run.Screen(3));
+			Assert.DoesNotContain("RateAppDialog", run.Screen(3));
+			Assert.Equal(3, run.SaveField("RateApp", "LastLevelRated").Integer);
+
+			// Two days later the rating is remembered: no prompt.
+			EditSave(run, delegate { SaveUtils.LastRatePromptTime(DateTime.UtcNow.AddHours(-49)); });
+			run = new PlayerRun(run.DataFolder).Run("frames 600\ntap 320 568\nframes 100\nscreen\nquit\n");
+			Assert.Contains("Title \"LEVEL 3\"", run.Screen());
+			Assert.DoesNotContain("RateAppDialog", run.Screen());
+		});
+	}
+
+	/// <summary>Changes the save that a run left (GameSave/Save01.rbd) with the game's own save code, before the next run.</summary>
+	private static void EditSave(PlayerRun run, Action edit)
+	{
+		run.SaveField("Player", "FirstLaunchDate");		// reads the run's save
+		edit();
+		using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(run.DataFolder, "GameSave", "Save01.rbd"))))
+		{
+			SaveLoadManager.Instance.GetSaveLoadFile().Save(writer);
+		}
+	}
+
+	/// <summary>Runs the body with the game server stand-in started here, so that the account lives from one run to the
+	/// next, and the Player pointed at it.</summary>
+	private static void WithServer(Action body)
+	{
+		string url = GameServer.Server.Start(Path.Combine(PlayerRun.AssetsFolder(), "Resources", "Data"));
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+		Environment.SetEnvironmentVariable("GAME_CDN_URL", url + "/");
+		try
+		{
+			body();
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+			Environment.SetEnvironmentVariable("GAME_CDN_URL", null);
+			GameServer.Server.Stop();
+		}
+	}
+}
