@@ -29,7 +29,7 @@ public class PlayerMarker : MonoBehaviour
 		gameObject.transform.position = marker.transform.position + new Vector3(0f, 2f * scale, 0f);
 		var anim = Tween.CreateComp ("PlayerMarkerAnimation");
 		var animSequence = anim.AddSequence (gameObject);
-		animSequence.AddClip (Tween.MoveTo (new Vector3(0f, -0.4f, 0f), markerMovementTime, EaseType.EaseOutCubic));
+		animSequence.AddClip (Tween.MoveTo (new Vector3(0f, -0.4f, 0f), markerMovementTime, EaseType.EaseOutCubic, 0f, true));
 		var colorSequence = anim.AddSequence (gameObject);
 		colorSequence.AddClip (Tween.OnUpdate (UpdateMarker, markerMovementTime, EaseType.EaseOutCubic));
 		if (toMarker != null) {
@@ -46,7 +46,7 @@ public class PlayerMarker : MonoBehaviour
 		var delta = marker.Container.transform.position.x - gameObject.transform.position.x;
 		var anim = Tween.CreateComp ("PlayerMarkerAnimation");
 		var animSequence = anim.AddSequence (gameObject);
-		animSequence.AddClip (Tween.MoveTo (new Vector3 (delta, 0f, 0f), 0.5f, EaseType.EaseInOutCubic));
+		animSequence.AddClip (Tween.MoveTo (new Vector3 (delta, 0f, 0f), 0.5f, EaseType.EaseInOutCubic, 0f, true));
 		anim.Play ();
 	}
 

@@ -106,11 +106,7 @@ namespace UnityEngine
 		/// else why not.</summary>
 		public static string Click(string path)
 		{
-			GameObject go = GameObject.Find(path);
-			if (go == null)
-			{
-				go = Engine.AllSceneObjects().FirstOrDefault(o => o.activeInHierarchy && PathOf(o).EndsWith("/" + path.TrimStart('/'), StringComparison.Ordinal));
-			}
+			GameObject go = Find(path);
 			if (go == null)
 			{
 				return "no active object at " + path;
@@ -163,10 +159,37 @@ namespace UnityEngine
 			return null;
 		}
 
+		/// <summary>The active object at a path of names from any object of the first name; "Name[n]" is the n-th
+		/// active child of that name, from 0, where siblings share a name.</summary>
+		private static GameObject Find(string path)
+		{
+			string[] parts = path.Trim('/').Split('/');
+			foreach (GameObject root in Engine.AllSceneObjects().Where(o => o.activeInHierarchy && o.name == parts[0]).ToList())
+			{
+				GameObject go = root;
+				for (int i = 1; i < parts.Length && go != null; i++)
+				{
+					string name = parts[i];
+					int index = 0;
+					if (name.EndsWith("]") && name.Contains("["))
+					{
+						index = int.Parse(name.Substring(name.LastIndexOf('[') + 1).TrimEnd(']'));
+						name = name.Substring(0, name.LastIndexOf('['));
+					}
+					go = go.transform.Children.Select(c => c.gameObject).Where(c => c.activeInHierarchy && c.name == name).Skip(index).FirstOrDefault();
+				}
+				if (go != null)
+				{
+					return go;
+				}
+			}
+			return null;
+		}
+
 		/// <summary>Types text into the InputField at the path.</summary>
 		public static string Type(string path, string text)
 		{
-			GameObject go = GameObject.Find(path);
+			GameObject go = Find(path);
 			InputField field = go == null ? null : go.GetComponent<InputField>();
 			if (field == null)
 			{

@@ -18,7 +18,15 @@ namespace UnityEngine
 
 		internal static string ScenesRoot { get { return Path.Combine(Settings.AssetsPath, "Scenes"); } }
 
-		internal static bool SceneExists(string name) { return File.Exists(Path.Combine(ScenesRoot, name + ".view")); }
+		/// <summary>The view file of a scene: one of the build (src/Assets/Scenes/&lt;name&gt;.view), else one of an asset bundle
+		/// that was loaded; null when there is none.</summary>
+		internal static string SceneFile(string name)
+		{
+			string file = Path.Combine(ScenesRoot, name + ".view");
+			return File.Exists(file) ? file : AssetBundle.SceneFile(name);
+		}
+
+		internal static bool SceneExists(string name) { return SceneFile(name) != null; }
 
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 

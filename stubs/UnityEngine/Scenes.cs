@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): scene loading (a scene is a view file, src/Assets/Scenes/<name>.view),
-// WWW (a real download over HTTP, or a file), asset bundles and the download cache.
+// WWW (a real download over HTTP, or a file), asset bundles (with the scenes they hold) and the download cache.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -102,16 +102,62 @@ namespace UnityEngine
 			}
 		}
 
-		public AssetBundle assetBundle { get { return mError == null && isDone ? new AssetBundle(url) : null; } }
+		public AssetBundle assetBundle { get { return mError == null && isDone ? new AssetBundle(url, bytes) : null; } }
 
 		public void Dispose() { }
 	}
 
 	/// <summary>An asset bundle downloaded from the data server: its assets are the placeholders and views of those
-	/// names.</summary>
+	/// names. The placeholder file names the project paths of the scenes it holds, one a line (e.g.
+	/// "assets/assetbundles/maps/map_2.unity"): each is the view file at that path in src/Assets (src/Assets/
+	/// AssetBundles/maps/Map_2.view, the case of the letters aside), and can be loaded by its name once the bundle is.</summary>
 	public class AssetBundle : Object
 	{
-		internal AssetBundle(string url) { name = Path.GetFileName(url); }
+		private static readonly Dictionary<string, string> sScenes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+		internal AssetBundle(string url, byte[] bytes)
+		{
+			name = Path.GetFileName(url);
+			foreach (string line in System.Text.Encoding.UTF8.GetString(bytes).Split('\n'))
+			{
+				string asset = line.Trim();
+				int slash = asset.IndexOf('/');
+				string view = asset.EndsWith(".unity", StringComparison.OrdinalIgnoreCase) && slash > 0 ? FindFile(Settings.AssetsPath, Path.ChangeExtension(asset.Substring(slash + 1), ".view")) : null;
+				if (view != null)
+				{
+					lock (sScenes)
+					{
+						sScenes[Path.GetFileNameWithoutExtension(view)] = view;
+					}
+				}
+			}
+		}
+
+		/// <summary>The view file of a scene of the bundles loaded so far, or null.</summary>
+		internal static string SceneFile(string sceneName)
+		{
+			lock (sScenes)
+			{
+				string view;
+				return sScenes.TryGetValue(sceneName, out view) ? view : null;
+			}
+		}
+
+		/// <summary>The file at a relative path under a folder, matching each part's name without regard to case.</summary>
+		private static string FindFile(string folder, string relative)
+		{
+			string path = folder;
+			foreach (string part in relative.Split('/'))
+			{
+				string match = Directory.Exists(path) ? Directory.GetFileSystemEntries(path).FirstOrDefault(e => string.Equals(Path.GetFileName(e), part, StringComparison.OrdinalIgnoreCase)) : null;
+				if (match == null)
+				{
+					return null;
+				}
+				path = match;
+			}
+			return File.Exists(path) ? path : null;
+		}
 
 		public T LoadAsset<T>(string assetName) where T : Object { return (T)LoadAsset(assetName, typeof(T)); }
 

@@ -61,6 +61,17 @@ public class DebugMenuTests
 		Assert.Contains("InGameTileEditorDialog", run.Screen(1));
 	}
 
+	[Fact]
+	public void TheLevelJumpStartsTheChosenLevel()
+	{
+		PlayerRun run = new PlayerRun().Run("frames 600\n" + OpenMenu + "click DebugMainMenu/MainPanel/LevelSelect/Levels\nframes 60\n"
+			+ "click DebugLevelsUI/LevelsPanel/DebugLevelsButton[3]/Row\nframes 400\nscreen\nquit\n");
+
+		string level = run.Screen();
+		Assert.Contains("GameHUD", level);
+		Assert.Contains("MovesRemaining \"25\"", level);
+	}
+
 	/// <summary>The count of an inventory item in the run's save, where the game keeps it.</summary>
 	private static int Held(PlayerRun run, string item)
 	{

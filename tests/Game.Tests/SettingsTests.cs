@@ -80,43 +80,45 @@ public class SettingsTests
 		Assert.Contains("MapHUD", run.Screen(5));
 		Assert.Contains("LivesCount \"4\"", run.Screen(5));
 
-		// In the background: the lives are full again in half an hour, and nine come-back notices a day apart; back in
-		// the foreground all are cancelled.
+		// In the background: the lives are full again in half an hour (less the run's own seconds), and nine come-back
+		// notices a day apart; back in the foreground all are cancelled.
 		string log = run.Log.Substring(run.Log.IndexOf("[LocalNotification]", StringComparison.Ordinal));
 		System.Text.RegularExpressions.Match full = Regex.Match(log, @"\[LocalNotification\] scheduled 1 in (\d+) s: BoldMoves: (Your lives are full|All your lives are back)");
 		Assert.True(full.Success, log);
-		Assert.InRange(int.Parse(full.Groups[1].Value), 29 * 60, 30 * 60);
+		Assert.InRange(int.Parse(full.Groups[1].Value), 25 * 60, 30 * 60);
 		for (int id = 8; id <= 16; id++)
 		{
 			System.Text.RegularExpressions.Match comeBack = Regex.Match(log, @"\[LocalNotification\] scheduled " + id + @" in (\d+) s: BoldMoves: ");
 			Assert.True(comeBack.Success, log);
-			Assert.InRange(int.Parse(comeBack.Groups[1].Value), (id - 7) * 86400 - 60, (id - 7) * 86400);
+			Assert.InRange(int.Parse(comeBack.Groups[1].Value), (id - 7) * 86400 - 600, (id - 7) * 86400);
 			Assert.True(log.IndexOf("[LocalNotification] cancelled " + id + "\n", StringComparison.Ordinal) > comeBack.Index, log);
 		}
 		Assert.True(log.IndexOf("[LocalNotification] cancelled 1\n", StringComparison.Ordinal) > full.Index, log);
 	}
 
 	[Fact]
-	public void ASaveWithTwoLevelsWonPicksTheNextThemeAndAsksForARatingOnceAndRemembersIt()
+	public void ASaveWithTwoLevelsWonPicksTheNextThemeAndAsksForARatingOnceAndRemembersTheAnswer()
 	{
 		WithServer(delegate
 		{
 			PlayerRun run = new PlayerRun().Run("frames 300\nquit\n");
 
 			// Level 1 won: the next level is the second; no condition is met without three stars earned in this session.
-			EditSave(run, delegate { SaveUtils.SaveLevelResults(1001, 1000, 3); });
-			run = new PlayerRun(run.DataFolder).Run("frames 600\n" + TapTwice + "screen\nquit\n");
+			Won(run, 1, 1001);
+			// (The day's first start with a level won opens the day's gift in the menu panel: taken, the panel closed.)
+			run = new PlayerRun(run.DataFolder).Run("frames 900\nclick UI/RetentionTutorialDialog/Contents/Close\nframes 30\n"
+				+ "click UI/MenuPanelDialog/Content/ModulePanel/MP_RetentionModule/MainButton\nframes 60\n"
+				+ "click UI/MenuPanelDialog/Content/Handle\nframes 60\n" + TapTwice + "screen\nquit\n");
 			Assert.Contains("Title \"LEVEL 2\"", run.Screen());
 			Assert.DoesNotContain("RateAppDialog", run.Screen());
 
 			// Level 2 won too: the first slice completes and the player picks the next one's theme; then the third
 			// level is more than two levels past the last prompt (none), so it asks for a rating, once.
-			EditSave(run, delegate { SaveUtils.SaveLevelResults(1002, 1000, 3); });
+			Won(run, 2, 1002);
 			run = new PlayerRun(run.DataFolder).Run("frames 600\n" + TapTwice + "frames 300\nscreen\n"
 				+ "click UI/ThemeSelectionDialog/Content/Container3/ThemeSelectModule/Rect/Envelope\nframes 400\n"
 				+ TapTwice + "screen\nclick UI/RateAppDialog/Contents/Rate\nframes 100\nscreen\n"
 				+ "click UI/PreGameDialog/Close\nframes 100\ntap 320 568\nframes 100\nscreen\nquit\n");
-			File.WriteAllText("/tmp/settings-test.out", run.Output); File.WriteAllText("/tmp/settings-test.err", run.Log);
 			Assert.Contains("Title \"CHOOSE YOUR NEXT FOCUS\"", run.Screen(0));
 			Assert.Contains("Title \"GROWTH\"", run.Screen(0));
 			Assert.Equal((int)LifeFocusType.Nature, run.SaveField("Slice_00_1", "Theme").Integer);
@@ -130,13 +132,19 @@ public class SettingsTests
 			Assert.Contains("Title \"LEVEL 3\"", run.Screen(3));
 			Assert.DoesNotContain("RateAppDialog", run.Screen(3));
 			Assert.Equal(3, run.SaveField("RateApp", "LastLevelRated").Integer);
-
-			// Two days later the rating is remembered: no prompt.
-			EditSave(run, delegate { SaveUtils.LastRatePromptTime(DateTime.UtcNow.AddHours(-49)); });
-			run = new PlayerRun(run.DataFolder).Run("frames 600\ntap 320 568\nframes 100\nscreen\nquit\n");
-			Assert.Contains("Title \"LEVEL 3\"", run.Screen());
-			Assert.DoesNotContain("RateAppDialog", run.Screen());
+			// the rating is remembered for this version (the static save), so no condition asks again
+			SaveLoadManager.SaveLoadRecord stats = SaveLoadManager.Instance.GetStaticSaveLoadFile().GetSaveLoadRecord("SaveLoadStats", false);
+			Assert.True(stats.GetSaveLoadField("RatedBefore", false).Boolean);
+			Assert.Equal(1001, stats.GetSaveLoadField("LastVersionRated", false).Integer);
 		});
+	}
+
+	/// <summary>The level (its number and id) won with three stars, in the run's save and on the server, as a win leaves
+	/// them.</summary>
+	private static void Won(PlayerRun run, int number, long id)
+	{
+		EditSave(run, delegate { SaveUtils.SaveLevelResults(id, 1000, 3); });
+		GameServer.Server.Accounts.Values.Single().LevelScores[number.ToString()] = 1000;
 	}
 
 	/// <summary>Changes the save that a run left (GameSave/Save01.rbd) with the game's own save code, before the next run.</summary>

@@ -1845,7 +1845,7 @@ public class Game
     //------------------------------------------------------
     public void UnlockAllLevels()
     {
-
+        GameUtils.UnlockAllLevels();
     }
 
     //------------------------------------------------------

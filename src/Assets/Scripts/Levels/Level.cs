@@ -957,7 +957,7 @@ public class Level
                     t.SetNextState( ScreenTransitionController.NextState.MapFromLevel );
             }
             else
-                DialogManager.Instance.Show("YouSuckDialog");
+                DialogManager.Instance.Show("LevelFailDialog");
         }
 
         /// <summary>

@@ -64,7 +64,7 @@ public class ChapterNavigationModuleController : DialogController
         {
             if (chap.Markers[i].Type == MarkerType.Level)
             {
-                LevelSaveData data = SaveUtils.GetLevelSaveData(chap.Data.Id);
+                LevelSaveData data = SaveUtils.GetLevelSaveData(chap.Markers[i].Id);
                 int starz = data.StarCount;
                 stars += starz;
                 maxStars += 3;

@@ -295,6 +295,12 @@ public class DebugMainController : DialogController
         Close();
     }
 
+    public void ShowLevels()
+    {
+        Close();
+        DialogManager.Instance.Show("DebugLevelsUI");
+    }
+
     private void ShowTileEditor()
     {
         Logger.Log("Show Tile Editor", 1, LogTag.Default);
