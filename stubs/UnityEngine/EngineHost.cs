@@ -235,7 +235,8 @@ namespace UnityEngine
 
 		#region The screen as text
 		/// <summary>The screen as text: the active objects under each root, indented, with their texts, sprites, buttons
-		/// and screen positions. Objects that show nothing and hold nothing that shows are left out.</summary>
+		/// and screen positions. Objects that show nothing and hold nothing that shows, and objects scaled to nothing, are
+		/// left out.</summary>
 		public static string Screen()
 		{
 			StringBuilder sb = new StringBuilder();
@@ -252,7 +253,8 @@ namespace UnityEngine
 		private static bool Describe(Transform t, int depth, StringBuilder sb)
 		{
 			GameObject go = t.gameObject;
-			if (!go.activeInHierarchy)
+			// a hidden object, or one scaled to nothing (not drawn), is not on the screen
+			if (!go.activeInHierarchy || t.localScale.x == 0f || t.localScale.y == 0f)
 			{
 				return false;
 			}

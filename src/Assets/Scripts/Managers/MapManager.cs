@@ -1551,7 +1551,7 @@ public class MapManager : MonoBehaviour
 		mQuoteRevealComp = Tween.CreateComp("cameraLand");
 
 		TweenSequence texts = mQuoteRevealComp.AddSequence(MapCamera, null, 0.0f);
-		texts.AddClip(Tween.MoveTo(new Vector3(0.0f, 0.0f, 2.5f), 2.5f, EaseType.EaseInOutQuad, 0.0f));
+		texts.AddClip(Tween.MoveTo(new Vector3(0.0f, 0.0f, 2.5f), 2.5f, EaseType.EaseInOutQuad, 0.0f, true));
 		
 		TweenSequence moveSequence = mQuoteRevealComp.AddSequence(MapCamera, null, 0.0f);
 		moveSequence.AddClip(Tween.OnUpdate(UpdateAnimateQuoteReveal, 2.5f, EaseType.EaseInOutCubic, 0.0f));

@@ -40,9 +40,9 @@ public class PowerBreakPowerup : BaseGamePowerup
 		ActionGetters.GetTileBreakPowerActions(index, group);
 		ActionGetters.GetTileBreakPowerSpecialEffect(index, group);
 		ActionGetters.GetChainReactionActions(0, new List<int> { index });
-		group.AddCallback(Complete);
 		Globals.Board.RegisterActiveChainActionCallback(group);
 		group.Play();
+		Complete();
 	}
 
 	public override void Cancel(System.Action endAction = null)

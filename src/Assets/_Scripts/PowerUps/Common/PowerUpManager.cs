@@ -167,7 +167,7 @@ public class PowerUpManager
 			return;
 		}
 		StoreItem item = StoreManager.Instance.GetStoreItemForStoreSlot(type.ToString());
-		store.SetUp(item, delegate() { ActivatePowerUp(type, button); }, delegate() { }, Game.Instance.CurrentLevel.Data.ID);
+		store.SetUp(item, delegate() { Game.Instance.CurrentLevel.Resume(); ActivatePowerUp(type, button); }, delegate() { Game.Instance.CurrentLevel.Resume(); }, Game.Instance.CurrentLevel.Data.ID);
 	}
 
 	/// <summary>
