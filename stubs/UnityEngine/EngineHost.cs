@@ -234,9 +234,9 @@ namespace UnityEngine
 		}
 
 		#region The screen as text
-		/// <summary>The screen as text: the active objects under each root, indented, with their texts, sprites, buttons
-		/// and screen positions. Objects that show nothing and hold nothing that shows, and objects scaled to nothing, are
-		/// left out.</summary>
+		/// <summary>The screen as text: the active objects under each root, indented, with their texts, sprites (a Spine
+		/// skeleton by the animation it plays), buttons and screen positions. Objects that show nothing and hold nothing
+		/// that shows, and objects scaled to nothing, are left out.</summary>
 		public static string Screen()
 		{
 			StringBuilder sb = new StringBuilder();
@@ -301,6 +301,12 @@ namespace UnityEngine
 			if (sprite != null && sprite.enabled && sprite.sprite != null)
 			{
 				sb.Append(" [").Append(sprite.sprite.name).Append(']');
+			}
+			// a Spine skeleton (stubs/Spine) draws its mesh: shown by the animation it plays
+			SkeletonAnimation skeleton = go.GetComponent<SkeletonAnimation>();
+			if (skeleton != null && skeleton.enabled && skeleton.state != null)
+			{
+				sb.Append(" <").Append(skeleton.AnimationName).Append('>');
 			}
 			Button button = go.GetComponent<Button>();
 			if (button != null)

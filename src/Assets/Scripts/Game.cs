@@ -2484,7 +2484,9 @@ public class Game
         {
             // Server is empty, push everything up!
             sd = true;
-            SaveLoadManager.Instance.ClearSave();
+            GetLocalLevelData( ref o_levels );
+            GetLocalPieData( ref o_packs );
+            cd = LocalHasData();
         }
         else
         {

@@ -91,8 +91,8 @@ public class TilesReference
 	}
 
 	/// <summary>
-	/// True for the tiles that are neither a colour nor a letter item: the boost tiles and the tiles with a play of
-	/// their own (cactus, snowball, water, blossom...).
+	/// True for the tiles that are neither a colour nor a drop item (letter items, seeds): the boost tiles and the tiles
+	/// with a play of their own (cactus, snowball, water, blossom...).
 	/// </summary>
 	public bool IsSpecial(GameTileType type)
 	{
@@ -100,7 +100,8 @@ public class TilesReference
 		{
 			return false;
 		}
-		return type != GameTileType.Item && type != GameTileType.ItemStrong && type != GameTileType.ColorLetter;
+		return type != GameTileType.Item && type != GameTileType.ItemStrong && type != GameTileType.ColorLetter
+			&& type != GameTileType.SeedDrop;
 	}
 
 	/// <summary>

@@ -30,9 +30,6 @@ public static class CascadeUtil
 	// The tiles moving in the current pass; they are locked while they move.
 	private static List<GameTile> mMovingTiles = new List<GameTile>();
 
-	// The special tiles dropped so far in the level, by type.
-	private static Dictionary<GameTileType, int> mDropped = new Dictionary<GameTileType, int>();
-
 	/// <summary>
 	/// True while tiles are falling.
 	/// </summary>
@@ -54,7 +51,6 @@ public static class CascadeUtil
 		mSettleActions.Clear();
 		mLiteActions.Clear();
 		mMovingTiles.Clear();
-		mDropped.Clear();
 	}
 
 	/// <summary>
@@ -562,8 +558,8 @@ public static class CascadeUtil
 	}
 
 	/// <summary>
-	/// Makes a new tile on the board. A colour letter drop is a colour tile given a letter (when the letter manager
-	/// lets one drop); the letter items are given their letters.
+	/// Makes a new tile on the board. A colour letter drop is a colour tile given a letter; the letter items are given
+	/// their letters.
 	/// </summary>
 	private static GameTile CreateNewTile(GameTileType type, int index)
 	{
@@ -579,10 +575,7 @@ public static class CascadeUtil
 		{
 			if (colorLetter)
 			{
-				if (letters.CheckDropColorLetter())
-				{
-					letters.AssignLetterToTile(tile, DistributionListType.Fill);
-				}
+				letters.AssignLetterToTile(tile, DistributionListType.Fill);
 			}
 			else if (type == GameTileType.Item)
 			{
@@ -627,146 +620,69 @@ public static class CascadeUtil
 	}
 
 	/// <summary>
-	/// Picks the kinds of count new tiles by the weights of the level's spawn settings. Without drops only the colours
-	/// are picked; with drops the special tiles and colour letters too, as long as the level has not dropped its most
-	/// of them (Max) and the board does not hold its most at once (MaxAtOnce).
+	/// Picks the kinds of count new tiles: colours by the weights of the level's spawn settings. With drops, the level's
+	/// controlled drops (the special tiles and colour letters, ControlledDropItemManager) then take the places of the
+	/// first of them, as their limits and intervals let them drop.
 	/// </summary>
 	public static List<GameTileType> SelectNewTileTypes(int count, bool drops)
 	{
 		List<GameTileType> types = new List<GameTileType>();
-		List<SpawnData> choices = new List<SpawnData>();
+		List<SpawnData> colors = new List<SpawnData>();
+		int totalWeight = 0;
 		List<SpawnData> spawns = Globals.Level.Data.SpawnTiles;
 		for (int i = 0; i < spawns.Count; i++)
 		{
-			if (!spawns[i].Active || spawns[i].IsDispenser)
+			if (spawns[i].Active && !spawns[i].IsDispenser && Game.Instance.Tiles.IsColor(spawns[i].Type))
 			{
-				continue;
-			}
-			if (Game.Instance.Tiles.IsColor(spawns[i].Type) || (drops && IsDropType(spawns[i].Type)))
-			{
-				choices.Add(spawns[i]);
+				colors.Add(spawns[i]);
+				totalWeight += spawns[i].Weight;
 			}
 		}
 
-		Dictionary<GameTileType, int> picked = new Dictionary<GameTileType, int>();
 		for (int n = 0; n < count; n++)
 		{
-			List<SpawnData> available = new List<SpawnData>();
-			int totalWeight = 0;
-			for (int i = 0; i < choices.Count; i++)
-			{
-				if (!Game.Instance.Tiles.IsColor(choices[i].Type) && !CanDrop(choices[i], picked))
-				{
-					continue;
-				}
-				available.Add(choices[i]);
-				totalWeight += choices[i].Weight;
-			}
-
 			GameTileType type;
-			if (available.Count == 0)
+			if (colors.Count == 0)
 			{
-				List<TileData> colors = Game.Instance.Tiles.GetColors;
-				type = colors[Random.Range(0, colors.Count)].Type;
+				List<TileData> all = Game.Instance.Tiles.GetColors;
+				type = all[Random.Range(0, all.Count)].Type;
 			}
 			else if (totalWeight <= 0)
 			{
 				// No weights set: the colours alike.
-				List<SpawnData> colors = new List<SpawnData>();
-				for (int i = 0; i < available.Count; i++)
-				{
-					if (Game.Instance.Tiles.IsColor(available[i].Type))
-					{
-						colors.Add(available[i]);
-					}
-				}
-				if (colors.Count == 0)
-				{
-					colors = available;
-				}
 				type = colors[Random.Range(0, colors.Count)].Type;
 			}
 			else
 			{
 				int roll = Random.Range(0, totalWeight);
-				type = available[available.Count - 1].Type;
-				for (int i = 0; i < available.Count; i++)
+				type = colors[colors.Count - 1].Type;
+				for (int i = 0; i < colors.Count; i++)
 				{
-					if (roll < available[i].Weight)
+					if (roll < colors[i].Weight)
 					{
-						type = available[i].Type;
+						type = colors[i].Type;
 						break;
 					}
-					roll -= available[i].Weight;
+					roll -= colors[i].Weight;
 				}
-			}
-
-			if (!Game.Instance.Tiles.IsColor(type))
-			{
-				int already;
-				picked.TryGetValue(type, out already);
-				picked[type] = already + 1;
-				int dropped;
-				mDropped.TryGetValue(type, out dropped);
-				mDropped[type] = dropped + 1;
 			}
 			types.Add(type);
 		}
+
+		if (drops && Globals.Level.DropItemManager != null)
+		{
+			List<GameTileType> dropItems = new List<GameTileType>();
+			List<ControlledDropItem> items = Globals.Level.DropItemManager.Items;
+			for (int i = 0; i < items.Count; i++)
+			{
+				items[i].EvaluateItemDrops(count, dropItems);
+			}
+			for (int i = 0; i < dropItems.Count && i < count; i++)
+			{
+				types[i] = dropItems[i];
+			}
+		}
 		return types;
-	}
-
-	// The special tiles a level drops, and colour letters.
-	private static bool IsDropType(GameTileType type)
-	{
-		if (type == GameTileType.ColorLetter)
-		{
-			return true;
-		}
-		List<TileData> specials = Game.Instance.Tiles.GetSpecialDropables;
-		for (int i = 0; i < specials.Count; i++)
-		{
-			if (specials[i].Type == type)
-			{
-				return true;
-			}
-		}
-		return false;
-	}
-
-	private static bool CanDrop(SpawnData spawn, Dictionary<GameTileType, int> picked)
-	{
-		int dropped;
-		mDropped.TryGetValue(spawn.Type, out dropped);
-		if (spawn.Max > 0 && dropped >= spawn.Max)
-		{
-			return false;
-		}
-		int batch;
-		picked.TryGetValue(spawn.Type, out batch);
-		if (spawn.MaxAtOnce > 0 && CountOnBoard(spawn.Type) + batch >= spawn.MaxAtOnce)
-		{
-			return false;
-		}
-		return true;
-	}
-
-	// The tiles of a kind on the board; for colour letters, the colour tiles with a letter.
-	private static int CountOnBoard(GameTileType type)
-	{
-		if (type != GameTileType.ColorLetter)
-		{
-			return Globals.Grid.CountTileType(type);
-		}
-		int count = 0;
-		for (int i = 0; i < Globals.Grid.Size; i++)
-		{
-			GameTile tile = Globals.Grid.GetGameTileAt(i);
-			if (tile != null && tile.IsColorTile && tile.Letter != LetterType.None)
-			{
-				count++;
-			}
-		}
-		return count;
 	}
 	#endregion
 }

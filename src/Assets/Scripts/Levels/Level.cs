@@ -252,10 +252,6 @@ public class Level
                 mLetterItemManager = new LetterTileManager();
             mLetterItemManager.Initialize(level, Quote.Data);
 
-            if(mFireFlyManager == null)
-                mFireFlyManager = new FireFlyManager();
-            mFireFlyManager.Initialize(level);
-
             if(mConsumerManager == null)
                 mConsumerManager = new ConsumerManager();
 
@@ -272,6 +268,10 @@ public class Level
 
             // Seed all objective stat trackers.
             mObjectives.Initialize( level );
+
+            if(mFireFlyManager == null)
+                mFireFlyManager = new FireFlyManager();
+            mFireFlyManager.Initialize(level);
             mScore.Initialize();
             guessColorCount = 0;
             mContinueCount = 0;

@@ -96,6 +96,11 @@ public class GeneralChangeTileAction : BaseAction
 
     private void ChangeToGameTile()
     {
+        GameTile tile = Globals.Board.CreateTileOnGrid(NewTile, Index, Game.Instance.Tiles.GetDefaultBoost(NewTile));
+        if (UseLetter)
+        {
+            Game.Instance.CurrentLevel.LetterManager.AssignLetterToTile(tile, DistributionListType.Drop);
+        }
     }
 
     private void ChangeToObstacle()

@@ -42,6 +42,8 @@ public class SaveAndTerminateAction : BaseAction
 		map.CompleteProgressMarker(pie, slice, theme);
 		map.SetThemeOnLevels(Game.Instance.Progress.GetLevelsInProgressPack(pie, slice), theme);
 		map.CreateNewProgressMarker(nextPie, nextSlice, theme, sequence.NewCompletedMarker);
+		// The new goal marker is placed hidden, like every marker: it comes up in its place.
+		map.GetMarkerInChapter(map.ProgressSequence.MarkerData).Show(0.5f, 0.0f);
 
 		map.Intro();
 		map.FinishRevealIntroCard(pie, theme);

@@ -410,6 +410,7 @@ public class ObjectiveManager
 
 	public void TallyObjective(ObjectiveType type, int qty)
 	{
+		ObjectiveCollected(type, qty);
 	}
 
 	/// <summary>

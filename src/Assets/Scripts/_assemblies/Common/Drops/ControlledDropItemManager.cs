@@ -44,6 +44,15 @@ public class ControlledDropItemManager
 			}
 			mItems.Add(new ControlledDropItem(data));
 		}
+
+		// Until the quote can be solved, the letters on color tiles drop by the level's letter spawn settings.
+		GamePlayData play = level.GamePlay;
+		if (play.LetterSpawnActive)
+		{
+			mItems.Add(new ControlledDropItem(new SpawnData(GameTileType.ColorLetter, true, 0, play.LetterSpawnMaxTotal,
+				play.LetterSpawnMaxAtOnce, play.LetterSpawnGrossMovesInterval, play.LetterSpawnNetMovesInterval,
+				play.LetterSpawnGrossTileInterval, play.LetterSpawnNetTileInterval, false)));
+		}
 	}
 
 	/// <summary>

@@ -74,7 +74,15 @@ public class GeneratorObstacle : ObstacleTile
 
     private void ParseSettings(int settings)
     {
-        
+        // The level data keeps a number: the colour that hits the egg (as the first of the text settings); the egg
+        // hatches one letter item (LetterTileManager counts a drop letter for each egg).
+        Color = (GameTileType)settings;
+        if (Color == GameTileType.None)
+        {
+            Color = GameTileType.Blue;
+        }
+        Reward = "Item";
+        RewardAmount = 1;
     }
 
     public override string GetSettingsData()

@@ -1,0 +1,157 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Xunit;
+
+/// <summary>
+/// Job: the player's account and cloud sync with the game server, and the save. Each start logs in (a fresh install
+/// registers a device account, whose id stays in GameSave/DeviceIDs.txt; later starts log in with it and get the
+/// profile, whose level scores are merged with the save); a won level is PUT; a result that could not be sent waits in
+/// GameSave/DirtyFile.json. The tests host the server stand-in themselves, so that the account outlives each run.
+/// </summary>
+public class SyncTests
+{
+	// From the map: level 1's pre-game dialog (the map's first tap slides to it, or opens the intro's quote card on a
+	// later start), play, skip the tutorial, and solve "Love^is kind." with its letters.
+	private const string WinLevel1 = "frames 600\ntap 320 568\nframes 100\ntap 320 568\nframes 100\n"
+		+ "click UI/PreGameDialog/MainContainer/ButtonPlay\nframes 300\nclick Tutorials/UICanvas/TutorialSkipDialog/Content/Skip\nframes 30\n"
+		+ "tap 320 755\nframes 100\n";
+
+	private static string Win()
+	{
+		StringBuilder script = new StringBuilder(WinLevel1);
+		foreach (char c in "LOVEISKND")
+		{
+			script.Append("click UI/SolveHUD/Content/LettersParent/Letter" + c + "ButtonModule\nframes 60\n");
+		}
+		return script.Append("frames 600\nscreen\nquit\n").ToString();
+	}
+
+	[Fact]
+	public void AWonLevelIsKeptByTheServerAndAFreshSaveGetsItBackWithTheProfile()
+	{
+		WithServer(delegate
+		{
+			PlayerRun first = new PlayerRun().Run(Win());
+			Assert.Contains("LevelCompleteDialog", first.Screen());
+			GameServer.Account account = GameServer.Server.Accounts.Values.Single();
+			int score = first.SaveField("1001_Results", "Score").Integer;
+			Assert.True(score > 0);
+			Assert.Equal(score, account.LevelScores["1"]);
+			Assert.Equal(new[] { "POST /api/v1/login/ 200", "PUT /api/v1/profile/ 200" }, Api());
+
+			// The save goes (the device's account id stays): the next start logs in, gets the profile and the score.
+			File.Delete(Path.Combine(first.DataFolder, "GameSave", "Save01.rbd"));
+			File.Delete(Path.Combine(first.DataFolder, "GameSave", "StaticSaveData.rbd"));
+			GameServer.Server.Requests.Clear();
+			PlayerRun second = new PlayerRun(first.DataFolder).Run("frames 600\nscreen\nquit\n");
+			Assert.Equal(new[] { "POST /api/v1/login/ 200", "GET /api/v1/profile/ 200" }, Api());
+			Assert.Single(GameServer.Server.Accounts);
+			Assert.Equal(score, second.SaveField("1001_Results", "Score").Integer);
+			Assert.Contains("Star1 [LevelMarker_Star]", second.Screen());
+		});
+	}
+
+	[Fact]
+	public void AResultWonWithTheServerDownWaitsInTheDirtyFileAndTheNextStartWithTheServerSendsIt()
+	{
+		WithServer(delegate
+		{
+			PlayerRun first = new PlayerRun().Run("frames 300\nquit\n");
+			GameServer.Account account = GameServer.Server.Accounts.Values.Single();
+			string dirty = Path.Combine(first.DataFolder, "GameSave", "DirtyFile.json");
+
+			// Nothing answers at the server's address: the game starts, the level is won, the result waits.
+			string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", DeadAddress());
+			Environment.SetEnvironmentVariable("GAME_CDN_URL", DeadAddress() + "/");
+			PlayerRun offline = new PlayerRun(first.DataFolder).Run(Win());
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+			Environment.SetEnvironmentVariable("GAME_CDN_URL", url + "/");
+			Assert.Contains("LevelCompleteDialog", offline.Screen());
+			int score = offline.SaveField("1001_Results", "Score").Integer;
+			Assert.True(score > 0);
+			Assert.Empty(account.LevelScores);
+			Assert.Contains("\"level_scores\":{\"1\":" + score + "}", File.ReadAllText(dirty));
+
+			// The server is back (its account has no score yet): the result goes up, and the save keeps the win.
+			PlayerRun back = new PlayerRun(first.DataFolder).Run("frames 600\nscreen\nquit\n");
+			Assert.Equal(score, account.LevelScores["1"]);
+			Assert.Equal("", File.ReadAllText(dirty));
+			Assert.Equal(score, back.SaveField("1001_Results", "Score").Integer);
+			Assert.Contains("Star1 [LevelMarker_Star]", back.Screen());
+		});
+	}
+
+	[Fact]
+	public void TheBetterScoreOfEachLevelWinsTheServersComesDownTheDevicesGoesUp()
+	{
+		WithServer(delegate
+		{
+			PlayerRun first = new PlayerRun().Run("frames 300\nquit\n");
+			GameServer.Account account = GameServer.Server.Accounts.Values.Single();
+			account.LevelScores["1"] = 500;
+			account.LevelScores["2"] = 4000;
+			EditSave(first, delegate { SaveUtils.SaveLevelResults(1001, 6000, 2); });
+
+			PlayerRun run = new PlayerRun(first.DataFolder).Run("frames 600\nquit\n");
+			Assert.Equal(6000, account.LevelScores["1"]);
+			Assert.Equal(4000, account.LevelScores["2"]);
+			Assert.Equal(6000, run.SaveField("1001_Results", "Score").Integer);
+			Assert.Equal(4000, run.SaveField("1002_Results", "Score").Integer);
+		});
+	}
+
+	/// <summary>The game server calls answered (but the data files and the leaderboards), in order.</summary>
+	private static string[] Api()
+	{
+		return GameServer.Server.Requests.Where(delegate(string r) { return r.Contains(" /api/") && !r.Contains("/leaderboard/"); }).ToArray();
+	}
+
+	/// <summary>An address on this machine where nothing listens.</summary>
+	private static string DeadAddress()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		return "http://127.0.0.1:" + port;
+	}
+
+	/// <summary>Changes the run's save with the game's own calls and writes it back as the game writes it.</summary>
+	private static void EditSave(PlayerRun run, Action edit)
+	{
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", run.DataFolder);
+		SaveLoadManager.Instance.Initialize();
+		SaveLoadManager.Instance.Parse();
+		edit();
+		using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(run.DataFolder, "GameSave", "Save01.rbd"))))
+		{
+			SaveLoadManager.Instance.GetSaveLoadFile().Save(writer);
+		}
+	}
+
+	/// <summary>Runs the body with the game server stand-in started here, and the Player pointed at it (with a little
+	/// more real time a frame than the default, for the server's answers).</summary>
+	private static void WithServer(Action body)
+	{
+		string url = GameServer.Server.Start(Path.Combine(PlayerRun.AssetsFolder(), "Resources", "Data"));
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+		Environment.SetEnvironmentVariable("GAME_CDN_URL", url + "/");
+		Environment.SetEnvironmentVariable("PLAYER_FRAME_SLEEP_MS", "3");
+		try
+		{
+			body();
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+			Environment.SetEnvironmentVariable("GAME_CDN_URL", null);
+			Environment.SetEnvironmentVariable("PLAYER_FRAME_SLEEP_MS", null);
+			GameServer.Server.Stop();
+		}
+	}
+}
