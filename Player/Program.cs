@@ -3,6 +3,7 @@
 // (a file, or standard input), one command a line:
 //   frames N            run N frames
 //   down X Y / move X Y / up X Y    a finger down, moving, up at a screen point (one frame each)
+//   down PATH           a finger down on the UI object at that path (its EventTrigger gets pointer down, and up at `up`)
 //   tap X Y             down and up
 //   swipe X1 Y1 X2 Y2   down, four moves, up
 //   fingers N X Y       N fingers down together from a screen point (a four- or five-finger touch), then up
@@ -61,6 +62,11 @@ public static class Program
 					}
 					break;
 				case "down":
+					if (p.Length == 2)
+					{
+						error = EngineHost.TouchDown(p[1]);
+						break;
+					}
 					EngineHost.TouchDown(F(p[1]), F(p[2]));
 					break;
 				case "move":

@@ -246,7 +246,7 @@ public class DialogManager
 				activeDialog.ExitCompleteAction = () =>
 				{
 					activeDialog.IsExiting = false;
-					this.ShowUI<DialogController>(name, onComplete);
+					this.ShowUI<T>(name, onComplete, setup);
 				};	
 
 				return activeDialog;
@@ -272,7 +272,7 @@ public class DialogManager
 				dialog.ExitCompleteAction = () =>
 				{
 					dialog.IsExiting = false;
-					this.ShowUI<DialogController>(name, onComplete);
+					this.ShowUI<T>(name, onComplete, setup);
 				};	
 
 				return dialog;

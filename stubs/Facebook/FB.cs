@@ -1,7 +1,10 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): FB (init, app events, login and logout, Graph API calls,
 // feed share, app requests, app invites), AccessToken, Utilities and the SDK's delegates. Login succeeds as the
-// stand-in user of StandInGraph, whose table also answers the Graph API calls. Everything the game sends is kept in
-// FB's public lists (app events are also logged, Debug.Log). Callbacks are called at once, before the call returns.
+// stand-in user of StandInGraph, whose table also answers the Graph API calls; with the setting
+// FACEBOOK_STANDIN_LOGIN=cancel the user closes the login dialog instead. As the SDK keeps its token on the device,
+// the login is kept in persistentDataPath/FacebookStandInLogin.txt, and Init takes it back on the next start.
+// Everything the game sends is kept in FB's public lists (app events, requests and invites are also logged,
+// Debug.Log). All callbacks but Init's are called at once.
 using System;
 using System.Collections.Generic;
 
@@ -86,13 +89,33 @@ namespace Facebook.Unity
 			get { return AccessToken.CurrentAccessToken != null; }
 		}
 
-		/// <summary>Initializes the SDK; the stand-in shows no Facebook screens, so onHideUnity is never called.</summary>
+		/// <summary>Initializes the SDK. As the SDK's native side does, it answers on a later frame, through the
+		/// "UnityFacebookSDKPlugin" object, with the login kept from the last start. The stand-in shows no Facebook
+		/// screens, so onHideUnity is never called.</summary>
 		public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity)
 		{
 			IsInitialized = true;
-			if (onInitComplete != null)
+			UnityEngine.GameObject plugin = new UnityEngine.GameObject("UnityFacebookSDKPlugin");
+			plugin.AddComponent<Plugin>().OnInitComplete = onInitComplete;
+		}
+
+		/// <summary>The SDK's object that gets the native side's answers.</summary>
+		private class Plugin : UnityEngine.MonoBehaviour
+		{
+			public InitDelegate OnInitComplete;
+
+			void Update()
 			{
-				onInitComplete();
+				if (System.IO.File.Exists(LoginFile))
+				{
+					string[] login = System.IO.File.ReadAllLines(LoginFile);
+					AccessToken.CurrentAccessToken = new AccessToken(login[0], StandInGraph.ConfirmToken(login[0]), login[1].Split(','));
+				}
+				Destroy(gameObject);
+				if (OnInitComplete != null)
+				{
+					OnInitComplete();
+				}
 			}
 		}
 
@@ -123,10 +146,20 @@ namespace Facebook.Unity
 		/// <summary>Logs in as the stand-in user, who grants every permission asked for.</summary>
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
+			if (Environment.GetEnvironmentVariable("FACEBOOK_STANDIN_LOGIN") == "cancel")
+			{
+				if (callback != null)
+				{
+					callback(Result.Cancel());
+				}
+				return;
+			}
 			StandInGraph.User me = StandInGraph.Me;
 			List<string> granted = new List<string>(permissions);
-			string token = "standin-" + me.Id + "-" + sNextId++;
+			string token = StandInGraph.IssueToken(me.Id);
 			AccessToken.CurrentAccessToken = new AccessToken(token, me.Id, granted);
+			System.IO.Directory.CreateDirectory(UnityEngine.Application.persistentDataPath);
+			System.IO.File.WriteAllLines(LoginFile, new string[] { token, string.Join(",", granted) });
 
 			Dictionary<string, object> response = new Dictionary<string, object>();
 			response["user_id"] = me.Id;
@@ -142,6 +175,12 @@ namespace Facebook.Unity
 		public static void LogOut()
 		{
 			AccessToken.CurrentAccessToken = null;
+			System.IO.File.Delete(LoginFile);
+		}
+
+		private static string LoginFile
+		{
+			get { return System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, "FacebookStandInLogin.txt"); }
 		}
 
 		/// <summary>Asks the Graph API; the stand-in answers from StandInGraph's table.</summary>
@@ -198,6 +237,7 @@ namespace Facebook.Unity
 				}
 			}
 			AppRequests.Add(item);
+			UnityEngine.Debug.Log("[Facebook] app request " + item.RequestId + " \"" + message + "\" to " + string.Join(",", item.To));
 
 			Dictionary<string, object> response = new Dictionary<string, object>();
 			response["request"] = item.RequestId;
@@ -219,6 +259,7 @@ namespace Facebook.Unity
 				item.AppLinkUrl = appLinkUrl;
 				item.PreviewImageUrl = previewImageUrl;
 				AppInvites.Add(item);
+				UnityEngine.Debug.Log("[Facebook] app invite " + appLinkUrl + " " + previewImageUrl);
 
 				Dictionary<string, object> response = new Dictionary<string, object>();
 				response["didComplete"] = true;

@@ -58,17 +58,24 @@ namespace Facebook.Unity
 			RawResult = JsonConvert.SerializeObject(response);
 		}
 
+		/// <summary>The answer when the user closed the dialog.</summary>
+		internal static Result Cancel()
+		{
+			Dictionary<string, object> response = new Dictionary<string, object>();
+			response["cancelled"] = true;
+			Result result = new Result(response);
+			result.Cancelled = true;
+			return result;
+		}
+
 		public string Error { get; private set; }
 
 		public IDictionary<string, object> ResultDictionary { get; private set; }
 
 		public string RawResult { get; private set; }
 
-		/// <summary>The stand-in's dialogs are never cancelled.</summary>
-		public bool Cancelled
-		{
-			get { return false; }
-		}
+		/// <summary>Whether the user closed the dialog.</summary>
+		public bool Cancelled { get; private set; }
 
 		public override string ToString()
 		{

@@ -1,11 +1,15 @@
 // Stand-in for the Facebook Graph API behind FB.API and for the Facebook account that logs in: a small in-memory
 // table of users. The stand-in user comes from the settings FACEBOOK_STANDIN_USER_ID (default "10001"),
 // FACEBOOK_STANDIN_USER_NAME (the first name, default "Player") and FACEBOOK_STANDIN_PICTURE_URL (default none);
-// friends are added with AddFriend. It answers reads of a user node ("/{id}?fields=..." with the fields id,
+// friends come from FACEBOOK_STANDIN_FRIENDS ("id,first name,picture url" each, separated by ';') and AddFriend. The
+// access tokens it issues are signed, so that a game server in another process can confirm whose they are (as a
+// server asks Facebook to debug a token). It answers reads of a user node ("/{id}?fields=..." with the fields id,
 // first_name, picture and friends, and their modifiers .limit(n), .fields(...), .type(...)) and of a user's picture
 // ("/{id}/picture?..."), as the Graph API does.
 using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace Facebook.Unity
 {
@@ -20,6 +24,46 @@ namespace Facebook.Unity
 
 		/// <summary>The friends of the stand-in user (who also use the app).</summary>
 		public static readonly List<User> Friends = new List<User>();
+
+		private static readonly byte[] sSecret = Encoding.UTF8.GetBytes("stand-in app secret");
+		private static int sNextToken = 1;
+
+		static StandInGraph()
+		{
+			foreach (string entry in Setting("FACEBOOK_STANDIN_FRIENDS", string.Empty).Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				string[] fields = entry.Split(new char[] { ',' }, 3);
+				AddFriend(fields[0].Trim(), fields.Length > 1 ? fields[1].Trim() : string.Empty, fields.Length > 2 ? fields[2].Trim() : string.Empty);
+			}
+		}
+
+		/// <summary>A new access token of the user: "standin-{id}-{n}-{random}.{signature}".</summary>
+		internal static string IssueToken(string userId)
+		{
+			string body = "standin-" + userId + "-" + sNextToken++ + "-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			return body + "." + Sign(body);
+		}
+
+		/// <summary>The id of the user whose token it is, when the stand-in issued it; else null.</summary>
+		public static string ConfirmToken(string token)
+		{
+			int dot = token == null ? -1 : token.LastIndexOf('.');
+			if (dot < 0 || !token.StartsWith("standin-") || Sign(token.Substring(0, dot)) != token.Substring(dot + 1))
+			{
+				return null;
+			}
+			string body = token.Substring("standin-".Length, dot - "standin-".Length);
+			string[] parts = body.Split('-');
+			return string.Join("-", parts, 0, parts.Length - 2);
+		}
+
+		private static string Sign(string body)
+		{
+			using (HMACSHA256 hmac = new HMACSHA256(sSecret))
+			{
+				return Convert.ToHexString(hmac.ComputeHash(Encoding.UTF8.GetBytes(body))).Substring(0, 16).ToLowerInvariant();
+			}
+		}
 
 		/// <summary>The stand-in user, read from the settings.</summary>
 		public static User Me

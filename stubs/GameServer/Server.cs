@@ -281,13 +281,13 @@ namespace GameServer
 
 			if (token != null)
 			{
-				// Ask Facebook whose token it is (the stand-in's signed-in user)
-				AccessToken current = AccessToken.CurrentAccessToken;
-				if (current == null || current.TokenString != token || (username != null && username != current.UserId))
+				// Ask Facebook whose token it is (the stand-in signs its tokens)
+				string owner = StandInGraph.ConfirmToken(token);
+				if (owner == null || (username != null && username != owner))
 				{
 					return Error(401, "Facebook does not confirm the access token");
 				}
-				username = current.UserId;
+				username = owner;
 			}
 
 			Account account;

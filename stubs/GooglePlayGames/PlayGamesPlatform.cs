@@ -1,8 +1,9 @@
 // Stand-in for Google Play Games for Unity (GooglePlayGames): PlayGamesPlatform, the social platform that
 // Activate makes Social.Active, with its local user and achievements. Sign-in succeeds as the stand-in player whose
 // id comes from the setting GOOGLE_PLAY_STANDIN_PLAYER_ID (default "g10001"). The achievement progress that the game
-// reports is kept in PlayGamesPlatform.Achievements (no achievement is defined, so there are no descriptions), and
-// each UI the game opens in PlayGamesPlatform.ShownUIs. Callbacks are called at once, before the call returns.
+// reports is kept in PlayGamesPlatform.Achievements and logged (no achievement is defined, so there are no
+// descriptions), and each UI the game opens in PlayGamesPlatform.ShownUIs. Callbacks are called at once, before the
+// call returns.
 using System;
 using System.Collections.Generic;
 using GooglePlayGames.BasicApi;
@@ -56,6 +57,7 @@ namespace GooglePlayGames
 			}
 			PlayGamesAchievement achievement = Get(achievementID);
 			achievement.percentCompleted = Math.Max(achievement.percentCompleted, Math.Min(progress, 100.0));
+			Debug.Log("[GooglePlayGames] achievement " + achievementID + " " + achievement.percentCompleted + "%");
 			callback(true);
 		}
 
@@ -68,6 +70,7 @@ namespace GooglePlayGames
 				return;
 			}
 			Get(achievementID).currentSteps += steps;
+			Debug.Log("[GooglePlayGames] achievement " + achievementID + " " + Get(achievementID).currentSteps + " steps");
 			callback(true);
 		}
 

@@ -1,7 +1,9 @@
 // Stand-in for the NativeShare plug-in (global NativeShare): the device's share sheet, and sharing straight to a
 // named social app. Each share the game makes is kept in NativeShare.Shares, in order; it succeeds at once. From the
-// share sheet no app is named (the stand-in has no apps to pick), from a direct share the app asked for.
+// share sheet no app is named (the stand-in has no apps to pick), from a direct share the app asked for. Each share is
+// also logged (Debug.Log).
 using System.Collections.Generic;
+using UnityEngine;
 
 public class NativeShare
 {
@@ -43,6 +45,7 @@ public class NativeShare
 		item.Subject = subject;
 		item.Image = image;
 		Shares.Add(item);
+		Debug.Log("[NativeShare] shared " + url + ": " + text);
 		if (callback != null)
 		{
 			callback(true, null);
@@ -57,6 +60,7 @@ public class NativeShare
 		item.Url = url;
 		item.SocialPlatform = socialPlatform;
 		Shares.Add(item);
+		Debug.Log("[NativeShare] shared to " + socialPlatform + " " + url + ": " + text);
 		if (callback != null)
 		{
 			callback(true, socialPlatform);

@@ -15,6 +15,7 @@ namespace UnityEngine
 		private static bool sTouchHeld;
 		private static Vector2 sTouchPosition;
 		private static bool sTouchQueued;
+		private static GameObject sPressed;
 
 		/// <summary>Instantiates a prefab into the scene under the given name, as a scene object would stand.</summary>
 		public static GameObject Spawn(string prefabPath, string name)
@@ -74,8 +75,38 @@ namespace UnityEngine
 		/// <summary>The finger moves to a screen point; one frame runs.</summary>
 		public static void TouchMove(float x, float y) { Touch(TouchPhase.Moved, x, y); }
 
-		/// <summary>The finger lifts at a screen point; one frame runs.</summary>
-		public static void TouchUp(float x, float y) { Touch(TouchPhase.Ended, x, y); }
+		/// <summary>The finger lifts at a screen point (the UI object it went down on gets pointer up); one frame runs.</summary>
+		public static void TouchUp(float x, float y)
+		{
+			if (sPressed != null)
+			{
+				EventTrigger trigger = sPressed.GetComponent<EventTrigger>();
+				sPressed = null;
+				if (trigger != null)
+				{
+					trigger.Fire(EventTriggerType.PointerUp, new PointerEventData());
+				}
+			}
+			Touch(TouchPhase.Ended, x, y);
+		}
+
+		/// <summary>A finger goes down on the UI object at the path, at its screen point: its event triggers get pointer
+		/// down, and pointer up when the finger lifts (as the event system sends them to the object under the finger), so
+		/// that a drag between holds it; one frame runs. Null when done, else why not.</summary>
+		public static string TouchDown(string path)
+		{
+			GameObject go = Find(path);
+			EventTrigger trigger = go == null ? null : go.GetComponent<EventTrigger>();
+			if (trigger == null)
+			{
+				return "no active EventTrigger at " + path;
+			}
+			sPressed = go;
+			trigger.Fire(EventTriggerType.PointerDown, new PointerEventData { selectedObject = go });
+			Vector2 p = ScreenPoint(go.transform);
+			TouchDown(p.x, p.y);
+			return null;
+		}
 
 		/// <summary>Several fingers (a four- or five-finger touch) go down together in a row from a screen point, 40
 		/// pixels apart, and lift the frame after; two frames run.</summary>

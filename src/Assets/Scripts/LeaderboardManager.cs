@@ -121,7 +121,7 @@ namespace Leaderboard
 			mExpires = DateTime.Now.AddDays(1);
 			if(mLeaders.Count > MAX_LEADERS)
 			{
-				mLeaders.RemoveAt(MAX_LEADERS);
+				mLeaders.RemoveAt(0);
 			}
 		}
 		
@@ -131,6 +131,7 @@ namespace Leaderboard
 			{
 				Add(i_leaders[i]);
 			}
+			mExpires = DateTime.Now.AddDays(1);
 		}
 		
 		public void Remove(Leader i_leader)

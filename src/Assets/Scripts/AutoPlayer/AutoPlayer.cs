@@ -64,6 +64,11 @@ public class AutoPlayer
 
     public void HandleEndGame()
     {
+        if (States.CurrentState == "Stopped")
+        {
+            return;
+        }
+
         States.ForceSetState("Waiting");
         AutoPlayerManager.Instance.FinishLevel();
     }

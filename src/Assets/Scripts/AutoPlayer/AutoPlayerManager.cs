@@ -275,6 +275,44 @@ public class AutoPlayerManager : MonoBehaviour
 
     public void UpdatePlayerHistory()
     {
+        //Each level's plays go into its history: the play count, the percent won (within the level's moves) and the average moves
+        foreach (List<PlayData> list in Results.Values)
+        {
+            if (list.Count == 0 || list[0] == null)
+            {
+                continue;
+            }
+
+            var data = Game.Instance.GetLevelDataByID(list[0].levelID);
+            int wins = 0;
+            float moves = 0.0f;
+
+            for (int i = 0; i < list.Count; i++)
+            {
+                if (list[i].Results.MoveCount <= data.GamePlay.Moves)
+                {
+                    wins++;
+                }
+                moves += list[i].Results.MoveCount;
+            }
+
+            float percent = 100.0f * wins / list.Count;
+            moves /= list.Count;
+            string key = list[0].levelID.ToString();
+
+            if (mFullHistory.Data.ContainsKey(key) && mFullHistory.Data[key].Ver == data.Version)
+            {
+                mFullHistory.Data[key].UpdateHistory(list.Count, percent, moves);
+            }
+            else
+            {
+                AutoPlayLevelData history = new AutoPlayLevelData(list.Count, percent, moves);
+                history.Ver = data.Version;
+                mFullHistory.Data[key] = history;
+            }
+        }
+
+        SavePlayerHistory();
     }
 
     public void SavePlayerHistory()
@@ -301,6 +339,7 @@ public class AutoPlayerManager : MonoBehaviour
     public void FinishLevel()
     {
         //Finish Level Complete, Could be Win, could be a timeout (Experimental)
+        Game.Instance.CurrentLevel.LevelScore.LogFinalResults();
         Results[mCurrentPlaySet.LevelIndex].Add(Game.Instance.CurrentLevel.LevelScore.Data);
         mCurrentPlaySet.CurrentPlays++;
         SetWait();
@@ -325,6 +364,9 @@ public class AutoPlayerManager : MonoBehaviour
     {
         WritePlayData();
         UpdatePlayerHistory();
+        Results.Clear();
+        StopPlayer();
+        States.ForceSetState("Idle");
         
         Game.Instance.TransitionToMap(false, 0);
         Logger.Log("Auto Player Finished.", Logger.Warning);

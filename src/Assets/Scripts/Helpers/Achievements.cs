@@ -207,6 +207,14 @@ public class AchievementTracker
         mAchievements.Add ( "CgkIk6CD0o0WEAIQFQ" , new GCAchievement("CgkIk6CD0o0WEAIQFQ" , 200 , 10));
         mAchievements.Add ( "CgkIk6CD0o0WEAIQBg" , new GCAchievement("CgkIk6CD0o0WEAIQBg" , 50 , 5));   //      trees
 
+        // The achievements that the game unlocks, by the ids it unlocks them with
+        mAchievements.Add ( "YOUR_ACHIEVEMENT_ID" , new GCAchievement("YOUR_ACHIEVEMENT_ID" , 1 , 10));   //      Facebook login
+        mAchievements.Add ( "YOUR_LOGIN_ACHIEVEMENT_ID" , new GCAchievement("YOUR_LOGIN_ACHIEVEMENT_ID" , 1 , 10));   //      Facebook logged in
+        mAchievements.Add ( "YOUR_QUOTE_SHARER_ACHIEVEMENT_ID" , new GCAchievement("YOUR_QUOTE_SHARER_ACHIEVEMENT_ID" , 1 , 10));   //      quote shared
+        mAchievements.Add ( "YOUR_ALPHABET_ACHIEVEMENT_ID" , new GCAchievement("YOUR_ALPHABET_ACHIEVEMENT_ID" , 1 , 10));   //      26 letters
+        mAchievements.Add ( "YOUR_SOLVE_ACHIEVEMENT_ID" , new GCAchievement("YOUR_SOLVE_ACHIEVEMENT_ID" , 1 , 10));   //      quote solved
+        mAchievements.Add ( "YOUR_COMPLETE_ACHIEVEMENT_ID" , new GCAchievement("YOUR_COMPLETE_ACHIEVEMENT_ID" , 1 , 10));   //      quote completed
+
         // Print All Achievements
         string print = "----------- Tracked Achievements Length: " + mAchievements.Count + " -----------\n";
         foreach (KeyValuePair<string, GCAchievement> pair in mAchievements)

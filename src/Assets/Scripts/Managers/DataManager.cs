@@ -786,7 +786,7 @@ public class DataManager
         }
 		
 		// update the manifest data
-        mManifestData.DataPaths[type.ToString()] = filename;
+        mManifestData.DataPaths[type.ToString()] = filename + (IsBinary(type) ? ".bytes" : ".txt");
         mManifestData.GameVersion = "1" + "." + "14";
 
 		// json step for manifest

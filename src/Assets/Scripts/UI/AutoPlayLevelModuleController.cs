@@ -7,7 +7,30 @@ public class AutoPlayLevelModuleController : DialogController
     public Text LevelId;
     public Text LevelName;
 
-    public int PlayCount {get; set;}
+    private long mId;
+    private int mPlayCount;
+
+    /// <summary>How many times the autoplayer plays this level: a count puts the level in its queue, 0 takes it out.</summary>
+    public int PlayCount
+    {
+        get { return mPlayCount; }
+        set
+        {
+            mPlayCount = value;
+            if (mPlayCount <= 0)
+            {
+                AutoPlayerManager.Instance.RemoveLevelFromQueue(mId);
+            }
+            else if (AutoPlayerManager.Instance.BatchContains(mId))
+            {
+                AutoPlayerManager.Instance.SetCountOnLevel(mId, mPlayCount);
+            }
+            else
+            {
+                AutoPlayerManager.Instance.AddLevelToQueue(mId, mPlayCount);
+            }
+        }
+    }
     
     public RectTransform Rect;
 
@@ -36,6 +59,7 @@ public class AutoPlayLevelModuleController : DialogController
 
     public void SetUp(long id, int order)
     {
+        mId = id;
         LevelOrder.text = order.ToString();
         LevelId.text = id.ToString();
         LevelName.text = Game.Instance.GetLevelDataByID(id).Name;

@@ -31,6 +31,15 @@ public class AutoPlayerSettingsController : DialogController
         Exited();
     }
 
+    /// <summary>
+    /// Closes the settings and plays the queued levels.
+    /// </summary>
+    public void PlayBatch()
+    {
+        DialogManager.Instance.Remove("AutoPlayerSettingsDialog");
+        AutoPlayerManager.Instance.PlayBatch();
+    }
+
     private void CreateLevelModules()
     {
         for (int i = 0; i < Game.Instance.LevelSequence.Count; ++i)

@@ -193,6 +193,7 @@ public class EditChapterInfoController : DialogController
 		{
 			Game.Instance.Areas.Add(Area);
 			newChapterIndex = Game.Instance.Areas.Count - 1;
+			AddLevelsToChapter(LevelCount, Game.Instance.LevelSequence.Count);
 		}
 		else
 		{

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
 /// The in-game level editor. StartUp opens a new or an existing level on the board with the editor menu; the menu's
@@ -33,16 +32,12 @@ public class LevelEditor
 	{
 		Logger.Log("Level Editor Start Up - New Level: " + newLevel + " Index: " + index, 1, LogTag.Default);
 
-		if(newLevel)
+		// The board is shown for editing, not played: with no level at the index (a new level) the game makes a new
+		// one of the largest board size
+		mThisLevel = Game.Instance.ShowBoardForEditor(newLevel ? -1 : index);
+		if(mThisLevel == null)
 		{
-			int size = Mathf.RoundToInt(Game.Instance.Tuning.Board.MaxBoardSize);
-
-			Game.Instance.ManageWorldMap(false);
-			mThisLevel = Game.Instance.StartNewLevel(size, size, "New Level");
-		}
-		else
-		{
-			mThisLevel = Game.Instance.ShowBoardForEditor(index);
+			mThisLevel = Game.Instance.CurrentLevel.Data;
 		}
 
 		DialogManager.Instance.Show("LevelEditorMenu");
@@ -117,6 +112,8 @@ public class LevelEditor
 		case "Tiles":
 			StoreBoard();
 			DialogManager.Instance.Remove("InGameTileEditorDialog");
+			// The tile editor resumes the level as it leaves; the board shown for editing is not played
+			Game.Instance.CurrentLevel.Lock();
 			break;
 		case "Settings":
 			DialogManager.Instance.Remove("LevelSettingsDialog");
@@ -140,6 +137,9 @@ public class LevelEditor
 	private void TestPlay()
 	{
 		AddToLevelsList();
+		// Clear the board shown for editing and the HUD that the tile editor left over it, so that the level starts
+		// as from the map (the HUD is made for the level's mode, moves or time)
+		Game.Instance.ClearLevel(true, true);
 		Game.Instance.StartLevel(Game.Instance.GetLevelIndexFromUnorderedList(mThisLevel.ID));
 	}
 

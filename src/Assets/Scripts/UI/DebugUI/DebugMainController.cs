@@ -344,6 +344,7 @@ public class DebugMainController : DialogController
     public void AutoPlay()
     {
         Close();
+        DialogManager.Instance.Show("AutoPlayerSettingsDialog");
     }
 
     private void FillMoves()

@@ -237,7 +237,14 @@ public class ChapterEditorController : DialogController
 
         long targetID = level.Id;
 
-        topArea.RemoveLevelAt(markerIndex);
+        if (topArea == mAreas[0])
+        {
+            topArea.CreatePlaceHolderAt(markerIndex);
+        }
+        else
+        {
+            topArea.RemoveLevelAt(markerIndex);
+        }
 
         DialogManager.Instance.RemoveModule(level, topArea);
 
@@ -541,6 +548,7 @@ public class ChapterEditorController : DialogController
 	public void AddChapter()
     {
         Logger.Log("Filter Chapter View");
+        SaveAreaData();
         EditChapterInfoController dialog = (EditChapterInfoController)DialogManager.Instance.Show("EditChapterInfoDialog");
 		dialog.PopulateFields(Game.Instance.Areas.Count);
     }
@@ -599,7 +607,8 @@ public class ChapterEditorController : DialogController
 	public void EditChapterInfo()
     {
         Logger.Log("Filter Chapter View");
-        DialogManager.Instance.SetUpAndShowDialog<EditChapterInfoController>("EditChapterInfoDialog", PlayCountSetUp);
+        SaveAreaData();
+        DialogManager.Instance.SetUpAndShowDialog<EditChapterInfoController>("EditChapterInfoDialog", ChapterEditSetUp);
     }
 
 	public void GoToChapter() 
