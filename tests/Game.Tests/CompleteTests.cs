@@ -25,7 +25,7 @@ public class CompleteTests
 	[Fact]
 	public void AWinShowsTheQuoteCardScoreAndStarsThenTheMapWithTheLevelDoneAndTheNextOpenAndKeepsTheBestResult()
 	{
-		WithServer(delegate
+		PlayerRun.WithServer(delegate
 		{
 			PlayerRun run = new PlayerRun().Run(WinLevel1 + "screen\nframes 1300\nscreen\n" + ToMap + "screen\nquit\n");
 
@@ -168,25 +168,6 @@ public class CompleteTests
 		using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(run.DataFolder, "GameSave", "Save01.rbd"))))
 		{
 			SaveLoadManager.Instance.GetSaveLoadFile().Save(writer);
-		}
-	}
-
-	/// <summary>Runs the body with the game server stand-in started here, so that the account lives from one run to the
-	/// next, and the Player pointed at it.</summary>
-	private static void WithServer(Action body)
-	{
-		string url = GameServer.Server.Start(Path.Combine(PlayerRun.AssetsFolder(), "Resources", "Data"));
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
-		Environment.SetEnvironmentVariable("GAME_CDN_URL", url + "/");
-		try
-		{
-			body();
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
-			Environment.SetEnvironmentVariable("GAME_CDN_URL", null);
-			GameServer.Server.Stop();
 		}
 	}
 }

@@ -24,7 +24,7 @@ public class FacebookTests
 	[Fact]
 	public void TheSettingsLogInToFacebookTheAccountMovesAFriendShowsOnTheMapAnInviteGoesAndLoggingOutReturnsToTheDevice()
 	{
-		WithServer(delegate
+		PlayerRun.WithServer(delegate
 		{
 			// A fresh install's device account, with a level won (on the server: the next start brings it down)
 			PlayerRun run = new PlayerRun().Run("frames 300\nquit\n");
@@ -85,7 +85,7 @@ public class FacebookTests
 	[Fact]
 	public void ACancelledLoginSaysSoAndChangesNothing()
 	{
-		WithServer(delegate
+		PlayerRun.WithServer(delegate
 		{
 			PlayerRun run = new PlayerRun();
 			Facebook(run, "Mia", "20002,Anna,");
@@ -188,26 +188,5 @@ public class FacebookTests
 	private static string[] Api()
 	{
 		return GameServer.Server.Requests.Where(delegate(string r) { return r.Contains(" /api/") && !r.Contains("/leaderboard/"); }).ToArray();
-	}
-
-	/// <summary>Runs the body with the game server stand-in started here, and the Player pointed at it.</summary>
-	private static void WithServer(Action body)
-	{
-		string url = GameServer.Server.Start(Path.Combine(PlayerRun.AssetsFolder(), "Resources", "Data"));
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
-		Environment.SetEnvironmentVariable("GAME_CDN_URL", url + "/");
-		Environment.SetEnvironmentVariable("PLAYER_FRAME_SLEEP_MS", "3");
-		try
-		{
-			body();
-		}
-		finally
-		{
-			foreach (string setting in new[] { "GAME_SERVER_URL", "GAME_CDN_URL", "PLAYER_FRAME_SLEEP_MS", "FACEBOOK_STANDIN_USER_NAME", "FACEBOOK_STANDIN_PICTURE_URL", "FACEBOOK_STANDIN_FRIENDS" })
-			{
-				Environment.SetEnvironmentVariable(setting, null);
-			}
-			GameServer.Server.Stop();
-		}
 	}
 }

@@ -19,7 +19,7 @@ public class FailTests
 	[Fact]
 	public void OutOfMovesTheGemsBuyFiveMoreOnceThenTooFewGemsGiveUpCostsALifeAndTheLevelIsReplayed()
 	{
-		WithServer(delegate
+		PlayerRun.WithServer(delegate
 		{
 			PlayerRun first = new PlayerRun().Run("frames 900\nquit\n");
 			GameServer.Account account = GameServer.Server.Accounts.Values.Single();
@@ -102,7 +102,7 @@ public class FailTests
 	[Fact]
 	public void TheLivesPillSellsARefillOfLivesForGems()
 	{
-		WithServer(delegate
+		PlayerRun.WithServer(delegate
 		{
 			PlayerRun killed = new PlayerRun().Run(ToLevel + "quit\n");
 			GameServer.Account account = GameServer.Server.Accounts.Values.Single();
@@ -172,26 +172,5 @@ public class FailTests
 			field = SaveLoadManager.Instance.GetStaticSaveLoadFile().GetSaveLoadRecord("Player", false).GetSaveLoadField(item, false);
 		}
 		return field.Integer;
-	}
-
-	/// <summary>Runs the body with the game server stand-in started here, and the Player pointed at it.</summary>
-	private static void WithServer(Action body)
-	{
-		string url = GameServer.Server.Start(Path.Combine(PlayerRun.AssetsFolder(), "Resources", "Data"));
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
-		Environment.SetEnvironmentVariable("GAME_CDN_URL", url + "/");
-		Environment.SetEnvironmentVariable("PLAYER_FRAME_SLEEP_MS", "3");
-		try
-		{
-			body();
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
-			Environment.SetEnvironmentVariable("GAME_CDN_URL", null);
-			Environment.SetEnvironmentVariable("PLAYER_FRAME_SLEEP_MS", null);
-			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", null);
-			GameServer.Server.Stop();
-		}
 	}
 }

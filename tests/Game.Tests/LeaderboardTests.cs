@@ -30,7 +30,7 @@ public class LeaderboardTests
 	[Fact]
 	public void ThePreGameListsTheFriendsAndThePlayerByScoreAWinRaisesThePlayerAndTheNextStartReadsTheCache()
 	{
-		WithServer(delegate
+		PlayerRun.WithServer(delegate
 		{
 			PlayerRun run = new PlayerRun();
 			string picture = Path.Combine(run.DataFolder, "me.jpg");
@@ -113,26 +113,5 @@ public class LeaderboardTests
 		friend.FacebookID = id;
 		friend.LevelScores["1"] = score;
 		GameServer.Server.Accounts[id] = friend;
-	}
-
-	/// <summary>Runs the body with the game server stand-in started here, and the Player pointed at it.</summary>
-	private static void WithServer(Action body)
-	{
-		string url = GameServer.Server.Start(Path.Combine(PlayerRun.AssetsFolder(), "Resources", "Data"));
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
-		Environment.SetEnvironmentVariable("GAME_CDN_URL", url + "/");
-		Environment.SetEnvironmentVariable("PLAYER_FRAME_SLEEP_MS", "3");
-		try
-		{
-			body();
-		}
-		finally
-		{
-			foreach (string setting in new[] { "GAME_SERVER_URL", "GAME_CDN_URL", "PLAYER_FRAME_SLEEP_MS", "FACEBOOK_STANDIN_USER_NAME", "FACEBOOK_STANDIN_PICTURE_URL", "FACEBOOK_STANDIN_FRIENDS" })
-			{
-				Environment.SetEnvironmentVariable(setting, null);
-			}
-			GameServer.Server.Stop();
-		}
 	}
 }

@@ -50,6 +50,29 @@ public class PlayerRun
 		return Environment.GetEnvironmentVariable("UNITY_ASSETS") ?? Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", "..", "src", "Assets"));
 	}
 
+	/// <summary>Runs the body with the game server stand-in started here, so that the accounts outlive each run, and the
+	/// Player pointed at it (with a little more real time a frame than the default, for the server's answers); then
+	/// clears the settings that the tests set.</summary>
+	public static void WithServer(Action body)
+	{
+		string url = GameServer.Server.Start(Path.Combine(AssetsFolder(), "Resources", "Data"));
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+		Environment.SetEnvironmentVariable("GAME_CDN_URL", url + "/");
+		Environment.SetEnvironmentVariable("PLAYER_FRAME_SLEEP_MS", "3");
+		try
+		{
+			body();
+		}
+		finally
+		{
+			foreach (string setting in new[] { "GAME_SERVER_URL", "GAME_CDN_URL", "PLAYER_FRAME_SLEEP_MS", "UNITY_PERSISTENT_DATA", "FACEBOOK_STANDIN_USER_NAME", "FACEBOOK_STANDIN_PICTURE_URL", "FACEBOOK_STANDIN_FRIENDS" })
+			{
+				Environment.SetEnvironmentVariable(setting, null);
+			}
+			GameServer.Server.Stop();
+		}
+	}
+
 	/// <summary>A field of the save the run left (GameSave/Save01.rbd), read with the game's own SaveLoadManager; null
 	/// when the record or the field is not there.</summary>
 	public SaveLoadManager.SaveLoadField SaveField(string record, string field)

@@ -119,7 +119,7 @@ public class PowerUpTests
 	[Fact]
 	public void APreGameBoosterBoughtInThePreGameDialogIsAppliedAsTheLevelStarts()
 	{
-		WithServer(delegate
+		PlayerRun.WithServer(delegate
 		{
 			PlayerRun first = new PlayerRun().Run("frames 900\nquit\n");
 			GameServer.Server.Accounts.Values.Single().Gems = 15;
@@ -149,7 +149,7 @@ public class PowerUpTests
 	[Fact]
 	public void TheSolveHintBoughtInTheSolvePanelPicksARightLetterOfTheQuoteAndCostsOne()
 	{
-		WithServer(delegate
+		PlayerRun.WithServer(delegate
 		{
 			PlayerRun first = new PlayerRun().Run("frames 900\nquit\n");
 			GameServer.Server.Accounts.Values.Single().Gems = 10;
@@ -310,26 +310,5 @@ public class PowerUpTests
 			field = SaveLoadManager.Instance.GetStaticSaveLoadFile().GetSaveLoadRecord("Player", false).GetSaveLoadField(item, false);
 		}
 		return field.Integer;
-	}
-
-	/// <summary>Runs the body with the game server stand-in started here and the Player pointed at it, so that the
-	/// account (and its gems) outlives each run.</summary>
-	private static void WithServer(Action body)
-	{
-		string url = GameServer.Server.Start(Path.Combine(PlayerRun.AssetsFolder(), "Resources", "Data"));
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
-		Environment.SetEnvironmentVariable("GAME_CDN_URL", url + "/");
-		Environment.SetEnvironmentVariable("PLAYER_FRAME_SLEEP_MS", "3");
-		try
-		{
-			body();
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
-			Environment.SetEnvironmentVariable("GAME_CDN_URL", null);
-			Environment.SetEnvironmentVariable("PLAYER_FRAME_SLEEP_MS", null);
-			GameServer.Server.Stop();
-		}
 	}
 }

@@ -17,7 +17,7 @@ public class RetentionTests
 	[Fact]
 	public void TheGiftComesOnDayOneAndDayTwoNotTwiceADayAndAMissedDayBreaksTheStreak()
 	{
-		WithServer(delegate
+		PlayerRun.WithServer(delegate
 		{
 			// A fresh install reaches the map; no gift before level 1 is won.
 			PlayerRun fresh = new PlayerRun().Run("frames 600\nscreen\nquit\n");
@@ -98,26 +98,5 @@ public class RetentionTests
 			field = SaveLoadManager.Instance.GetStaticSaveLoadFile().GetSaveLoadRecord("Player", false).GetSaveLoadField(item, false);
 		}
 		return field.Integer;
-	}
-
-	/// <summary>Runs the body with the game server stand-in started here, and the Player pointed at it.</summary>
-	private static void WithServer(Action body)
-	{
-		string url = GameServer.Server.Start(Path.Combine(PlayerRun.AssetsFolder(), "Resources", "Data"));
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
-		Environment.SetEnvironmentVariable("GAME_CDN_URL", url + "/");
-		Environment.SetEnvironmentVariable("PLAYER_FRAME_SLEEP_MS", "3");
-		try
-		{
-			body();
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
-			Environment.SetEnvironmentVariable("GAME_CDN_URL", null);
-			Environment.SetEnvironmentVariable("PLAYER_FRAME_SLEEP_MS", null);
-			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", null);
-			GameServer.Server.Stop();
-		}
 	}
 }

@@ -99,7 +99,7 @@ public class SettingsTests
 	[Fact]
 	public void ASaveWithTwoLevelsWonPicksTheNextThemeAndAsksForARatingOnceAndRemembersTheAnswer()
 	{
-		WithServer(delegate
+		PlayerRun.WithServer(delegate
 		{
 			PlayerRun run = new PlayerRun().Run("frames 300\nquit\n");
 
@@ -155,25 +155,6 @@ public class SettingsTests
 		using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(run.DataFolder, "GameSave", "Save01.rbd"))))
 		{
 			SaveLoadManager.Instance.GetSaveLoadFile().Save(writer);
-		}
-	}
-
-	/// <summary>Runs the body with the game server stand-in started here, so that the account lives from one run to the
-	/// next, and the Player pointed at it.</summary>
-	private static void WithServer(Action body)
-	{
-		string url = GameServer.Server.Start(Path.Combine(PlayerRun.AssetsFolder(), "Resources", "Data"));
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
-		Environment.SetEnvironmentVariable("GAME_CDN_URL", url + "/");
-		try
-		{
-			body();
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
-			Environment.SetEnvironmentVariable("GAME_CDN_URL", null);
-			GameServer.Server.Stop();
 		}
 	}
 }

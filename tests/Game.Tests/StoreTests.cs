@@ -18,7 +18,7 @@ public class StoreTests
 	[Fact]
 	public void ThePlayerBuysABoosterWithGemsButNotGemsWithMoney()
 	{
-		WithServer(delegate
+		PlayerRun.WithServer(delegate
 		{
 			PlayerRun first = new PlayerRun().Run("frames 900\nquit\n");
 			GameServer.Account account = GameServer.Server.Accounts.Values.Single();
@@ -62,7 +62,7 @@ public class StoreTests
 		string folder = Path.Combine(Path.GetTempPath(), "bold-moves-test-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", folder);
 		Environment.SetEnvironmentVariable("UNITY_ASSETS", PlayerRun.AssetsFolder());
-		WithServer(delegate
+		PlayerRun.WithServer(delegate
 		{
 			EngineHost.Spawn("Game/Objects/Main", "Main");
 			try
@@ -120,25 +120,4 @@ public class StoreTests
 	}
 
 	private const int FrameSleep = 3;
-
-	/// <summary>Runs the body with the game server stand-in started here, and the Player pointed at it (with a little
-	/// more real time a frame than the default, for the server's answers).</summary>
-	private static void WithServer(Action body)
-	{
-		string url = GameServer.Server.Start(Path.Combine(Application.dataPath, "Resources", "Data"));
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
-		Environment.SetEnvironmentVariable("GAME_CDN_URL", url + "/");
-		Environment.SetEnvironmentVariable("PLAYER_FRAME_SLEEP_MS", FrameSleep.ToString());
-		try
-		{
-			body();
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
-			Environment.SetEnvironmentVariable("GAME_CDN_URL", null);
-			Environment.SetEnvironmentVariable("PLAYER_FRAME_SLEEP_MS", null);
-			GameServer.Server.Stop();
-		}
-	}
 }

@@ -33,7 +33,7 @@ public class SyncTests
 	[Fact]
 	public void AWonLevelIsKeptByTheServerAndAFreshSaveGetsItBackWithTheProfile()
 	{
-		WithServer(delegate
+		PlayerRun.WithServer(delegate
 		{
 			PlayerRun first = new PlayerRun().Run(Win());
 			Assert.Contains("LevelCompleteDialog", first.Screen());
@@ -58,7 +58,7 @@ public class SyncTests
 	[Fact]
 	public void AResultWonWithTheServerDownWaitsInTheDirtyFileAndTheNextStartWithTheServerSendsIt()
 	{
-		WithServer(delegate
+		PlayerRun.WithServer(delegate
 		{
 			PlayerRun first = new PlayerRun().Run("frames 300\nquit\n");
 			GameServer.Account account = GameServer.Server.Accounts.Values.Single();
@@ -89,7 +89,7 @@ public class SyncTests
 	[Fact]
 	public void TheBetterScoreOfEachLevelWinsTheServersComesDownTheDevicesGoesUp()
 	{
-		WithServer(delegate
+		PlayerRun.WithServer(delegate
 		{
 			PlayerRun first = new PlayerRun().Run("frames 300\nquit\n");
 			GameServer.Account account = GameServer.Server.Accounts.Values.Single();
@@ -131,27 +131,6 @@ public class SyncTests
 		using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(run.DataFolder, "GameSave", "Save01.rbd"))))
 		{
 			SaveLoadManager.Instance.GetSaveLoadFile().Save(writer);
-		}
-	}
-
-	/// <summary>Runs the body with the game server stand-in started here, and the Player pointed at it (with a little
-	/// more real time a frame than the default, for the server's answers).</summary>
-	private static void WithServer(Action body)
-	{
-		string url = GameServer.Server.Start(Path.Combine(PlayerRun.AssetsFolder(), "Resources", "Data"));
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
-		Environment.SetEnvironmentVariable("GAME_CDN_URL", url + "/");
-		Environment.SetEnvironmentVariable("PLAYER_FRAME_SLEEP_MS", "3");
-		try
-		{
-			body();
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
-			Environment.SetEnvironmentVariable("GAME_CDN_URL", null);
-			Environment.SetEnvironmentVariable("PLAYER_FRAME_SLEEP_MS", null);
-			GameServer.Server.Stop();
 		}
 	}
 }
