@@ -1,41 +1,16 @@
 using UnityEngine;
 
 /// <summary>
-/// Clay under a square (deep layer, BoardTileType.Clay). Its health (the deep settings, at least 1) goes down by one
-/// when the tile over it is matched, a match is made next to it or a boost hits the square; at none it is cleared and
-/// counts for the clay objective.
+/// Clay under a square (deep layer, BoardTileType.Clay): sand that a match made next to it also hits, and that counts
+/// for the clay objective when it is cleared.
 /// </summary>
-public class ClayDeepTile : ObstacleTile
+public class ClayDeepTile : SandDeepTile
 {
 	public override void Initialize(GameTileData data)
 	{
+		base.Initialize(data);
 		mType = BoardTileType.Clay;
-		mActive = true;
-		Intrusive = false;
-		DeepIntrusive = false;
-		Trap = false;
-		Health = (data.DeepSettings > 0) ? data.DeepSettings : 1;
-
 		SetSprite();
-	}
-
-	public override void SetSprite()
-	{
-		ObjectSprite.sprite = ResourceManager.GetSprite("Clay_" + Health.ToString());
-	}
-
-	/// <summary>
-	/// Deep tiles are drawn under the board's tiles.
-	/// </summary>
-	public override void SetDepth()
-	{
-		int row = Globals.Grid.GetRowOfIndex(Index);
-		ObjectSprite.sortingOrder = 300 + 10 * row + (mHighlight ? 250 : 0);
-	}
-
-	public override void DirectDamage(ActionSet set, int amount = 1)
-	{
-		set.AddAction(new HitAction(TakeHit));
 	}
 
 	public override void NearDamage(int amount, GameTileType color, ActionSet set)
@@ -43,39 +18,14 @@ public class ClayDeepTile : ObstacleTile
 		set.AddAction(new HitAction(TakeHit));
 	}
 
-	public override void BoostDamage(ActionSet set, int amount = 1)
-	{
-		set.AddAction(new HitAction(TakeHit));
-	}
-
-	public override void InstantDirectDamage(int amount = 1)
-	{
-		TakeHit();
-	}
-
 	public override void InstantNearDamage(int amount, GameTileType color)
 	{
 		TakeHit();
 	}
 
-	public override void InstantBoostDamage(int amount = 1)
+	protected override void Cleared()
 	{
-		TakeHit();
-	}
-
-	private void TakeHit()
-	{
-		if (Health <= 0)
-		{
-			return;
-		}
-		Health -= 1;
-		if (Health > 0)
-		{
-			SetSprite();
-			return;
-		}
 		Globals.Level.Goals.ObjectiveCollected(ObjectiveType.Clay);
-		Globals.Board.DestroyDeepTile(this);
+		base.Cleared();
 	}
 }

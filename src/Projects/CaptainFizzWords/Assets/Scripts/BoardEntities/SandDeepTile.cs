@@ -20,7 +20,7 @@ public class SandDeepTile : ObstacleTile
 
 	public override void SetSprite()
 	{
-		ObjectSprite.sprite = ResourceManager.GetSprite("Sand_" + Health.ToString());
+		ObjectSprite.sprite = ResourceManager.GetSprite(mType.ToString() + "_" + Health.ToString());
 	}
 
 	/// <summary>
@@ -52,7 +52,7 @@ public class SandDeepTile : ObstacleTile
 		TakeHit();
 	}
 
-	private void TakeHit()
+	protected void TakeHit()
 	{
 		if (Health <= 0)
 		{
@@ -64,6 +64,14 @@ public class SandDeepTile : ObstacleTile
 			SetSprite();
 			return;
 		}
+		Cleared();
+	}
+
+	/// <summary>
+	/// At no health it is cleared off.
+	/// </summary>
+	protected virtual void Cleared()
+	{
 		Globals.Board.DestroyDeepTile(this);
 	}
 }

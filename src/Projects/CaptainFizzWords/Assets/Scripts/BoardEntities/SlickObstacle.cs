@@ -21,7 +21,7 @@ public class SlickObstacle : ObstacleTile
 
 	public override void SetSprite()
 	{
-		ObjectSprite.sprite = ResourceManager.GetSprite("Slick_" + Health.ToString());
+		ObjectSprite.sprite = ResourceManager.GetSprite(mType.ToString() + "_" + Health.ToString());
 	}
 
 	public override void DirectDamage(ActionSet set, int amount = 1)
@@ -44,7 +44,7 @@ public class SlickObstacle : ObstacleTile
 		TakeHit();
 	}
 
-	private void TakeHit()
+	protected void TakeHit()
 	{
 		if (Health <= 0)
 		{
@@ -56,6 +56,14 @@ public class SlickObstacle : ObstacleTile
 			SetSprite();
 			return;
 		}
+		Cleared();
+	}
+
+	/// <summary>
+	/// At no health it is wiped off.
+	/// </summary>
+	protected virtual void Cleared()
+	{
 		Globals.Board.DestroyObstacle(this);
 	}
 }
