@@ -13,34 +13,21 @@ using Xunit;
 /// </summary>
 public class ObstacleTests2
 {
-	/// <summary>From a fresh install, the debug menu's level jump to the n-th level of the sequence (0 = 1001).</summary>
-	private static string Open(int n)
-	{
-		return "frames 600\nfingers 5 100 600\nframes 30\nclick DebugMainMenu/MainPanel/LevelSelect/Levels\nframes 60\n"
-			+ "click DebugLevelsUI/LevelsPanel/DebugLevelsButton[" + n + "]/Row\nframes 400\n";
-	}
-
-	/// <summary>A swap of the tile at a cell with its neighbour (row 0 at the top) and frames after it.</summary>
-	private static string Swap(int row, int col, int toRow, int toCol, int frames)
-	{
-		return string.Format(CultureInfo.InvariantCulture, "swipe {0} {1} {2} {3}\nframes {4}\n", X(col), Y(row), X(toCol), Y(toRow), frames);
-	}
-
 	[Fact]
 	public void FirefliesLightAStageForEachMatchBesideThemAndAreCollectedOnceAllAreLit()
 	{
 		// 1010: jars on row 6 at columns 0 and 4 (dark) and 6 (lit from the start: the objective counts the two to
 		// light). Red (5,3) down lines up three reds between the dark jars; green (5,3) down does it again.
-		PlayerRun run = new PlayerRun().Run(Open(9) + "screen\n" + Swap(5, 3, 6, 3, 300) + "screen\n" + Swap(5, 3, 6, 3, 300)
+		PlayerRun run = new PlayerRun().Run(BoardScreen.Open(9) + "screen\n" + Board.Swap(5, 3, 6, 3, 300) + "screen\n" + Board.Swap(5, 3, 6, 3, 300)
 			+ "screen\nquit\n");
 
 		string start = run.Screen(0);
 		Assert.Equal(Jars("stage1", "stage1", "stage3"), Skeletons(start, "FireFlyPrefab"));
-		Assert.Equal("2", Objectives(start)["Editor_FireFly_2"]);
+		Assert.Equal("2", BoardScreen.Objectives(start)["Editor_FireFly_2"]);
 
 		string once = run.Screen(1);
 		Assert.Equal(Jars("stage2", "stage2", "stage3"), Skeletons(once, "FireFlyPrefab"));
-		Assert.Equal("2", Objectives(once)["Editor_FireFly_2"]);
+		Assert.Equal("2", BoardScreen.Objectives(once)["Editor_FireFly_2"]);
 
 		string collected = run.Screen(2);
 		Assert.Empty(Skeletons(collected, "FireFlyPrefab"));
@@ -54,10 +41,10 @@ public class ObstacleTests2
 	public void AMatchBesideALitJarPutsItOut()
 	{
 		// Purple (5,5) left lines up three yellows in column 5 between the jars (6,4) and the lit (6,6).
-		PlayerRun run = new PlayerRun().Run(Open(9) + Swap(5, 5, 5, 4, 200) + "screen\nquit\n");
+		PlayerRun run = new PlayerRun().Run(BoardScreen.Open(9) + Board.Swap(5, 5, 5, 4, 200) + "screen\nquit\n");
 
 		Assert.Equal(Jars("stage1", "stage2", "stage1"), Skeletons(run.Screen(), "FireFlyPrefab"));
-		Assert.Equal("2", Objectives(run.Screen())["Editor_FireFly_2"]);
+		Assert.Equal("2", BoardScreen.Objectives(run.Screen())["Editor_FireFly_2"]);
 	}
 
 	[Fact]
@@ -66,28 +53,28 @@ public class ObstacleTests2
 		// 1011: the dispenser (0,2) starts full of cacti; the red egg (6,0). Yellow (6,3) right, red (5,3) down and blue
 		// (5,0) right make three red matches beside the egg: twice on row 6 (the dispenser refills column 2), then in
 		// column 0 over it.
-		PlayerRun run = new PlayerRun().Run(Open(10) + "screen\n" + Swap(6, 3, 6, 4, 300) + "screen\n" + Swap(5, 3, 6, 3, 300)
-			+ "screen\n" + Swap(5, 0, 5, 1, 300) + "screen\nquit\n");
+		PlayerRun run = new PlayerRun().Run(BoardScreen.Open(10) + "screen\n" + Board.Swap(6, 3, 6, 4, 300) + "screen\n" + Board.Swap(5, 3, 6, 3, 300)
+			+ "screen\n" + Board.Swap(5, 0, 5, 1, 300) + "screen\nquit\n");
 
 		string start = run.Screen(0);
 		Assert.Equal("RedEgg", Obstacles(start, "GeneratorObstacle")["6,0"]);
 		Assert.Contains("IconSprite [DI_Cactus]", start);
 		Assert.Contains("Fill [Dispenser_Fill]", start);
-		Assert.Equal("1", Objectives(start)["BlueEgg"]);		// the eggs' objective icon (GameUtils)
+		Assert.Equal("1", BoardScreen.Objectives(start)["BlueEgg"]);		// the eggs' objective icon (GameUtils)
 
 		string first = run.Screen(1);
-		Assert.Equal(new[] { "1,2" }, Cells(first, "CactusPrefab"));
+		Assert.Equal(new[] { "1,2" }, Board.Cells(first, "CactusPrefab"));
 		Assert.DoesNotContain("Fill [Dispenser_Fill]", first);
-		Assert.Equal("1", Objectives(first)["BlueEgg"]);
+		Assert.Equal("1", BoardScreen.Objectives(first)["BlueEgg"]);
 
 		string second = run.Screen(2);
-		Assert.Equal(new[] { "2,2" }, Cells(second, "CactusPrefab"));
+		Assert.Equal(new[] { "2,2" }, Board.Cells(second, "CactusPrefab"));
 		Assert.Matches("^(Blue|Red|Green|Yellow|Purple)_", Tiles(second)["1,2"]);
 		Assert.Contains("FillCover [Dispenser_FillCover]", second);
-		Assert.Empty(Cells(second, "ShellPrefab"));
+		Assert.Empty(Board.Cells(second, "ShellPrefab"));
 
 		string hatched = run.Screen(3);
-		Assert.Single(Cells(hatched, "ShellPrefab"));
+		Assert.Single(Board.Cells(hatched, "ShellPrefab"));
 		Assert.Equal("RedEgg", Obstacles(hatched, "GeneratorObstacle")["6,0"]);
 		Assert.Contains("Count \"0\"", hatched);
 	}
@@ -97,67 +84,38 @@ public class ObstacleTests2
 	{
 		// 1012: a letter item (a shell) on (5,1), a hole at (4,2), a colour purge (5,5). Red (5,2) down lines up three reds
 		// on row 6 under the item; the purge swapped with the purple on its left clears the purples.
-		PlayerRun run = new PlayerRun().Run(Open(11) + "screen\n" + Swap(5, 2, 6, 2, 300) + "screen\n" + Swap(5, 5, 5, 4, 300)
+		PlayerRun run = new PlayerRun().Run(BoardScreen.Open(11) + "screen\n" + Board.Swap(5, 2, 6, 2, 300) + "screen\n" + Board.Swap(5, 5, 5, 4, 300)
 			+ "screen\nquit\n");
 
 		string start = run.Screen(0);
-		Assert.Equal(new[] { "5,1" }, Cells(start, "ShellPrefab"));
-		Assert.Equal("2", Objectives(start)["Item_Normal"]);
+		Assert.Equal(new[] { "5,1" }, Board.Cells(start, "ShellPrefab"));
+		Assert.Equal("2", BoardScreen.Objectives(start)["Item_Normal"]);
 		Assert.False(Tiles(start).ContainsKey("4,2"));
 
 		// The item sank; the level drops one item at once, so the next comes in only now, at the top of its column.
 		// Letters come in on new colour tiles by the level's letter spawn settings. Under the hole nothing falls: the blue
 		// of (3,3) slid down into (5,2).
 		string sunk = run.Screen(1);
-		Assert.Equal("1", Objectives(sunk)["Item_Normal"]);
-		Assert.Equal(new[] { "0,1" }, Cells(sunk, "ShellPrefab"));
+		Assert.Equal("1", BoardScreen.Objectives(sunk)["Item_Normal"]);
+		Assert.Equal(new[] { "0,1" }, Board.Cells(sunk, "ShellPrefab"));
 		Assert.DoesNotContain(Tiles(start).Values, t => t.EndsWith("_Letter", StringComparison.Ordinal));
 		Assert.Contains(Tiles(sunk).Values, t => t.EndsWith("_Letter", StringComparison.Ordinal));
 		Assert.Equal("Blue_Normal", Tiles(sunk)["5,2"]);
 
 		// The purge jumped over the purple and took every purple of the board (a plain match of three scores 30).
 		string purged = run.Screen(2);
-		Assert.Empty(Cells(purged, "ButterflyPrefab"));
+		Assert.Empty(Board.Cells(purged, "ButterflyPrefab"));
 		Assert.True(Score(purged) - Score(sunk) > 300, "the purge scored " + (Score(purged) - Score(sunk)));
 		Assert.Contains("MovesRemaining \"18\"", purged);
 	}
 
-	// The 7x7 boards: cell centres in screen pixels.
-	private const float Left = 121f, Top = 617f, Cell = (519f - 121f) / 6f;
-
-	private static int X(int col)
-	{
-		return (int)Math.Round(Left + col * Cell);
-	}
-
-	private static int Y(int row)
-	{
-		return (int)Math.Round(Top - row * Cell);
-	}
-
-	private static string CellOf(string x, string y)
-	{
-		int row = (int)Math.Round((Top - float.Parse(y, CultureInfo.InvariantCulture)) / Cell);
-		int col = (int)Math.Round((float.Parse(x, CultureInfo.InvariantCulture) - Left) / Cell);
-		return row + "," + col;
-	}
+	// The 7x7 boards.
+	private static readonly BoardScreen Board = new BoardScreen(121f, 617f, (519f - 121f) / 6f);
 
 	/// <summary>The three jars of 1010 by cell, with their animations.</summary>
 	private static Dictionary<string, string> Jars(string left, string middle, string right)
 	{
 		return new Dictionary<string, string> { { "6,0", left }, { "6,4", middle }, { "6,6", right } };
-	}
-
-	/// <summary>The cells ("row,column") of the objects whose line starts with the pattern, in order.</summary>
-	private static List<string> Cells(string screen, string pattern)
-	{
-		List<string> cells = new List<string>();
-		foreach (System.Text.RegularExpressions.Match m in Regex.Matches(screen, "\n\\s*" + pattern + " @\\((-?\\d+),(-?\\d+)\\)"))
-		{
-			cells.Add(CellOf(m.Groups[1].Value, m.Groups[2].Value));
-		}
-		cells.Sort(string.CompareOrdinal);
-		return cells;
 	}
 
 	/// <summary>The game tiles drawn with a sprite, by cell.</summary>
@@ -166,7 +124,7 @@ public class ObstacleTests2
 		Dictionary<string, string> found = new Dictionary<string, string>();
 		foreach (System.Text.RegularExpressions.Match m in Regex.Matches(screen, "\n\\s*Tile \\[(\\w+)\\] @\\((-?\\d+),(-?\\d+)\\)"))
 		{
-			found[CellOf(m.Groups[2].Value, m.Groups[3].Value)] = m.Groups[1].Value;
+			found[Board.CellOf(m.Groups[2].Value, m.Groups[3].Value)] = m.Groups[1].Value;
 		}
 		return found;
 	}
@@ -177,7 +135,7 @@ public class ObstacleTests2
 		Dictionary<string, string> found = new Dictionary<string, string>();
 		foreach (System.Text.RegularExpressions.Match m in Regex.Matches(screen, "\n\\s*" + prefab + " @\\((-?\\d+),(-?\\d+)\\)\n\\s+Skeleton <(\\w*)>"))
 		{
-			found[CellOf(m.Groups[1].Value, m.Groups[2].Value)] = m.Groups[3].Value;
+			found[Board.CellOf(m.Groups[1].Value, m.Groups[2].Value)] = m.Groups[3].Value;
 		}
 		return found;
 	}
@@ -188,7 +146,7 @@ public class ObstacleTests2
 		Dictionary<string, string> found = new Dictionary<string, string>();
 		foreach (System.Text.RegularExpressions.Match m in Regex.Matches(screen, "\n\\s*" + kind + " @\\((-?\\d+),(-?\\d+)\\)\n\\s+\\w+ \\[(\\w*)\\]"))
 		{
-			found[CellOf(m.Groups[1].Value, m.Groups[2].Value)] = m.Groups[3].Value;
+			found[Board.CellOf(m.Groups[1].Value, m.Groups[2].Value)] = m.Groups[3].Value;
 		}
 		return found;
 	}
@@ -196,16 +154,5 @@ public class ObstacleTests2
 	private static int Score(string screen)
 	{
 		return int.Parse(Regex.Match(screen, "ScoreDisplay \"([\\d,]+)\"").Groups[1].Value.Replace(",", ""), CultureInfo.InvariantCulture);
-	}
-
-	/// <summary>The solve button's objectives: each lock's icon and the count left.</summary>
-	private static Dictionary<string, string> Objectives(string screen)
-	{
-		Dictionary<string, string> found = new Dictionary<string, string>();
-		foreach (System.Text.RegularExpressions.Match m in Regex.Matches(screen, "ObjectiveSprite \\[(\\w*)\\] @\\(-?\\d+,-?\\d+\\)\n\\s+Count \"(\\d+)\""))
-		{
-			found[m.Groups[1].Value] = m.Groups[2].Value;
-		}
-		return found;
 	}
 }
