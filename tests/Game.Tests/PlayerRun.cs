@@ -21,12 +21,14 @@ public class PlayerRun
 		Directory.CreateDirectory(DataFolder);
 	}
 
-	/// <summary>Runs the Player on the script (commands separated by newlines) and waits for it to quit.</summary>
-	public PlayerRun Run(string script, int timeoutSeconds = 240)
+	/// <summary>Runs the Player on the script (commands separated by newlines) and waits for it to quit; offline, in a
+	/// network namespace of its own with no network (unshare -rn).</summary>
+	public PlayerRun Run(string script, int timeoutSeconds = 240, bool offline = false)
 	{
 		string scriptFile = Path.Combine(DataFolder, "script.txt");
 		File.WriteAllText(scriptFile, script);
-		ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" \"" + scriptFile + "\"");
+		string player = "dotnet \"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" \"" + scriptFile + "\"";
+		ProcessStartInfo info = offline ? new ProcessStartInfo("unshare", "-rn " + player) : new ProcessStartInfo("dotnet", player.Substring("dotnet ".Length));
 		info.RedirectStandardOutput = true;
 		info.RedirectStandardError = true;
 		info.UseShellExecute = false;

@@ -69,6 +69,29 @@ public class TelemetryTests
 		Assert.True(Array.FindIndex(ga, e => e.StartsWith("progression Complete:")) < Array.FindIndex(ga, e => e.StartsWith("progression Fail:")));
 	}
 
+	[Fact]
+	public void EventsOfARunWithoutNetworkWaitInTheTelemetryFolderAndGoAtTheNextRun()
+	{
+		PlayerRun offline = new PlayerRun().Run(WinLevel1 + "click UI/LevelCompleteDialog/Content/ButtonsContainer/Map\nframes 400\nquit\n", offline: true);
+		string score = System.Text.RegularExpressions.Regex.Match(offline.Screen(0), "Score \"([0-9,]+)\"").Groups[1].Value.Replace(",", "");
+		Assert.NotEqual("", score);
+		Assert.Empty(Lines(offline, "[GameAnalytics] "));
+		Assert.DoesNotContain(Lines(offline, "[Facebook] app event "), e => e.StartsWith("level_win_event "));
+		string queue = System.IO.Path.Combine(offline.DataFolder, "Telemetry", "Events.bin");
+		Assert.True(System.IO.File.Exists(queue));
+
+		// The next run, with the network: the queue goes when the next level starts.
+		PlayerRun next = new PlayerRun(offline.DataFolder).Run("frames 600\ntap 320 568\nframes 100\n"
+			+ "click UI/PreGameDialog/MainContainer/ButtonPlay\nframes 300\nscreen\nquit\n");
+		Assert.Contains("MovesRemaining", next.Screen());
+		string[] ga = Lines(next, "[GameAnalytics] ");
+		Assert.Contains("design Move:BoardSettled:Valid:Normal 1", ga);
+		Assert.Contains(ga, e => e.StartsWith("progression Complete:First Steps:NoPowerups:"));
+		Assert.Contains("design TilesCleared(StarDustCount):Won:1001 " + score, ga);
+		Assert.Contains(Lines(next, "[Facebook] app event "), e => e.StartsWith("level_win_event ") && e.Contains("level_id=1001, score=" + score + ","));
+		Assert.False(System.IO.File.Exists(queue));
+	}
+
 	/// <summary>What a stand-in logged, in order, without its prefix.</summary>
 	private static string[] Lines(PlayerRun run, string prefix)
 	{

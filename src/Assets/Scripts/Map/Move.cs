@@ -1,3 +1,4 @@
+[System.Serializable]
 public class Move
 {
 	public GameTileType SelectedTile; //TYPE OF SELECTED TILE

@@ -1,6 +1,7 @@
 /// <summary>
 /// The player tried to buy a gem item in the store: what they came for, what they bought and the gems they hold.
 /// </summary>
+[System.Serializable]
 public class TelemetryBrowseGemItemEvent : TelemetryEvent
 {
 	public SpendPath Path;

@@ -1,6 +1,7 @@
 /// <summary>
 /// The player left the gem store: how long they browsed, what they came for, what they bought and the gems they hold.
 /// </summary>
+[System.Serializable]
 public class TelemetryBrowseStoreEvent : TelemetryEvent
 {
 	public float TimeSpent;

@@ -2,6 +2,7 @@
 /// One telemetry event. The TelemetryManager queues it under its category until the analytics handles send it.
 /// The subclasses carry the fields of their own kind of event.
 /// </summary>
+[System.Serializable]
 public class TelemetryEvent
 {
 	public TelemetryType TelemetryCategory;

@@ -1,6 +1,7 @@
 /// <summary>
 /// A quote was marked or unmarked as a favorite.
 /// </summary>
+[System.Serializable]
 public class TelemetryFavoriteQuoteEvent : TelemetryEvent
 {
 	public long QuoteId;

@@ -3,6 +3,7 @@ using System;
 /// <summary>
 /// The date the game was first launched on this device.
 /// </summary>
+[System.Serializable]
 public class TelemetryFirstLaunchDateEvent : TelemetryEvent
 {
 	public DateTime FirstLaunchDate;

@@ -1,6 +1,7 @@
 /// <summary>
 /// The player gained gems, and where from.
 /// </summary>
+[System.Serializable]
 public class TelemetryGainedGemEvent : TelemetryEvent
 {
 	public int GemAmount;

@@ -1,6 +1,7 @@
 /// <summary>
 /// The player was given a reward other than gems, and where from.
 /// </summary>
+[System.Serializable]
 public class TelemetryGainedRewardEvent : TelemetryEvent
 {
 	public RCRID RewardID;

@@ -1,6 +1,7 @@
 /// <summary>
 /// A letter was guessed while solving the level's quote.
 /// </summary>
+[System.Serializable]
 public class TelemetryGuessEvent : TelemetryEvent
 {
 	public LetterType Letter;

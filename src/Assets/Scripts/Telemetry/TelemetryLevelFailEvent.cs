@@ -4,6 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The level was lost or left: why, and the state of the current level session at the end.
 /// </summary>
+[System.Serializable]
 public class TelemetryLevelFailEvent : TelemetryEvent
 {
 	public FailType Fail;

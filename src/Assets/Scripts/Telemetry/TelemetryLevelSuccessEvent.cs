@@ -4,6 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The level was won: the level's results and the state of the current level session at the win.
 /// </summary>
+[System.Serializable]
 public class TelemetryLevelSuccessEvent : TelemetryEvent
 {
 	public long LevelID;

@@ -5,6 +5,8 @@ using System;
 using Facebook.Unity;
 
 using System.Linq;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 
 public static class TelemetryManager
 {
@@ -13,6 +15,7 @@ public static class TelemetryManager
 	private static Dictionary<TelemetryType,List<TelemetryEvent>> mEvents = new Dictionary<TelemetryType, List<TelemetryEvent>>();
 	private static List<string> mFirstPlayEvents = new List<string>();
 	private static string PATH { get { return Application.persistentDataPath + "/Telemetry/"; } }
+	private const string FILE_NAME = "Events.bin";
 	public static PlaySession CurrentSession;
 	public static GameSession CurrentGame;
 	static bool Active;
@@ -62,6 +65,7 @@ public static class TelemetryManager
 		{
 			mEvents.Add(val, new List<TelemetryEvent>());
 		}
+		LoadEvents();
 	}
 
 	static void InitializeFacebook()
@@ -437,6 +441,7 @@ public static class TelemetryManager
 	{
 		if ( !NetworkInterface.GetIsNetworkAvailable() )
 		{
+			SaveEvents();
 			return;
 		}
 
@@ -446,6 +451,51 @@ public static class TelemetryManager
 		foreach ( var key in mEvents.Keys )
 		{
 			mEvents[key].Clear();
+		}
+		if ( File.Exists(PATH + FILE_NAME) )
+		{
+			File.Delete(PATH + FILE_NAME);
+		}
+	}
+
+	// The events not yet sent wait in PATH while there is no network, and go with the next events sent, in this run or the next.
+	static void SaveEvents ()
+	{
+		try
+		{
+			Directory.CreateDirectory(PATH);
+			BinaryFormatter bf = new BinaryFormatter();
+			using (FileStream file = new FileStream(PATH + FILE_NAME, FileMode.Create))
+				bf.Serialize(file, mEvents);
+		}
+		catch ( Exception e )
+		{
+			Logger.Log("Telemetry save failure: " + e.Message, 2, LogTag.Default);
+		}
+	}
+
+	static void LoadEvents ()
+	{
+		if ( !File.Exists(PATH + FILE_NAME) )
+		{
+			return;
+		}
+
+		try
+		{
+			BinaryFormatter bf = new BinaryFormatter();
+			using (FileStream file = new FileStream(PATH + FILE_NAME, FileMode.Open))
+			{
+				var saved = (Dictionary<TelemetryType,List<TelemetryEvent>>) bf.Deserialize(file);
+				foreach ( var key in saved.Keys )
+				{
+					mEvents[key].AddRange(saved[key]);
+				}
+			}
+		}
+		catch ( Exception e )
+		{
+			Logger.Log("Telemetry load failure: " + e.Message, 2, LogTag.Default);
 		}
 	}
 }

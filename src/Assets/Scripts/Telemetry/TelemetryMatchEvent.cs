@@ -1,6 +1,7 @@
 /// <summary>
 /// A group of tiles was matched.
 /// </summary>
+[System.Serializable]
 public class TelemetryMatchEvent : TelemetryEvent
 {
 	public MatchGroup MatchData;

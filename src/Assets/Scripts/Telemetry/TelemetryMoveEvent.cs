@@ -1,6 +1,7 @@
 /// <summary>
 /// The player made a move (a swap), and whether a cascade was still running.
 /// </summary>
+[System.Serializable]
 public class TelemetryMoveEvent : TelemetryEvent
 {
 	public Move MoveData;

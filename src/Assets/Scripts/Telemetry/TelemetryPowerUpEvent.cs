@@ -1,6 +1,7 @@
 /// <summary>
 /// A power-up was used during the level.
 /// </summary>
+[System.Serializable]
 public class TelemetryPowerUpEvent : TelemetryEvent
 {
 	public PowerUpType Type;

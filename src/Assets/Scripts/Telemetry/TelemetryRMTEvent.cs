@@ -3,6 +3,7 @@ using System;
 /// <summary>
 /// A real-money purchase went through: the item, its price in US pennies and the player's purchase history.
 /// </summary>
+[System.Serializable]
 public class TelemetryRMTEvent : TelemetryEvent
 {
 	public StoreItem Item;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// A quote was shared: the platform, the quote, the level and theme it belongs to, and the player's share count.
 /// </summary>
+[System.Serializable]
 public class TelemetryShareQuoteEvent : TelemetryEvent
 {
 	public SocialPlatform Platform;

@@ -1,6 +1,7 @@
 /// <summary>
 /// The player tried to log in to a social platform, from where, and whether it worked.
 /// </summary>
+[System.Serializable]
 public class TelemetrySocialLoginEvent : TelemetryEvent
 {
 	public SocialPlatform Platform;

@@ -1,6 +1,7 @@
 /// <summary>
 /// Gems were spent on a store item, and on which level.
 /// </summary>
+[System.Serializable]
 public class TelemetrySpendGemEvent : TelemetryEvent
 {
 	public StoreItem Item;

@@ -1,6 +1,7 @@
 /// <summary>
 /// The quote browser was opened.
 /// </summary>
+[System.Serializable]
 public class TelemetryViewQuoteBrowserEvent : TelemetryEvent
 {
 	public TelemetryViewQuoteBrowserEvent ()

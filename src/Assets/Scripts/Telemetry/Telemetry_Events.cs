@@ -1,3 +1,4 @@
+[System.Serializable]
 public class TelemetryRewardTrackEvent : TelemetryEvent
 {
 	public int RewardTrack;
@@ -9,6 +10,7 @@ public class TelemetryRewardTrackEvent : TelemetryEvent
 	}
 }
 
+[System.Serializable]
 public class TelemetryDevBuildEvent : TelemetryEvent
 {
 	public bool IsDevBuild;
@@ -20,6 +22,7 @@ public class TelemetryDevBuildEvent : TelemetryEvent
 	}
 }
 
+[System.Serializable]
 public class TelemetryAllowNotificationsEvent : TelemetryEvent
 {
 	public string Token;
@@ -31,6 +34,7 @@ public class TelemetryAllowNotificationsEvent : TelemetryEvent
 	}
 }
 
+[System.Serializable]
 public class TelemetryNotificationOpenedEvent : TelemetryEvent
 {
 	public string Message;

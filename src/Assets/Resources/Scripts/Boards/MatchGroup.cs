@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 
+[System.Serializable]
 public class MatchGroup
 {
     public GameTileType Type;
@@ -30,6 +31,7 @@ public class MatchGroup
     }
 }
 
+[System.Serializable]
 public struct MatchAward
 {
     public MatchType MatchType;
