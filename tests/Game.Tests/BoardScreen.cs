@@ -60,6 +60,13 @@ public class BoardScreen
 		return cells;
 	}
 
+	/// <summary>The level's score on the HUD; 0 when none shows.</summary>
+	public static int Score(string screen)
+	{
+		System.Text.RegularExpressions.Match m = Regex.Match(screen, "ScoreDisplay \"(\\d+)\"");
+		return m.Success ? int.Parse(m.Groups[1].Value) : 0;
+	}
+
 	/// <summary>The solve button's objectives: each lock's icon and the count left.</summary>
 	public static Dictionary<string, string> Objectives(string screen)
 	{

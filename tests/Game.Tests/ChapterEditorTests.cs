@@ -53,7 +53,7 @@ public class ChapterEditorTests
 
 		string added = run.Screen(1);
 		Assert.Contains("AreaTitle \"Garden\"", added);
-		Assert.Equal(20, Count(added, "NameText \"Place Holder\""));
+		Assert.Equal(20, PlayerRun.Count(added, "NameText \"Place Holder\""));
 
 		string options = run.Screen(2);
 		Assert.Contains("LevelThumbnailOptionsDialog", options);
@@ -107,7 +107,7 @@ public class ChapterEditorTests
 		Assert.Contains("AreaTitle \"Forest\"", run.Screen(0));
 		string edited = run.Screen(1);
 		Assert.Contains("AreaTitle \"Chapter 1: Forest\"", edited);
-		Assert.Equal(2, Count(edited, "NameText \"Place Holder\""));
+		Assert.Equal(2, PlayerRun.Count(edited, "NameText \"Place Holder\""));
 		Assert.DoesNotContain("Fireflies", edited);
 		Assert.Contains("NameText \"COPY:Wild Flowers\"", edited);
 		Assert.Contains("Could not Delete Chapter. Remove All Levels First!", run.Log);
@@ -139,15 +139,5 @@ public class ChapterEditorTests
 	private static long Id(LevelsData data, string name)
 	{
 		return data.LevelsList.Single(delegate(LevelData l) { return l.Name == name; }).ID;
-	}
-
-	private static int Count(string text, string part)
-	{
-		int n = 0;
-		for (int i = text.IndexOf(part); i >= 0; i = text.IndexOf(part, i + 1))
-		{
-			n++;
-		}
-		return n;
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -60,7 +59,7 @@ public class CompleteTests
 			// A better score than any win of level 1 stands in the save: the next run shows it with the stars won
 			// above, and winning again (lower) keeps it. (The day's first start with a level won opens the day's gift
 			// in the menu panel: taken, the panel closed.)
-			EditSave(run, delegate { SaveUtils.SaveLevelResults(1001, 99999, 0); });
+			run.EditSave(delegate { SaveUtils.SaveLevelResults(1001, 99999, 0); });
 			run = new PlayerRun(run.DataFolder).Run("frames 900\nclick UI/RetentionTutorialDialog/Contents/Close\nframes 30\n"
 				+ "click UI/MenuPanelDialog/Content/ModulePanel/MP_RetentionModule/MainButton\nframes 60\n"
 				+ "click UI/MenuPanelDialog/Content/Handle\nframes 60\ntap 94 540\nframes 150\ntap 320 568\nframes 100\nscreen\n"
@@ -101,7 +100,7 @@ public class CompleteTests
 	{
 		// The first slice holds levels 1 and 2; level 2 is won already.
 		PlayerRun run = new PlayerRun().Run("frames 300\nquit\n");
-		EditSave(run, delegate { SaveUtils.SaveLevelResults(1002, 1000, 3); });
+		run.EditSave(delegate { SaveUtils.SaveLevelResults(1002, 1000, 3); });
 		run = new PlayerRun(run.DataFolder).Run(WinLevel1 + "frames 1300\n" + ToMap + "screen\n"
 			// the goal marker (the next slice's start, right of level 2): slide to it, select it
 			+ "tap 772 609\nframes 150\ntap 320 568\nframes 110\nscreen\nframes 340\nscreen\n"
@@ -158,16 +157,5 @@ public class CompleteTests
 	private static string X(string lines)
 	{
 		return Regex.Match(lines, "@\\((-?\\d+),").Groups[1].Value;
-	}
-
-	/// <summary>Changes the save that a run left (GameSave/Save01.rbd) with the game's own save code, before the next run.</summary>
-	private static void EditSave(PlayerRun run, Action edit)
-	{
-		run.SaveField("Player", "FirstLaunchDate");		// reads the run's save
-		edit();
-		using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(run.DataFolder, "GameSave", "Save01.rbd"))))
-		{
-			SaveLoadManager.Instance.GetSaveLoadFile().Save(writer);
-		}
 	}
 }

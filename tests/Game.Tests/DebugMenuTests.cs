@@ -36,7 +36,7 @@ public class DebugMenuTests
 
 		foreach (string booster in new[] { "PowerUpBreak", "PowerUpGuess", "PowerUpSwap", "PowerUpDrag", "PowerUpStar" })
 		{
-			Assert.Equal(5, Held(run, booster));
+			Assert.Equal(5, run.Held(booster));
 		}
 
 		// Clear Save Data (2): the next start is a fresh install's
@@ -70,16 +70,5 @@ public class DebugMenuTests
 		string level = run.Screen();
 		Assert.Contains("GameHUD", level);
 		Assert.Contains("MovesRemaining \"25\"", level);
-	}
-
-	/// <summary>The count of an inventory item in the run's save, where the game keeps it.</summary>
-	private static int Held(PlayerRun run, string item)
-	{
-		SaveLoadManager.SaveLoadField field = run.SaveField("Player", item);
-		if (SaveUtils.GetHasConvertedInventorySave())
-		{
-			field = SaveLoadManager.Instance.GetStaticSaveLoadFile().GetSaveLoadRecord("Player", false).GetSaveLoadField(item, false);
-		}
-		return field.Integer;
 	}
 }

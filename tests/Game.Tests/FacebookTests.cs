@@ -72,7 +72,7 @@ public class FacebookTests
 			Assert.Contains("ClientID \"CLIENT ID: " + device.Username + "\"", loggedOut);
 			Assert.Contains("ProfilePicture [Default1_large]", loggedOut);
 			Assert.DoesNotContain("FriendArea", loggedOut);
-			Assert.Equal(new[] { "POST /api/v1/logout/ 200", "POST /api/v1/login/ 200", "GET /api/v1/profile/ 200" }, Api().Skip(Api().Length - 3));
+			Assert.Equal(new[] { "POST /api/v1/logout/ 200", "POST /api/v1/login/ 200", "GET /api/v1/profile/ 200" }, PlayerRun.Api().Skip(PlayerRun.Api().Length - 3));
 			Assert.False(File.Exists(Path.Combine(run.DataFolder, "FacebookStandInLogin.txt")));
 			// The Facebook data forgets the profile and the friends, but not that the login's gems were given
 			FacebookManager.FacebookData data = FacebookData(run);
@@ -108,7 +108,7 @@ public class FacebookTests
 			GameServer.Account device = GameServer.Server.Accounts.Values.Single();
 			Assert.Null(device.FacebookID);
 			Assert.Contains("ClientID \"CLIENT ID: " + device.Username + "\"", settings);
-			Assert.Equal(new[] { "POST /api/v1/login/ 200" }, Api());
+			Assert.Equal(new[] { "POST /api/v1/login/ 200" }, PlayerRun.Api());
 			Assert.False(run.SaveField("Player", "CollectedFBReward").Boolean);
 		});
 	}
@@ -116,7 +116,7 @@ public class FacebookTests
 	[Fact]
 	public void WithoutTheGameServerTheSettingsOfferNoLogin()
 	{
-		string dead = DeadAddress();
+		string dead = PlayerRun.DeadAddress();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", dead);
 		Environment.SetEnvironmentVariable("GAME_CDN_URL", dead + "/");
 		try
@@ -147,16 +147,6 @@ public class FacebookTests
 		Assert.Equal("20002,20003", data.FriendsCSVList());
 	}
 
-	/// <summary>An address on this machine where nothing listens.</summary>
-	private static string DeadAddress()
-	{
-		System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		return "http://127.0.0.1:" + port;
-	}
-
 	/// <summary>The level marker of the level's number on the printed map: its lines, up to the next marker.</summary>
 	private static string Marker(string screen, int level)
 	{
@@ -182,11 +172,5 @@ public class FacebookTests
 		Environment.SetEnvironmentVariable("FACEBOOK_STANDIN_USER_NAME", name);
 		Environment.SetEnvironmentVariable("FACEBOOK_STANDIN_PICTURE_URL", new Uri(me).AbsoluteUri);
 		Environment.SetEnvironmentVariable("FACEBOOK_STANDIN_FRIENDS", string.Join(";", friends.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(delegate(string f) { return f + new Uri(me).AbsoluteUri; })));
-	}
-
-	/// <summary>The game server calls answered (but the leaderboards), in order.</summary>
-	private static string[] Api()
-	{
-		return GameServer.Server.Requests.Where(delegate(string r) { return r.Contains(" /api/") && !r.Contains("/leaderboard/"); }).ToArray();
 	}
 }

@@ -72,7 +72,7 @@ public class FailTests
 			Assert.Contains("MovesRemaining \"20\"", replay);
 
 			Assert.Equal(3, account.Gems);
-			Assert.Equal(4, Held(run, "Life"));
+			Assert.Equal(4, run.Held("Life"));
 		});
 	}
 
@@ -96,7 +96,7 @@ public class FailTests
 		PlayerRun later = new PlayerRun(killed.DataFolder).Run("frames 600\nscreen\nquit\n");
 		Assert.Contains("LivesCount \"5\"", later.Screen());
 		Assert.Contains("Timer \"FULL\"", later.Screen());
-		Assert.Equal(5, Held(later, "Life"));
+		Assert.Equal(5, later.Held("Life"));
 	}
 
 	[Fact]
@@ -121,7 +121,7 @@ public class FailTests
 			Assert.Contains("LivesCount \"5\"", bought);
 			Assert.Contains("GemsCount \"0\"", bought);
 			Assert.Equal(0, account.Gems);
-			Assert.Equal(5, Held(run, "Life"));
+			Assert.Equal(5, run.Held("Life"));
 		});
 	}
 
@@ -160,17 +160,5 @@ public class FailTests
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", run.DataFolder);
 		SaveUtils.SetLastTimeLifeEarned(SaveUtils.GetLastTimeLifeEarned().AddMinutes(minutes));
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", null);
-	}
-
-	/// <summary>The count of an inventory item in the run's save (the static save's "Player" record once the
-	/// inventory moved there).</summary>
-	private static int Held(PlayerRun run, string item)
-	{
-		SaveLoadManager.SaveLoadField field = run.SaveField("Player", item);
-		if (SaveUtils.GetHasConvertedInventorySave())
-		{
-			field = SaveLoadManager.Instance.GetStaticSaveLoadFile().GetSaveLoadRecord("Player", false).GetSaveLoadField(item, false);
-		}
-		return field.Integer;
 	}
 }

@@ -43,10 +43,10 @@ public class LevelEditorTests
 		Assert.Contains("LevelEditorMenu", opened);
 		Assert.Contains("Tile [Blue_Normal]", opened);		// the tile editor's choices
 		// a 9x9 board of random tiles, not played (and the tile editor's random tile button)
-		Assert.Equal(81 + 1, Count(opened, "Tile [Editor_RandomColor] @"));
+		Assert.Equal(81 + 1, PlayerRun.Count(opened, "Tile [Editor_RandomColor] @"));
 		Assert.DoesNotContain("LevelFailDialog", opened);
 		string painted = run.Screen(1);
-		Assert.Equal(58 + 1, Count(painted, "Tile [Editor_RandomColor] @"));		// 8x8, less three reds, two rocks, a hole
+		Assert.Equal(58 + 1, PlayerRun.Count(painted, "Tile [Editor_RandomColor] @"));		// 8x8, less three reds, two rocks, a hole
 		Assert.Contains("RockTile @(287,667)", painted);
 		Assert.Contains("BoardTabLabel \"BOARD\"", painted);
 		Assert.DoesNotContain("\n  Board (button)", painted);		// the board's parent is not the menu's tab
@@ -148,15 +148,5 @@ public class LevelEditorTests
 	private static LevelsData Shipped()
 	{
 		return DataManager.Instance.DecompressObject<LevelsData>(File.ReadAllBytes(Path.Combine(ShippedFolder(), "LevelsData.bytes")));
-	}
-
-	private static int Count(string text, string part)
-	{
-		int n = 0;
-		for (int i = text.IndexOf(part, StringComparison.Ordinal); i >= 0; i = text.IndexOf(part, i + 1, StringComparison.Ordinal))
-		{
-			n++;
-		}
-		return n;
 	}
 }

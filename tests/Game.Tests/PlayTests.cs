@@ -33,12 +33,12 @@ public class PlayTests
 
 		string noMatch = run.Screen(2);
 		Assert.Contains("MovesRemaining \"20\"", noMatch);
-		Assert.Equal(0, Score(noMatch));
+		Assert.Equal(0, BoardScreen.Score(noMatch));
 		Assert.Equal(before, Board(noMatch));
 
 		string match = run.Screen(3);
 		Assert.Contains("MovesRemaining \"19\"", match);
-		Assert.True(Score(match) > 0, "no score after the match");
+		Assert.True(BoardScreen.Score(match) > 0, "no score after the match");
 		Dictionary<string, string> after = Board(match);
 		// The three reds are gone and the tiles above them have fallen into their places; the swapped yellow stays.
 		Assert.Equal(new[] { "Purple_Normal", "Green_Normal", "Purple_Normal", "Yellow_Normal" }, Row(after, 4).Take(4));
@@ -100,11 +100,5 @@ public class PlayTests
 			cells[c] = board.TryGetValue(row + "," + c, out tile) ? tile : null;
 		}
 		return cells;
-	}
-
-	private static int Score(string screen)
-	{
-		System.Text.RegularExpressions.Match m = Regex.Match(screen, "ScoreDisplay \"(\\d+)\"");
-		return m.Success ? int.Parse(m.Groups[1].Value) : 0;
 	}
 }

@@ -1,6 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -75,6 +78,33 @@ public class PlayerRun
 		}
 	}
 
+	/// <summary>The game server calls answered (but the leaderboards), in order.</summary>
+	public static string[] Api()
+	{
+		return GameServer.Server.Requests.Where(delegate(string r) { return r.Contains(" /api/") && !r.Contains("/leaderboard/"); }).ToArray();
+	}
+
+	/// <summary>An address on this machine where nothing listens.</summary>
+	public static string DeadAddress()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		return "http://127.0.0.1:" + port;
+	}
+
+	/// <summary>How many times a part stands in a text (a screen, a file).</summary>
+	public static int Count(string text, string part)
+	{
+		int n = 0;
+		for (int i = text.IndexOf(part, StringComparison.Ordinal); i >= 0; i = text.IndexOf(part, i + 1, StringComparison.Ordinal))
+		{
+			n++;
+		}
+		return n;
+	}
+
 	/// <summary>A field of the save the run left (GameSave/Save01.rbd), read with the game's own SaveLoadManager; null
 	/// when the record or the field is not there.</summary>
 	public SaveLoadManager.SaveLoadField SaveField(string record, string field)
@@ -84,6 +114,30 @@ public class PlayerRun
 		SaveLoadManager.Instance.Parse();
 		SaveLoadManager.SaveLoadRecord r = SaveLoadManager.Instance.GetSaveLoadFile().GetSaveLoadRecord(record, false);
 		return r == null ? null : r.GetSaveLoadField(field, false);
+	}
+
+	/// <summary>The count of an inventory item in the run's save, where the game keeps it (the "Player" record of the
+	/// static save once the inventory moved there).</summary>
+	public int Held(string item)
+	{
+		SaveLoadManager.SaveLoadField field = SaveField("Player", item);
+		if (SaveUtils.GetHasConvertedInventorySave())
+		{
+			field = SaveLoadManager.Instance.GetStaticSaveLoadFile().GetSaveLoadRecord("Player", false).GetSaveLoadField(item, false);
+		}
+		return field.Integer;
+	}
+
+	/// <summary>Changes the save that the run left (GameSave/Save01.rbd) with the game's own save code and writes it
+	/// back as the game writes it, before the next run.</summary>
+	public void EditSave(Action edit)
+	{
+		SaveField("Player", "FirstLaunchDate");		// reads the run's save
+		edit();
+		using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(DataFolder, "GameSave", "Save01.rbd"))))
+		{
+			SaveLoadManager.Instance.GetSaveLoadFile().Save(writer);
+		}
 	}
 
 	/// <summary>The screen printed by the n-th `screen` command (0-based), or the last one.</summary>

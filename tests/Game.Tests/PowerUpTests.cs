@@ -78,7 +78,7 @@ public class PowerUpTests
 		Assert.Contains("MovesRemaining \"25\"", end);
 		foreach (string item in new[] { "PowerUpBreak", "PowerUpSwap", "PowerUpStar", "PowerUpDrag" })
 		{
-			Assert.Equal(4, Held(run, item));
+			Assert.Equal(4, run.Held(item));
 		}
 	}
 
@@ -113,7 +113,7 @@ public class PowerUpTests
 		string paused = run.Screen(3);
 		Assert.Contains("PowerSwapLeft \"5\"", paused);
 		Assert.Empty(Changed(board, Board(paused)));
-		Assert.Equal(5, Held(run, "PowerUpBreak"));
+		Assert.Equal(5, run.Held("PowerUpBreak"));
 	}
 
 	[Fact]
@@ -140,8 +140,8 @@ public class PowerUpTests
 			// The stars fell before the first move: the matches they made have scored.
 			string level = run.Screen(1);
 			Assert.Contains("GameHUD", level);
-			Assert.True(Score(level) > 0, "the stars made no match");
-			Assert.Equal(2, Held(run, "PGStar"));
+			Assert.True(BoardScreen.Score(level) > 0, "the stars made no match");
+			Assert.Equal(2, run.Held("PGStar"));
 			Assert.Equal(5, GameServer.Server.Accounts.Values.Single().Gems);
 		});
 	}
@@ -169,7 +169,7 @@ public class PowerUpTests
 			Assert.Single(Regex.Matches(run.Screen(1), "GuessState_right"));
 			Assert.Contains("SolvePowerHintLeft \"1\"", run.Screen(2));
 			Assert.Equal(2, Regex.Matches(run.Screen(2), "GuessState_right").Count);
-			Assert.Equal(1, Held(run, "SolvePowerUpHint"));
+			Assert.Equal(1, run.Held("SolvePowerUpHint"));
 		});
 	}
 
@@ -293,22 +293,5 @@ public class PowerUpTests
 	private static float Number(string s)
 	{
 		return float.Parse(s, CultureInfo.InvariantCulture);
-	}
-
-	private static int Score(string screen)
-	{
-		System.Text.RegularExpressions.Match m = Regex.Match(screen, "ScoreDisplay \"(\\d+)\"");
-		return m.Success ? int.Parse(m.Groups[1].Value) : 0;
-	}
-
-	/// <summary>The count of an inventory item in the run's save, where the game keeps it.</summary>
-	private static int Held(PlayerRun run, string item)
-	{
-		SaveLoadManager.SaveLoadField field = run.SaveField("Player", item);
-		if (SaveUtils.GetHasConvertedInventorySave())
-		{
-			field = SaveLoadManager.Instance.GetStaticSaveLoadFile().GetSaveLoadRecord("Player", false).GetSaveLoadField(item, false);
-		}
-		return field.Integer;
 	}
 }

@@ -24,7 +24,7 @@ public class RetentionTests
 			Assert.DoesNotContain("MP_RetentionModule", fresh.Screen());
 			// Level 1 won: its result in the save, its score on the server (as the game records a win).
 			GameServer.Server.Accounts.Values.Single().LevelScores["1"] = 1200;
-			EditSave(fresh, delegate { SaveUtils.SaveLevelResults(1001, 1200, 2); });
+			fresh.EditSave(delegate { SaveUtils.SaveLevelResults(1001, 1200, 2); });
 
 			// Day one: the gifts explained, the calendar open on today's gift, which opens to its reward.
 			PlayerRun day1 = new PlayerRun(fresh.DataFolder).Run("frames 900\nscreen\n"
@@ -39,64 +39,39 @@ public class RetentionTests
 			Assert.DoesNotContain("MainButton", day1.Screen(1));
 			Assert.DoesNotContain("! no active object", day1.Output);
 			Assert.Equal(0, day1.SaveField("Retention", "DayStreak").Integer);
-			Assert.Equal(1, Held(day1, "PowerUpBreak"));
+			Assert.Equal(1, day1.Held("PowerUpBreak"));
 			Assert.Contains("\"0\":{\"Goodies\":[{\"ID\":\"PowerUpBreak\",\"Quantity\":1}]}", Record(day1));
 
 			// The same day again: no second gift.
 			PlayerRun again = new PlayerRun(fresh.DataFolder).Run("frames 600\nscreen\nquit\n");
 			Assert.DoesNotContain("MP_RetentionModule", again.Screen());
-			Assert.Equal(1, Held(again, "PowerUpBreak"));
+			Assert.Equal(1, again.Held("PowerUpBreak"));
 
 			// A day later: day two, with day one's gift in the calendar's past.
-			EditSave(fresh, delegate { SaveUtils.AddDaysToDeviceMidnight(-1); });
+			fresh.EditSave(delegate { SaveUtils.AddDaysToDeviceMidnight(-1); });
 			PlayerRun day2 = new PlayerRun(fresh.DataFolder).Run("frames 600\n" + OpenGift + "screen\nquit\n");
 			Assert.DoesNotContain("RetentionTutorialDialog", day2.Screen());
 			Assert.Contains("RET_OldRewardModule", day2.Screen());
 			Assert.Contains("DayText \"DAY 2\"", day2.Screen());
 			Assert.Equal(1, day2.SaveField("Retention", "DayStreak").Integer);
-			Assert.Equal(2, Held(day2, "PowerUpBreak"));
+			Assert.Equal(2, day2.Held("PowerUpBreak"));
 			Assert.Contains("\"1\":{\"Goodies\"", Record(day2));
 
 			// Two days after that: the streak is lost, back to day one.
-			EditSave(fresh, delegate { SaveUtils.AddDaysToDeviceMidnight(-2); });
+			fresh.EditSave(delegate { SaveUtils.AddDaysToDeviceMidnight(-2); });
 			PlayerRun lost = new PlayerRun(fresh.DataFolder).Run("frames 600\nscreen\nquit\n");
 			Assert.Contains("Title \"STREAK LOST\"", lost.Screen());
 			Assert.Contains("DayText \"DAY 1\"", lost.Screen());
 			Assert.DoesNotContain("RET_OldRewardModule", lost.Screen());
 			Assert.Equal(0, lost.SaveField("Retention", "DayStreak").Integer);
-			Assert.Equal(3, Held(lost, "PowerUpBreak"));
+			Assert.Equal(3, lost.Held("PowerUpBreak"));
 			Assert.DoesNotContain("\"1\":", Record(lost));
 		});
-	}
-
-	/// <summary>Changes the run's save with the game's own calls and writes it back as the game writes it.</summary>
-	private static void EditSave(PlayerRun run, Action edit)
-	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", run.DataFolder);
-		SaveLoadManager.Instance.Initialize();
-		SaveLoadManager.Instance.Parse();
-		edit();
-		using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(run.DataFolder, "GameSave", "Save01.rbd"))))
-		{
-			SaveLoadManager.Instance.GetSaveLoadFile().Save(writer);
-		}
 	}
 
 	/// <summary>The retention record the run left (what RetentionManager gave, by day streak).</summary>
 	private static string Record(PlayerRun run)
 	{
 		return File.ReadAllText(Path.Combine(run.DataFolder, "GameData", "RetentionRecordData.txt"));
-	}
-
-	/// <summary>The count of an inventory item in the run's save (the static save's "Player" record once the
-	/// inventory moved there).</summary>
-	private static int Held(PlayerRun run, string item)
-	{
-		SaveLoadManager.SaveLoadField field = run.SaveField("Player", item);
-		if (SaveUtils.GetHasConvertedInventorySave())
-		{
-			field = SaveLoadManager.Instance.GetStaticSaveLoadFile().GetSaveLoadRecord("Player", false).GetSaveLoadField(item, false);
-		}
-		return field.Integer;
 	}
 }

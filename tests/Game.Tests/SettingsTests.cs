@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -143,18 +142,7 @@ public class SettingsTests
 	/// them.</summary>
 	private static void Won(PlayerRun run, int number, long id)
 	{
-		EditSave(run, delegate { SaveUtils.SaveLevelResults(id, 1000, 3); });
+		run.EditSave(delegate { SaveUtils.SaveLevelResults(id, 1000, 3); });
 		GameServer.Server.Accounts.Values.Single().LevelScores[number.ToString()] = 1000;
-	}
-
-	/// <summary>Changes the save that a run left (GameSave/Save01.rbd) with the game's own save code, before the next run.</summary>
-	private static void EditSave(PlayerRun run, Action edit)
-	{
-		run.SaveField("Player", "FirstLaunchDate");		// reads the run's save
-		edit();
-		using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(run.DataFolder, "GameSave", "Save01.rbd"))))
-		{
-			SaveLoadManager.Instance.GetSaveLoadFile().Save(writer);
-		}
 	}
 }

@@ -47,8 +47,8 @@ public class StoreTests
 			Assert.True(bought.Accepted);
 			Assert.Equal(12, bought.ItemID);
 			Assert.Equal(5, account.Gems);
-			Assert.Equal(5, Held(run, "Gem"));
-			Assert.Equal(3, Held(run, "PowerUpDrag"));
+			Assert.Equal(5, run.Held("Gem"));
+			Assert.Equal(3, run.Held("PowerUpDrag"));
 		});
 	}
 
@@ -93,18 +93,6 @@ public class StoreTests
 				Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", null);
 			}
 		});
-	}
-
-	/// <summary>The count of an inventory item in the run's save, where the game keeps it (the "Player" record of the
-	/// static save once the inventory moved there).</summary>
-	private static int Held(PlayerRun run, string item)
-	{
-		SaveLoadManager.SaveLoadField field = run.SaveField("Player", item);
-		if (SaveUtils.GetHasConvertedInventorySave())
-		{
-			field = SaveLoadManager.Instance.GetStaticSaveLoadFile().GetSaveLoadRecord("Player", false).GetSaveLoadField(item, false);
-		}
-		return field.Integer;
 	}
 
 	/// <summary>Runs frames here until the condition holds (at most maxFrames), leaving real time between them for the

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using Xunit;
 
@@ -41,14 +39,14 @@ public class SyncTests
 			int score = first.SaveField("1001_Results", "Score").Integer;
 			Assert.True(score > 0);
 			Assert.Equal(score, account.LevelScores["1"]);
-			Assert.Equal(new[] { "POST /api/v1/login/ 200", "PUT /api/v1/profile/ 200" }, Api());
+			Assert.Equal(new[] { "POST /api/v1/login/ 200", "PUT /api/v1/profile/ 200" }, PlayerRun.Api());
 
 			// The save goes (the device's account id stays): the next start logs in, gets the profile and the score.
 			File.Delete(Path.Combine(first.DataFolder, "GameSave", "Save01.rbd"));
 			File.Delete(Path.Combine(first.DataFolder, "GameSave", "StaticSaveData.rbd"));
 			GameServer.Server.Requests.Clear();
 			PlayerRun second = new PlayerRun(first.DataFolder).Run("frames 600\nscreen\nquit\n");
-			Assert.Equal(new[] { "POST /api/v1/login/ 200", "GET /api/v1/profile/ 200" }, Api());
+			Assert.Equal(new[] { "POST /api/v1/login/ 200", "GET /api/v1/profile/ 200" }, PlayerRun.Api());
 			Assert.Single(GameServer.Server.Accounts);
 			Assert.Equal(score, second.SaveField("1001_Results", "Score").Integer);
 			Assert.Contains("Star1 [LevelMarker_Star]", second.Screen());
@@ -66,8 +64,8 @@ public class SyncTests
 
 			// Nothing answers at the server's address: the game starts, the level is won, the result waits.
 			string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", DeadAddress());
-			Environment.SetEnvironmentVariable("GAME_CDN_URL", DeadAddress() + "/");
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", PlayerRun.DeadAddress());
+			Environment.SetEnvironmentVariable("GAME_CDN_URL", PlayerRun.DeadAddress() + "/");
 			PlayerRun offline = new PlayerRun(first.DataFolder).Run(Win());
 			Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
 			Environment.SetEnvironmentVariable("GAME_CDN_URL", url + "/");
@@ -95,7 +93,7 @@ public class SyncTests
 			GameServer.Account account = GameServer.Server.Accounts.Values.Single();
 			account.LevelScores["1"] = 500;
 			account.LevelScores["2"] = 4000;
-			EditSave(first, delegate { SaveUtils.SaveLevelResults(1001, 6000, 2); });
+			first.EditSave(delegate { SaveUtils.SaveLevelResults(1001, 6000, 2); });
 
 			PlayerRun run = new PlayerRun(first.DataFolder).Run("frames 600\nquit\n");
 			Assert.Equal(6000, account.LevelScores["1"]);
@@ -103,34 +101,5 @@ public class SyncTests
 			Assert.Equal(6000, run.SaveField("1001_Results", "Score").Integer);
 			Assert.Equal(4000, run.SaveField("1002_Results", "Score").Integer);
 		});
-	}
-
-	/// <summary>The game server calls answered (but the data files and the leaderboards), in order.</summary>
-	private static string[] Api()
-	{
-		return GameServer.Server.Requests.Where(delegate(string r) { return r.Contains(" /api/") && !r.Contains("/leaderboard/"); }).ToArray();
-	}
-
-	/// <summary>An address on this machine where nothing listens.</summary>
-	private static string DeadAddress()
-	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		return "http://127.0.0.1:" + port;
-	}
-
-	/// <summary>Changes the run's save with the game's own calls and writes it back as the game writes it.</summary>
-	private static void EditSave(PlayerRun run, Action edit)
-	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", run.DataFolder);
-		SaveLoadManager.Instance.Initialize();
-		SaveLoadManager.Instance.Parse();
-		edit();
-		using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(run.DataFolder, "GameSave", "Save01.rbd"))))
-		{
-			SaveLoadManager.Instance.GetSaveLoadFile().Save(writer);
-		}
 	}
 }
