@@ -18,6 +18,7 @@
 // src/Assets/Resources/Data/LevelsData.bytes`.
 // It starts the game server and data CDN stand-in (stubs/GameServer) with the files of GAME_SERVER_DATA (default: the
 // shipped data, src/Assets/Resources/Data), and points the game at it unless GAME_SERVER_URL / GAME_CDN_URL are set.
+// The stand-in keeps its accounts in GAME_SERVER_STATE (default: GameServer.json in the save folder) between starts.
 using System;
 using System.Globalization;
 using System.IO;
@@ -35,6 +36,7 @@ public static class Program
 		}
 		TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
 		int sleep = int.Parse(Environment.GetEnvironmentVariable("PLAYER_FRAME_SLEEP_MS") ?? "1");
+		Environment.SetEnvironmentVariable("GAME_SERVER_STATE", Environment.GetEnvironmentVariable("GAME_SERVER_STATE") ?? Path.Combine(Application.persistentDataPath, "GameServer.json"));
 		string server = GameServer.Server.Start(Environment.GetEnvironmentVariable("GAME_SERVER_DATA") ?? Path.Combine(Application.dataPath, "Resources", "Data"));
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? server);
 		Environment.SetEnvironmentVariable("GAME_CDN_URL", Environment.GetEnvironmentVariable("GAME_CDN_URL") ?? server + "/");

@@ -1,6 +1,8 @@
 // Stand-in for the game server's records (see Server.cs): an account with its profile, and a purchase that reached the
-// server with what became of it. The server keeps them in memory, in Server.Accounts and Server.Purchases.
+// server with what became of it. The server keeps them in memory, in Server.Accounts and Server.Purchases (and in its
+// GAME_SERVER_STATE file, as JSON with these fields' names).
 using System.Collections.Generic;
+using Newtonsoft.Json;
 
 namespace GameServer
 {
@@ -36,6 +38,7 @@ namespace GameServer
 		}
 
 		/// <summary>The highest level with a score, or 0.</summary>
+		[JsonIgnore]
 		public int MaxLevel
 		{
 			get

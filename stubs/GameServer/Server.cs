@@ -1,6 +1,8 @@
 // Stand-in for the game's REST game server (REST.Restful's sURL) and its data CDN (Globals.URL): a small HTTP server
 // on 127.0.0.1 that the Player and the tests start (Start(dataFolder) gives its base URL; Stop ends it). It keeps its
-// accounts, sessions, profiles, level scores and purchases in memory, and answers as the app's client expects:
+// accounts, sessions, profiles, level scores and purchases in memory; where the setting GAME_SERVER_STATE names a file,
+// it keeps the accounts and purchases there too (plain JSON, written after each call) and reads them back at Start.
+// It answers as the app's client expects:
 //   POST /api/v1/login/      form username, registering, access_token, migrate_from, friends_list, platform. Finds the
 //                            account by its username (the device id, or the Facebook id), makes a device account when
 //                            registering without a username, or a Facebook account when registering with an access
@@ -90,6 +92,7 @@ namespace GameServer
 		private static HttpListener sListener;
 		private static string sDataFolder;
 		private static string sURL;
+		private static string sStateFile;
 
 		/// <summary>The base URL while it runs ("http://127.0.0.1:PORT"), else null.</summary>
 		public static string URL
@@ -114,6 +117,17 @@ namespace GameServer
 				Requests.Clear();
 				sSessions.Clear();
 				sRedeemed.Clear();
+				sStateFile = Environment.GetEnvironmentVariable("GAME_SERVER_STATE");
+				if (sStateFile != null && File.Exists(sStateFile))
+				{
+					JObject state = JObject.Parse(File.ReadAllText(sStateFile));
+					foreach (Account account in state["Accounts"].ToObject<List<Account>>())
+					{
+						Accounts[account.Username] = account;
+					}
+					Purchases.AddRange(state["Purchases"].ToObject<List<Purchase>>());
+					sRedeemed.UnionWith(state["Redeemed"].ToObject<List<string>>());
+				}
 			}
 			sDataFolder = Path.GetFullPath(dataFolder);
 			Directory.CreateDirectory(sDataFolder);
@@ -181,6 +195,14 @@ namespace GameServer
 					lock (sLock)
 					{
 						reply = Api(request, path, body);
+						if (sStateFile != null)
+						{
+							JObject state = new JObject();
+							state["Accounts"] = JArray.FromObject(Accounts.Values);
+							state["Purchases"] = JArray.FromObject(Purchases);
+							state["Redeemed"] = JArray.FromObject(sRedeemed);
+							File.WriteAllText(sStateFile, state.ToString());
+						}
 					}
 				}
 				else if (request.HttpMethod == "GET")

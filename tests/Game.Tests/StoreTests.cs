@@ -1,13 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
 /// <summary>
-/// Job: the store, gems and purchases. The gems live on the game server; the tests host its stand-in themselves, so
-/// that an account keeps its gems from one run to the next.
+/// Job: the store, gems and purchases. The gems live on the game server, whose stand-in keeps its accounts from one
+/// start to the next.
 /// </summary>
 public class StoreTests
 {
@@ -18,38 +19,40 @@ public class StoreTests
 	[Fact]
 	public void ThePlayerBuysABoosterWithGemsButNotGemsWithMoney()
 	{
-		PlayerRun.WithServer(delegate
-		{
-			PlayerRun first = new PlayerRun().Run("frames 900\nquit\n");
-			GameServer.Account account = GameServer.Server.Accounts.Values.Single();
-			account.Gems = 15;		// the server's record; the next start fetches it with the profile
+		// The server stand-in of each start keeps its accounts in the save folder's GameServer.json: the tester gives the
+		// first start's account 15 gems there, and the next start logs in to it and fetches them with the profile.
+		PlayerRun first = new PlayerRun().Run("frames 900\nquit\n");
+		string file = Path.Combine(first.DataFolder, "GameServer.json");
+		JObject state = JObject.Parse(File.ReadAllText(file));
+		state["Accounts"][0]["Gems"] = 15;
+		File.WriteAllText(file, state.ToString());
 
-			PlayerRun run = new PlayerRun(first.DataFolder).Run("frames 600\nscreen\n"
-				// the full list's first row: the drag booster, 10 gems
-				+ OpenShop + Expand + BuyFirstRow + "screen\n"
-				+ "click UI/PurchaseReviewDialog/Contents/ButtonOK\nframes 60\nscreen\n"
-				// again, with 5 gems: refused, the shop offers gems
-				+ OpenShop + Expand + BuyFirstRow + "screen\n"
-				// the first row is now a gem pack, sold for money
-				+ BuyFirstRow + "screen\n"
-				// closing the shop brings the map's HUD back
-				+ "click UI/PurchaseErrorDialog/Contents/Close\nframes 60\nclick UI/ShopDialog/ExitButton\nframes 60\nscreen\nquit\n");
+		PlayerRun run = new PlayerRun(first.DataFolder).Run("frames 600\nscreen\n"
+			// the full list's first row: the drag booster, 10 gems
+			+ OpenShop + Expand + BuyFirstRow + "screen\n"
+			+ "click UI/PurchaseReviewDialog/Contents/ButtonOK\nframes 60\nscreen\n"
+			// again, with 5 gems: refused, the shop offers gems
+			+ OpenShop + Expand + BuyFirstRow + "screen\n"
+			// the first row is now a gem pack, sold for money
+			+ BuyFirstRow + "screen\n"
+			// closing the shop brings the map's HUD back
+			+ "click UI/PurchaseErrorDialog/Contents/Close\nframes 60\nclick UI/ShopDialog/ExitButton\nframes 60\nscreen\nquit\n");
 
-			Assert.Contains("GemsCount \"15\"", run.Screen(0));
-			Assert.Contains("DisplayedItemName \"DRAG A TILE ANYWHERE.\"", run.Screen(1));
-			Assert.Contains("GemsCount \"5\"", run.Screen(2));
-			Assert.Contains("Title \"Handful of Gems\"", run.Screen(3));
-			Assert.DoesNotContain("PurchaseWaitDialog", run.Screen(3));
-			Assert.Contains("Details \"Your payment was declined.\"", run.Screen(4));
-			Assert.Contains("GemsCount \"5\"", run.Screen(5));
+		Assert.Contains("GemsCount \"15\"", run.Screen(0));
+		Assert.Contains("DisplayedItemName \"DRAG A TILE ANYWHERE.\"", run.Screen(1));
+		Assert.Contains("GemsCount \"5\"", run.Screen(2));
+		Assert.Contains("Title \"Handful of Gems\"", run.Screen(3));
+		Assert.DoesNotContain("PurchaseWaitDialog", run.Screen(3));
+		Assert.Contains("Details \"Your payment was declined.\"", run.Screen(4));
+		Assert.Contains("GemsCount \"5\"", run.Screen(5));
 
-			GameServer.Purchase bought = GameServer.Server.Purchases.Single();
-			Assert.True(bought.Accepted);
-			Assert.Equal(12, bought.ItemID);
-			Assert.Equal(5, account.Gems);
-			Assert.Equal(5, run.Held("Gem"));
-			Assert.Equal(3, run.Held("PowerUpDrag"));
-		});
+		state = JObject.Parse(File.ReadAllText(file));
+		JToken bought = state["Purchases"].Single();
+		Assert.True((bool)bought["Accepted"]);
+		Assert.Equal(12, (int)bought["ItemID"]);
+		Assert.Equal(5, (int)state["Accounts"].Single()["Gems"]);
+		Assert.Equal(5, run.Held("Gem"));
+		Assert.Equal(3, run.Held("PowerUpDrag"));
 	}
 
 	/// <summary>
