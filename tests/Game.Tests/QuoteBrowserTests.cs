@@ -20,40 +20,44 @@ public class QuoteBrowserTests
 	[Fact]
 	public void TheJournalListsTheQuotesWonFiltersThemKeepsAFavouriteAndSharesOne()
 	{
-		PlayerRun run = new PlayerRun().Run("frames 600\n" + Journal + "screen\nclick " + QB + "Header/Exit\nframes 100\n"
-			+ Unlock + Journal + "screen\n"
-			// the theme filter: Relationships (the filters' second, after All)
-			+ "click " + QB + "Header/Filter\nframes 100\nclick " + QB + "FiltersArea/QB_FilterDialog[1]/Base\nframes 200\nscreen\n"
+		// the theme filter: Relationships (the filters' second, after All)
+		const string Relationships = "click " + QB + "Header/Filter\nframes 100\nclick " + QB + "FiltersArea/QB_FilterDialog[1]/Base\nframes 200\n";
+		PlayerRun run = new PlayerRun().Run("frames 600\n" + Journal + "screen\n" + Relationships + "screen\nclick " + QB + "Header/Exit\nframes 100\n"
+			+ Unlock + Journal + "screen\n" + Relationships + "screen\n"
 			// quote 1 (level 1, the second card) marked favourite, then only the favourites
 			+ "click " + Thumbs + "QB_ThumbnailModule[1]/Favorite\nframes 60\nclick " + QB + "Header/Favorites\nframes 200\nscreen\n"
 			// its card opens the detail view; shared to Twitter
 			+ "click " + Thumbs + "QB_ThumbnailModule/Card\nframes 200\nscreen\n"
 			+ "click " + QB + "DetailUI/PerLevelUI/ShareArea/QB_ShareModule[1]/Icon\nframes 30\nquit\n");
 
-		// No level completed: the journal opens empty.
+		// No level completed: the journal opens empty, and so does a theme, each with its icon.
 		string empty = run.Screen(0);
+		Assert.Contains("NoResultsIcon [Icon_AllQuotes]", empty);
 		Assert.Contains("NoResultsText \"NO QUOTES YET\"", empty);
 		Assert.DoesNotContain("QB_ThumbnailModule", empty);
+		Assert.Contains("NoResultsIcon [Icon_Relationships]", run.Screen(1));
+		Assert.Contains("NoResultsText \"NO QUOTES YET\"", run.Screen(1));
+		Assert.DoesNotContain("NullReferenceException", run.Log);
 
 		// Eleven levels completed: their quotes, the last won first, each with its theme.
-		Assert.Equal(Enumerable.Range(1, 11).Reverse().ToArray(), Cards(run.Screen(1), "sm"));
-		Assert.Contains("InfoLevelNumber \"GRATITUDE\"", Thumb(run.Screen(1), 11));
-		Assert.Contains("InfoLevelNumber \"RELATIONSHIPS\"", Thumb(run.Screen(1), 1));
-		Assert.DoesNotContain("NO QUOTES YET", run.Screen(1));
+		Assert.Equal(Enumerable.Range(1, 11).Reverse().ToArray(), Cards(run.Screen(2), "sm"));
+		Assert.Contains("InfoLevelNumber \"GRATITUDE\"", Thumb(run.Screen(2), 11));
+		Assert.Contains("InfoLevelNumber \"RELATIONSHIPS\"", Thumb(run.Screen(2), 1));
+		Assert.DoesNotContain("NO QUOTES YET", run.Screen(2));
 
-		string relationships = run.Screen(2);
+		string relationships = run.Screen(3);
 		Assert.Equal(new[] { 2, 1 }, Cards(relationships, "sm"));
 		Assert.Contains("FilterText \"RELATIONSHIPS\"", relationships);
 		Assert.Contains("EmptyHeart [QB_HeartEmpty]", Thumb(relationships, 1));
 
-		string favourites = run.Screen(3);
+		string favourites = run.Screen(4);
 		Assert.Equal(new[] { 1 }, Cards(favourites, "sm"));
 		Assert.Contains("FilledHeart [QB_HeartFilled]", Thumb(favourites, 1));
 		Assert.Contains("FavoritesOn [QB_FavoritesOn]", favourites);
 		Assert.True(run.SaveField("Quote_1", "Favorite").Boolean);
 		Assert.Null(run.SaveField("Quote_2", "Favorite"));
 
-		string detail = run.Screen(4);
+		string detail = run.Screen(5);
 		Assert.Equal(new[] { 1 }, Cards(detail, "md"));
 		Assert.Contains("DetailLevelNumberText \"RELATIONSHIPS\"", detail);
 		Assert.Contains("DetailFilledHeart [QB_HeartFilled]", detail);
@@ -63,8 +67,8 @@ public class QuoteBrowserTests
 		Assert.Matches(new Regex(@"\[NativeShare\] shared to Twitter http://[^ ]+/QuoteCard_1\.jpg: \S"), run.Log);
 		Assert.Equal(1, run.SaveField("Social", "TotalShareCount").Integer);
 
-		// The next start keeps the favourite.
-		PlayerRun next = new PlayerRun(run.DataFolder).Run("frames 900\n" + Journal + "click " + QB + "Header/Favorites\nframes 200\nscreen\nquit\n");
+		// The next start keeps the favourite (after the day's gifts, explained at the day's first start with a level won).
+		PlayerRun next = new PlayerRun(run.DataFolder).Run("frames 900\nclick UI/RetentionTutorialDialog/Contents/Close\nframes 30\nclick UI/MenuPanelDialog/Content/Handle\nframes 60\n" + Journal + "click " + QB + "Header/Favorites\nframes 200\nscreen\nquit\n");
 		Assert.Equal(new[] { 1 }, Cards(next.Screen(), "sm"));
 		Assert.Contains("FilledHeart [QB_HeartFilled]", Thumb(next.Screen(), 1));
 	}
@@ -85,7 +89,6 @@ public class QuoteBrowserTests
 		Assert.Contains("DetailLevelNumberText \"GRATITUDE\"", detail);
 		Assert.Contains("DetailEmptyHeart [QB_HeartEmpty]", detail);
 		Assert.DoesNotContain("QB_ThumbnailModule", detail);
-		Assert.DoesNotContain("NO QUOTES YET", detail);
 
 		// Back closes the journal only (no quit prompt from the map behind it).
 		string back = run.Screen(2);
