@@ -14,11 +14,11 @@ public class CompleteTests
 	private const string Letters = "UI/SolveHUD/Content/LettersParent/";
 	// From the pre-game dialog of level 1: play (the first time its tutorial is skipped), open the solve panel and
 	// pick the quote's letters; the last pick wins.
-	private static readonly string PlayAndSolve = "click UI/PreGameDialog/MainContainer/ButtonPlay\nframes 300\n"
+	internal static readonly string PlayAndSolve = "click UI/PreGameDialog/MainContainer/ButtonPlay\nframes 300\n"
 		+ "click Tutorials/UICanvas/TutorialSkipDialog/Content/Skip\nframes 30\ntap 320 755\nframes 100\n"
 		+ string.Concat("LOVEISKND".Select(c => "click " + Letters + "Letter" + c + "ButtonModule\nframes 60\n"));
 	// A fresh install rests on the chapter's intro marker: the first tap slides to level 1, the second opens it.
-	private static readonly string WinLevel1 = "frames 600\ntap 320 568\nframes 100\ntap 320 568\nframes 100\n" + PlayAndSolve;
+	internal static readonly string WinLevel1 = "frames 600\ntap 320 568\nframes 100\ntap 320 568\nframes 100\n" + PlayAndSolve;
 	private const string ToMap = "click UI/LevelCompleteDialog/Content/ButtonsContainer/Map\nframes 600\n";
 
 	[Fact]
@@ -146,7 +146,7 @@ public class CompleteTests
 	}
 
 	/// <summary>The lines of a level marker of the map (the marker with that number).</summary>
-	private static string Marker(string screen, string number)
+	internal static string Marker(string screen, string number)
 	{
 		System.Text.RegularExpressions.Match m = Regex.Match(screen, "\n( +)LevelMarkerNew [^\n]*\n(\\1  [^\n]*\n)*?\\1    LevelNumber \"" + number + "\"[^\n]*\n(\\1    [^\n]*\n)*");
 		Assert.True(m.Success, "no marker " + number);

@@ -71,4 +71,34 @@ public class DebugMenuTests
 		Assert.Contains("GameHUD", level);
 		Assert.Contains("MovesRemaining \"25\"", level);
 	}
+
+	[Fact]
+	public void CompleteCurrentLevelCompletesTheLevelPlayedOrOnTheMapTheLevelThePlayerStandsOn()
+	{
+		// Level 1 given up: at its fail dialog (the level stopped) the menu completes the level played; back on the map the
+		// player stands at level 2, which the menu completes there (the menu shows Complete Current Level only there).
+		const string Complete = "click DebugMainMenu/MainPanel/LevelSelect/CompleteCurrentLevel\nframes 30\nclick DebugMainMenu/ExitButton\nframes 60\n";
+		PlayerRun run = new PlayerRun().Run(FailTests.ToLevel + FailTests.Sweeps(2) + "frames 300\nclick UI/LevelContinueDialog/Panel/GiveUpButton\nframes 200\n"
+			+ OpenMenu + Complete + "click UI/LevelFailDialog/Content/Map\nframes 600\nscreen\n" + OpenMenu + Complete + "frames 300\nscreen\nquit\n");
+
+		string map = run.Screen(0);
+		Assert.Contains("Star3 [LevelMarker_Star]", CompleteTests.Marker(map, "1"));
+		Assert.DoesNotContain("Star1 [", CompleteTests.Marker(map, "2"));
+		Assert.DoesNotContain("Lock [", CompleteTests.Marker(map, "2"));
+		Assert.Contains("Lock [", CompleteTests.Marker(map, "3"));
+		Assert.Contains("Star3 [LevelMarker_Star]", CompleteTests.Marker(run.Screen(1), "2"));
+		Assert.Contains("SliceCompleteDialog", run.Screen(1));		// level 2 ends the first slice
+		Assert.InRange(run.SaveField("1002_Results", "Score").Integer, 100000, 300000);
+	}
+
+	[Fact]
+	public void ResetAchievementsStartsTheirProgressAgainFromNothing()
+	{
+		// Level 1 won reports its solved quote's achievement; won again it is complete and not reported again, unless the
+		// menu's Reset Achievements (12 on the map) came between.
+		PlayerRun run = new PlayerRun().Run(CompleteTests.WinLevel1 + "frames 1300\nclick UI/LevelCompleteDialog/Content/ButtonsContainer/Replay\nframes 300\n"
+			+ OpenMenu + Slot + "12\nframes 30\nclick DebugMainMenu/ExitButton\nframes 60\n" + CompleteTests.PlayAndSolve + "frames 300\nquit\n");
+
+		Assert.Equal(2, PlayerRun.Count(run.Log, "[GooglePlayGames] achievement YOUR_SOLVE_ACHIEVEMENT_ID 100%"));
+	}
 }

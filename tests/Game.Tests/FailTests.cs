@@ -12,7 +12,7 @@ using Xunit;
 public class FailTests
 {
 	// From a fresh install: the map's first level, its pre-game dialog, play, and the tutorial skipped.
-	private const string ToLevel = "frames 600\ntap 320 568\nframes 100\ntap 320 568\nframes 100\n"
+	internal const string ToLevel = "frames 600\ntap 320 568\nframes 100\ntap 320 568\nframes 100\n"
 		+ "click UI/PreGameDialog/MainContainer/ButtonPlay\nframes 300\nclick Tutorials/UICanvas/TutorialSkipDialog/Content/Skip\nframes 30\n";
 	private const string Continue = "click UI/LevelContinueDialog/Panel/ContinueButton/ButtonArea/PurchaseButtonModule/ButtonBorder\n";
 
@@ -128,7 +128,7 @@ public class FailTests
 	/// <summary>Swipes every pair of neighbouring tiles of the 7x7 board, columns then rows, n times: each swap that
 	/// matches costs a move, the others swap back. (Collecting every letter of the quote wins the level; in this order
 	/// level 1's 25 moves leave some uncollected.)</summary>
-	private static string Sweeps(int n)
+	internal static string Sweeps(int n)
 	{
 		int[] xs = { 121, 187, 254, 320, 386, 453, 519 };
 		int[] ys = { 617, 551, 485, 418, 352, 286, 220 };

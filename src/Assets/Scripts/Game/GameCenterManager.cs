@@ -46,6 +46,9 @@ public class GameCenterManager
 
 	public void ResetAchievements()
 	{
+		// The progress kept here is what is reported: it starts again from nothing
+		mTracker = new AchievementTracker();
+		ConfirmResetAllAchievements( true );
 	}
 
 	public void LoadFriends()
