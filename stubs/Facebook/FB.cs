@@ -4,7 +4,7 @@
 // FACEBOOK_STANDIN_LOGIN=cancel the user closes the login dialog instead. As the SDK keeps its token on the device,
 // the login is kept in persistentDataPath/FacebookStandInLogin.txt, and Init takes it back on the next start.
 // Everything the game sends is kept in FB's public lists (app events, requests and invites are also logged,
-// Debug.Log). All callbacks but Init's are called at once.
+// Debug.Log, as are the Graph API calls). All callbacks but Init's are called at once.
 using System;
 using System.Collections.Generic;
 
@@ -187,6 +187,7 @@ namespace Facebook.Unity
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
 		{
 			Result result = StandInGraph.Get(query);
+			UnityEngine.Debug.Log("[Facebook] Graph " + method + " " + query);
 			if (callback != null)
 			{
 				callback(result);

@@ -65,6 +65,7 @@ public class FacebookTests
 				+ "click " + Settings + "FacebookStatusArea/Logout\nframes 30\nscreen\nclick UI/GenericChoiceDialog/Panel/Confirm\nframes 300\n"
 				+ OpenSettings + "screen\nquit\n");
 			Assert.Contains("FriendPicture []", Marker(run.Screen(0), 2));
+			Assert.DoesNotContain("NullReferenceException", run.Log);		// the SDK's answer finds the saved data read
 			Assert.Contains("[Facebook] app invite https://", run.Log);
 			Assert.Contains("TitleText \"ARE YOU SURE?\"", run.Screen(1));
 			string loggedOut = run.Screen(2);

@@ -272,11 +272,6 @@ public class GameControl : MonoBehaviour
 		yield return null;
 		i_loading.Progress(0.05f);
 		
-		// Initialize the Facebook Manager
-		FacebookManager.Instance.Initialize();
-		yield return null;
-		i_loading.Progress(0.06f);
-		
 		// Init GameUtils
 		GameUtils.Initialize();
 		yield return null;
@@ -324,8 +319,9 @@ public class GameControl : MonoBehaviour
 		yield return null;
 		i_loading.Progress(0.12f);
 		
-		// Setup Facebook Manager
-		JobQueue.Instance.AddBackgroundJob(new DelegateJob( () => { FacebookManager.Instance.Parse(); }));
+		// Setup Facebook Manager: its saved data, then the SDK, whose answer (a frame or two later) reads that data
+		FacebookManager.Instance.Parse();
+		FacebookManager.Instance.Initialize();
 
 		// Yield for a frame.
 		yield return null;
