@@ -7,8 +7,8 @@ using Xunit;
 /// <summary>
 /// Job: the autoplayer. The debug menu's AutoPlay opens AutoPlayerSettingsDialog, one row a level of the sequence; a drag
 /// on a row's number scroll sets how many times the level is played; Play plays the queue with no further input, each
-/// level until its objectives are met (a win when it took no more than the level's moves), and writes the results (the
-/// log and GameData/AutoPlayer/*.csv) and the history (GameData/AutoPlayHistoryData.txt).
+/// level until its objectives are met (a win when it took no more than the level's moves) or its 100 moves are spent (a
+/// loss), and writes the results (the log and GameData/AutoPlayer/*.csv) and the history (GameData/AutoPlayHistoryData.txt).
 /// </summary>
 public class AutoPlayerTests
 {
@@ -29,13 +29,13 @@ public class AutoPlayerTests
 	[Fact]
 	public void TheDebugMenusAutoplayerPlaysTwoLevelsTwiceEachAndRecordsTheirResults()
 	{
-		// Frozen Pond (1006) and Blossoms and Seeds (1009), two plays each
-		PlayerRun run = new PlayerRun().Run("frames 600\n" + OpenSettings + Count(5, 2) + Count(8, 2) + "screen\n" + Play
-			+ "frames 200\nscreen\nframes 6000\nscreen\nquit\n");
+		// Cactus (1004), whose objectives the autoplayer does not meet in its 100 moves, and 1008, two plays each
+		PlayerRun run = new PlayerRun().Run("frames 600\n" + OpenSettings + Count(3, 2) + Count(7, 2) + "screen\n" + Play
+			+ "frames 200\nscreen\nframes 12000\nscreen\nquit\n");
 
 		string settings = run.Screen(0);
-		Assert.Matches("LevelId \"1006\" @\\(\\d+,\\d+\\)\n.*\n\\s+PlayCount \"2\"", settings);
-		Assert.Matches("LevelId \"1009\" @\\(\\d+,\\d+\\)\n.*\n\\s+PlayCount \"2\"", settings);
+		Assert.Matches("LevelId \"1004\" @\\(\\d+,\\d+\\)\n.*\n\\s+PlayCount \"2\"", settings);
+		Assert.Matches("LevelId \"1008\" @\\(\\d+,\\d+\\)\n.*\n\\s+PlayCount \"2\"", settings);
 		Assert.Matches("LevelId \"1007\" @\\(\\d+,\\d+\\)\n.*\n\\s+PlayCount \"0\"", settings);
 
 		// engaged: the level plays in the editor's background with the autoplayer's 100 moves, no input given
@@ -49,14 +49,14 @@ public class AutoPlayerTests
 		Assert.DoesNotContain("LevelCompleteDialog", run.Output);
 		Assert.DoesNotContain("LevelContinueDialog", run.Output);
 
-		// the results: two attempts each, a win when the moves left are not negative
+		// the results: two attempts each, a win when the moves left are not negative; a lost play spent the 100 moves
 		string csv = File.ReadAllText(Directory.GetFiles(Path.Combine(run.DataFolder, "GameData", "AutoPlayer"), "*.csv").Single());
 		Assert.Contains(csv.Replace("\n", "\\n"), run.Log.Replace("\n", "\\n"));
 		Dictionary<string, List<int>> left = MovesLeft(csv);
-		Assert.Equal(new[] { "1006", "1009" }, left.Keys.OrderBy(k => k).ToArray());
+		Assert.Equal(new[] { "1004", "1008" }, left.Keys.OrderBy(k => k).ToArray());
 		Assert.All(left.Values, l => Assert.Equal(2, l.Count));
-		Assert.Contains(left.Values.SelectMany(l => l), m => m >= 0);
-		Assert.Contains(left.Values.SelectMany(l => l), m => m < 0);
+		Assert.All(left["1004"], m => Assert.True(m <= 25 - 100));
+		Assert.Contains(left["1008"], m => m >= 0);
 
 		// the history: each level's plays, the percent won and the average moves taken
 		AutoPlayerHistoryData history = History(run);

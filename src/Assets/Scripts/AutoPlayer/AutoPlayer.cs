@@ -28,6 +28,7 @@ public class AutoPlayer
 	public bool Initialize()
     {
         Signal.AddListener(SigType.Match3ObjectivesMet, HandleEndGame);
+        Signal.AddListener(SigType.LoseConditionMet,  HandleEndGame);
         Signal.AddListener(SigType.BoardSettled,      HandleBoardSettled);
         SetStates();
         
@@ -47,6 +48,7 @@ public class AutoPlayer
     public void Terminate()
     {
         Signal.RemoveListener(SigType.Match3ObjectivesMet, HandleEndGame);
+        Signal.RemoveListener(SigType.LoseConditionMet,  HandleEndGame);
         Signal.RemoveListener(SigType.BoardSettled,      HandleBoardSettled);
     }
 

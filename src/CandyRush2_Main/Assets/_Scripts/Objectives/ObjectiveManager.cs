@@ -401,10 +401,13 @@ public class ObjectiveManager
 		{
 			Logger.Log("*** The Game is Lost! ***", 2, LogTag.Default);
 
+			// An autoplayer's play is offered no continue: it ends at the signal, as a win does
+			if(!Game.Instance.AutoPlayEngaged)
+			{
+				LevelContinueController lcc = (LevelContinueController)DialogManager.Instance.Show("LevelContinueDialog"); 
+				lcc.SetData(mFailCondition, LetterType.None);
+			}
 			Signal.Send(SigType.LoseConditionMet);
-
-			LevelContinueController lcc = (LevelContinueController)DialogManager.Instance.Show("LevelContinueDialog"); 
-			lcc.SetData(mFailCondition, LetterType.None);
 		}
 	}
 
@@ -586,10 +589,13 @@ public class ObjectiveManager
 		{
 			Logger.Log("*** The Game is Lost! ***", 2, LogTag.Default);
 			 
+			// An autoplayer's play is offered no continue: it ends at the signal, as a win does
+			if(!Game.Instance.AutoPlayEngaged)
+			{
+				LevelContinueController lcc = (LevelContinueController)DialogManager.Instance.Show("LevelContinueDialog"); 
+				lcc.SetData(mFailCondition, LetterType.None);
+			}
 			Signal.Send(SigType.LoseConditionMet);
-
-			LevelContinueController lcc = (LevelContinueController)DialogManager.Instance.Show("LevelContinueDialog"); 
-			lcc.SetData(mFailCondition, LetterType.None);
 		}
 	}
 
