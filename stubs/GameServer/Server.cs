@@ -1,7 +1,7 @@
 // Stand-in for the game's REST game server (REST.Restful's sURL) and its data CDN (Globals.URL): a small HTTP server
 // on 127.0.0.1 that the Player and the tests start (Start(dataFolder) gives its base URL; Stop ends it). It keeps its
 // accounts, sessions, profiles, level scores and purchases in memory; where the setting GAME_SERVER_STATE names a file,
-// it keeps the accounts and purchases there too (plain JSON, written after each call) and reads them back at Start.
+// it keeps the accounts and purchases there too (plain JSON, written after each POST or PUT) and reads them back at Start.
 // It answers as the app's client expects:
 //   POST /api/v1/login/      form username, registering, access_token, migrate_from, friends_list, platform. Finds the
 //                            account by its username (the device id, or the Facebook id), makes a device account when
@@ -195,7 +195,7 @@ namespace GameServer
 					lock (sLock)
 					{
 						reply = Api(request, path, body);
-						if (sStateFile != null)
+						if (sStateFile != null && request.HttpMethod != "GET")
 						{
 							JObject state = new JObject();
 							state["Accounts"] = JArray.FromObject(Accounts.Values);

@@ -1854,7 +1854,7 @@ public class Game
         // The level played, or on the map the level the player stands on, gets a best score, as UnlockAllLevels gives them
         long levelID = mLevel != null ? mLevel.Data.ID : Progress.CurrentActiveLevel;
         Dictionary<string, int> localScores = new Dictionary<string, int>();
-        localScores.Add( ( LevelSequence.IndexOf( levelID ) + 1 ).ToString(), UnityEngine.Random.Range( 100000, 300000 ) );
+        localScores.Add( GetUltimateLevelOrder( levelID ).ToString(), UnityEngine.Random.Range( 100000, 300000 ) );
 
         Dictionary<string, int> aKindOfEmptyDictionary = new Dictionary<string, int>();
         SyncLocalAndServer( localScores, new Dictionary<string, int>(), ref aKindOfEmptyDictionary, ref aKindOfEmptyDictionary );
