@@ -472,7 +472,7 @@ public class Game
                 JobQueue.Instance.AddMainThreadJob( new DelegateJob( ()=>{
                     
                         CheckLevelsData();
-                        threads--;
+                        System.Threading.Interlocked.Decrement( ref threads );
 
                     }), false );
                 }
@@ -487,7 +487,7 @@ public class Game
                         JobQueue.Instance.AddMainThreadJob( new DelegateJob( ()=>{
 
                             CheckLevelsData();
-                            threads--;
+                            System.Threading.Interlocked.Decrement( ref threads );
 
                         }), false );
                 })
@@ -537,24 +537,24 @@ public class Game
         i_loadingScreen.Progress( 0.56f );
 
         // Need to do an inventory check: The pregame powerups require it!
-        threads++;
+        System.Threading.Interlocked.Increment( ref threads );
         JobQueue.Instance.AddBackgroundJob( new DelegateJob( ()=>{
             Inventory.Instance.Parse();
-            threads--;
+            System.Threading.Interlocked.Decrement( ref threads );
             }
         ));
 
-        threads++;
+        System.Threading.Interlocked.Increment( ref threads );
         JobQueue.Instance.AddBackgroundJob( new DelegateJob( ()=>{
             mPowerUps.Parse();
-            threads--;
+            System.Threading.Interlocked.Decrement( ref threads );
             }
             ));
 
-        threads++;
+        System.Threading.Interlocked.Increment( ref threads );
         JobQueue.Instance.AddBackgroundJob( new DelegateJob( ()=>{
             mHint.Parse();
-            threads--;
+            System.Threading.Interlocked.Decrement( ref threads );
             }
         ));
 

@@ -272,6 +272,15 @@ public class GameControl : MonoBehaviour
 		yield return null;
 		i_loading.Progress(0.05f);
 		
+		// Initialize the Data Manager
+		DataManager.Instance.Init();
+		
+		// Initialize the Facebook Manager: its saved data (in the Data Manager's folder), then the SDK, whose answer reads that data
+		FacebookManager.Instance.Parse();
+		FacebookManager.Instance.Initialize();
+		yield return null;
+		i_loading.Progress(0.06f);
+		
 		// Init GameUtils
 		GameUtils.Initialize();
 		yield return null;
@@ -296,9 +305,6 @@ public class GameControl : MonoBehaviour
 		
 		// Initialize the Wait class.
 		Wait.Initialize();
-		
-		// Initialize the Data Manager
-		DataManager.Instance.Init();
 	}
 
 	/// <summary>
@@ -319,10 +325,6 @@ public class GameControl : MonoBehaviour
 		yield return null;
 		i_loading.Progress(0.12f);
 		
-		// Setup Facebook Manager: its saved data, then the SDK, whose answer (a frame or two later) reads that data
-		FacebookManager.Instance.Parse();
-		FacebookManager.Instance.Initialize();
-
 		// Yield for a frame.
 		yield return null;
 		i_loading.Progress(0.14f);
