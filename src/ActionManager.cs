@@ -67,9 +67,10 @@ public class ActionManager : MonoBehaviour
 
     public void Clear()
     {
-        for (int group = 0; group < mActiveGroups.Count; group++)
+        List<ActionGroup> groups = new List<ActionGroup>(mActiveGroups);
+        for (int group = 0; group < groups.Count; group++)
         {
-            mActiveGroups[group].End();
+            groups[group].End();
         }
         mActiveGroups.Clear();
         Signal.Send(SigType.ActionsClear);
@@ -184,9 +185,10 @@ public class ActionManager : MonoBehaviour
 
     public void ForceEndAllActions()
     {
-        for (int actionGroup = 0; actionGroup < mActiveGroups.Count; ++actionGroup)
+        List<ActionGroup> groups = new List<ActionGroup>(mActiveGroups);
+        for (int actionGroup = 0; actionGroup < groups.Count; ++actionGroup)
         {
-             mActiveGroups[actionGroup].EndActionsInGroup();
+             groups[actionGroup].EndActionsInGroup();
         }
         mActiveGroups.Clear();
         mBaseActions.Clear();
