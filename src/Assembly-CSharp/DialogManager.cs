@@ -280,6 +280,7 @@ public class DialogManager
 
 			mInactiveDialogs.Remove( name );
 			mActiveDialogs.Add( name, dialog );
+			mModalCount += dialog.Modal ? 1 : 0;
 
 			dialog.gameObject.SetActive( true );
 			
@@ -488,12 +489,14 @@ public class DialogManager
 		
 		foreach( var dialog in mActiveDialogs.Values )
 			dialog.Exit(false);
+		mModalCount = 0;
 	}
 
 	public void RemoveAll() {
 
 		foreach( var dialog in mActiveDialogs.Values )
 			dialog.Exit(true);
+		mModalCount = 0;
 	}
 	
 	public DialogController GetDialog(string name) {
@@ -514,6 +517,10 @@ public class DialogManager
 
 		if(mInactiveDialogs.ContainsKey(name)) {
 			return mInactiveDialogs[name];
+		}
+
+		if( !mDialogs.ContainsKey( name ) && !LoadDialogController( name ) ) {
+			return null;
 		}
 
 		var dialogGameObject = GameObject.Instantiate(mDialogs[name]) as GameObject;
