@@ -99,6 +99,8 @@ public class TutorialSolveHighlightAction : BaseAction
     {
         base.End();
         Game.Instance.CurrentLevel.Resume(false, false);
+        Game.Instance.Tutorials.HighlightActive = false;
+        Game.Instance.CurrentLevel.Goals.ObjectiveControl.Highlight(false);
 
         if (FadeAnimation != null)
         {
