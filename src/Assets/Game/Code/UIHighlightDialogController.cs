@@ -129,6 +129,7 @@ public class UIHighlightDialogController : DialogController
 	{
 		if ( mTarget == null )
         {
+            base.Exited();
             return;
         }
 
