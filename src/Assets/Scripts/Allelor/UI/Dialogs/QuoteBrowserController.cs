@@ -222,7 +222,13 @@ public class QuoteBrowserController : DialogController
 	{
 		base.Entered();
 		
-		LateInitialize();
+		if(!mLateInitialized)
+			LateInitialize();
+		else
+		{
+			RemoveAllThumbnails();
+			InitializeLevels();
+		}
 		
 		//Hide initial text
 		Tween.CreateSequence("FadeOutLoadingText", gameObject, null, 0.0f).
