@@ -57,6 +57,7 @@ public class ObstacleAction : BaseAction
     {
         if(CenterTile == null)
         {
+            End();
             return;
         }
 
