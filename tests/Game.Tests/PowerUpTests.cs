@@ -146,6 +146,29 @@ public class PowerUpTests
 		});
 	}
 
+	/// <summary>The last bomb booster, chosen and spent on level 1 that is then quit, stays chosen: level 1 started again
+	/// from the debug level list (no pre-game dialog) skips it, none left, and plays.</summary>
+	[Fact]
+	public void AChosenPreGameBoosterWithNoneLeftIsSkippedAndTheLevelPlays()
+	{
+		PlayerRun run = new PlayerRun().Run("frames 300\nquit\n");
+		run.EditSave(delegate { SaveLoadManager.Instance.GetSaveLoadFile().GetSaveLoadRecord("PowerUps").GetSaveLoadField("PGBomb").Boolean = true; });
+		SaveLoadManager.Instance.GetStaticSaveLoadFile().GetSaveLoadRecord("Player").GetSaveLoadField("PGBomb").Integer = 1;
+		using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(run.DataFolder, "GameSave", "StaticSaveData.rbd"))))
+		{
+			SaveLoadManager.Instance.GetStaticSaveLoadFile().Save(writer);
+		}
+
+		run = new PlayerRun(run.DataFolder).Run("frames 600\ntap 320 568\nframes 100\ntap 320 568\nframes 100\n"
+			+ "click UI/PreGameDialog/MainContainer/BoosterContainer/PG_BoosterModule/BoosterImage\nframes 10\n"
+			+ "click UI/PreGameDialog/MainContainer/ButtonPlay\nframes 300\nclick Tutorials/UICanvas/TutorialSkipDialog/Content/Skip\nframes 60\n"
+			+ "click UI/GameInfoHUD/TopPanel/Exit\nframes 30\nclick UI/PauseDialog/Content/Quit\nframes 30\nclick UI/QuitConfirmDialog/Content/Quit\nframes 300\n"
+			+ "fingers 5 100 600\nframes 30\n" + Level(0) + "frames 400\nswipe 254 352 320 352\nframes 300\nscreen\nquit\n");
+
+		Assert.Equal(0, run.Held("PGBomb"));
+		Assert.Contains("MovesRemaining \"19\"", run.Screen());		// the swap of three reds played
+	}
+
 	[Fact]
 	public void TheSolveHintBoughtInTheSolvePanelPicksARightLetterOfTheQuoteAndCostsOne()
 	{

@@ -38,6 +38,13 @@ public class PregameAction : BaseAction
 				mCurrentPower.OnComplete(StartNextPGPowerUp);
 				mCurrentPower.Activate();
 			}
+			else
+			{
+				//Skip the power up the player doesn't own
+				mCurrentIndex++;
+				StartNextPGPowerUp();
+				return;
+			}
 
 			//Move to the next action
 			mCurrentIndex++;
