@@ -84,6 +84,7 @@ public class TileCascadeAction : BaseAction
         Tile.transform.position = StartPosition;
         if (InstantPlay)
         {
+            mTargetScale = new Vector3(Game.Instance.InnerGridDimensions.x, Game.Instance.InnerGridDimensions.y, 1f);
             InstantCascade(TargetPosition2);
             return;
         }
@@ -179,7 +180,7 @@ public class TileCascadeAction : BaseAction
     {
         float tempY = scale.y * -0.5f;
 
-		TweenComp tween = Tween.CreateComp("SlideBounceTileAction");
+		TweenComp tween = mTween = Tween.CreateComp("SlideBounceTileAction");
         TweenSequence pos = tween.AddSequence(Tile.gameObject, null, delay);
         pos.AddClip(Tween.MoveTo(target1, 0.05f, EaseType.EaseInQuad, 0f, false));
         pos.AddClip(Tween.MoveTo(target2, time - 0.05f, EaseType.Linear, 0f, false));
