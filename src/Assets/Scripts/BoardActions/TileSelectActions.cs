@@ -110,6 +110,7 @@ public class TileUnselectAction : BaseAction
 
     public override void Interrupt()
     {
+        mComp.Kill();
         mTile.ControlObj.transform.localPosition = Vector3.zero;
         mTile.gameObject.transform.localScale = (Vector3)Game.Instance.InnerGridDimensions;
         mTile.Shadow.gameObject.transform.localPosition = Vector3.zero;
@@ -118,5 +119,6 @@ public class TileUnselectAction : BaseAction
         mTile.mStates.ForceSetState("Rest");
 
         mTile.SetDepth(false);
+        End();
     }
 }
