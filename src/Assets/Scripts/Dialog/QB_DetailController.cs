@@ -60,6 +60,7 @@ public class QB_DetailController : QB_QuoteCardController
 
 	public override void FinishedCardLoad(long quoteID)
 	{
+		if(quoteID != mQuoteID) { return; }
 		QuoteBrowserController QBC = ModuleParent as QuoteBrowserController;
 		if(QBC != null)
 		{

@@ -101,7 +101,7 @@ public class QB_QuoteCardController : DialogController
 		
 	public virtual void FinishedCardLoad(long quoteID)
 	{
-		if(Loaded) { return; }
+		if(Loaded || quoteID != mQuoteID) { return; }
 		Loaded = true;
 
 		if(this.LoadingImage == null || quoteID != mQuoteID) { return;}

@@ -76,6 +76,7 @@ public class QB_ThumbnailController : QB_QuoteCardController
 	
 	public override void FinishedCardLoad(long quoteID)
 	{
+		if(quoteID != mQuoteID) { return; }
 		QuoteBrowserController QBC = ModuleParent as QuoteBrowserController;
 		if(QBC != null)
 		{
