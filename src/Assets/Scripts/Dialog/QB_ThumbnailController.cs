@@ -69,7 +69,7 @@ public class QB_ThumbnailController : QB_QuoteCardController
 			EmptyHeart.SetActive(true);
 		}
 
-		SetLikeCount(true);
+		LikeCountText.text = LikeNumber.ToString("N0");
 
 		InfoLevelNumber.text = GameUtils.GetNaturalThemeName(Game.Instance.Progress.GetThemeOfLevel(LevelID)).ToUpper();
 	}
