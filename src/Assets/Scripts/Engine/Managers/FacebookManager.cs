@@ -761,6 +761,8 @@ public class FacebookManager : MonoBehaviour
 			Logger.Log(mRequestDetails);
 			if (mRequestCallback != null) {
 				mRequestCallback(false);
+			} else {
+				LoginFail();
 			}
 			yield break;
 		}
@@ -985,7 +987,7 @@ public class FacebookManager : MonoBehaviour
 		}
 
 		System.Action downloadAction = null;
-	 	foreach(KeyValuePair<string, FacebookFriend> friend in mFBData.Friends) {
+	 	foreach(KeyValuePair<string, FacebookFriend> friend in new List<KeyValuePair<string, FacebookFriend>>(mFBData.Friends)) {
 			if (!string.IsNullOrEmpty(friend.Value.GetUrl(i_size))) {
 				yield return StartCoroutine(DownloadFriendImageFromUrl(friend.Value, i_size, downloadAction));
 			}
