@@ -89,6 +89,7 @@ public class Game
     private bool mInitialized = false;
 
     public MapTransitionDestination mDestination;
+    private bool mDestinationIsSlice = false;
 
     public float FPS;
     public ActionManager TileActions;
@@ -2045,6 +2046,7 @@ public class Game
         else
         {
             mDestination = new MapTransitionDestination( pie, slice );
+            mDestinationIsSlice = true;
 
             // The slice is in a different chapter
             Logger.Log("The destinantion is not in this chapter.", 2, LogTag.Map);
@@ -2063,6 +2065,7 @@ public class Game
         else
         {
             mDestination = new MapTransitionDestination( percent );
+            mDestinationIsSlice = false;
             Logger.Log("The destinantion is not in this chapter.", 2, LogTag.Map);
             Instance.TransitionToMap( true, chapter);
         }
@@ -2190,6 +2193,7 @@ public class Game
         {
             Logger.Log("Error In Handle Successful Map Load. Current Map Manager is NULL.", 3, LogTag.Map);
             mDestination = null;
+            mDestinationIsSlice = false;
             return;
         }
 
@@ -2202,7 +2206,7 @@ public class Game
         {
             CurrentMapManager.AnimateToLevel( mDestination.LevelId );
         }
-        else if(mDestination.Pie != 0 && mDestination.Slice != 0)
+        else if(mDestinationIsSlice || (mDestination.Pie != 0 && mDestination.Slice != 0))
         {
             CurrentMapManager.AnimateToSlice( mDestination.Pie, mDestination.Slice );
         }
@@ -2212,6 +2216,7 @@ public class Game
         }
 
         mDestination = null;
+        mDestinationIsSlice = false;
     }
 
     public static void GetLocalLevelData( ref Dictionary<string, int> o_levelData )
