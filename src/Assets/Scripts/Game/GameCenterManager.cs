@@ -113,7 +113,7 @@ public class GameCenterManager
 
 			Logger.Log( "Achievement " + i_achievementID + " Progress: " + mTracker.Progress( i_achievementID ) * 100f, 1, LogTag.Default );
 
-			Social.ReportProgress( i_achievementID, mTracker.Progress( i_achievementID ), ConfirmReportProgress );
+			Social.ReportProgress( i_achievementID, mTracker.Progress( i_achievementID ) * 100f, ConfirmReportProgress );
 		}
 		else
 		{
@@ -165,7 +165,7 @@ public class GameCenterManager
 				prog = 100f;
 			}
 			
-			mTracker.Progress( i_achievementId, ( float )i_progress );
+			mTracker.Progress( i_achievementId, prog * 0.01f );
 			
 			Social.ReportProgress( i_achievementId, prog, ConfirmReportProgress );
 		}
