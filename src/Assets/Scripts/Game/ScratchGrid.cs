@@ -89,7 +89,7 @@ public class ScratchGrid
 
     public void MoveTile(ScratchTile st, int source, int target)
     {
-        if (mTiles[target].Board != BoardTileType.Normal && mTiles[source].Board != BoardTileType.Normal)
+        if (mTiles[target].Board != BoardTileType.Normal || mTiles[source].Board != BoardTileType.Normal)
             return;
 
         mTiles[source] = new ScratchTile();
@@ -98,7 +98,7 @@ public class ScratchGrid
 
     public void MoveTile(int source, int target)
     {
-        if (mTiles[target].Board != BoardTileType.Normal && mTiles[source].Board != BoardTileType.Normal)
+        if (mTiles[target].Board != BoardTileType.Normal || mTiles[source].Board != BoardTileType.Normal)
             return;
         ScratchTile st = mTiles[source];
         mTiles[source] = new ScratchTile();
