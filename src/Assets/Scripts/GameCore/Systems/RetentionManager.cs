@@ -11,7 +11,7 @@ public class RetentionManager
 	private RetentionReward mTodaysReward = null;
 	
 	private bool mEarnedReward = false;
-	private bool mInitialized = true;
+	private bool mInitialized = false;
 	
 	private bool mShowFirstTutorial = false,
 				 mShowFailTutorial = false;
