@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 /// <summary>Job: start the game and reach the chapter map.</summary>
@@ -23,5 +24,21 @@ public class StartTests
 
 		PlayerRun second = new PlayerRun(first.DataFolder).Run("frames 300\nquit\n");
 		Assert.Equal(launched, second.SaveField("Player", "FirstLaunchDate").Int64);
+	}
+
+	/// <summary>A save cut short (the app ended mid-write) is read as no save: the start reaches the map and saves anew.</summary>
+	[Fact]
+	public void AStartAfterTheSaveWasCutShortReachesTheMap()
+	{
+		PlayerRun first = new PlayerRun().Run("frames 300\nquit\n");
+		using (FileStream save = File.OpenWrite(Path.Combine(first.DataFolder, "GameSave", "Save01.rbd")))
+		{
+			save.SetLength(3);
+		}
+
+		PlayerRun second = new PlayerRun(first.DataFolder).Run("frames 600\nscreen\nquit\n");
+		Assert.Contains("MapHUD", second.Screen());
+		Assert.DoesNotContain("NullReferenceException", second.Log);
+		Assert.True(second.SaveField("SaveLoadStats", "PlayedBefore").Boolean);
 	}
 }

@@ -268,11 +268,15 @@ public class SaveLoadManager
         
         public void Save(BinaryWriter writer)
         {
+            mId.Save(writer);
             if (mData != null)
             {
-                mId.Save(writer);
                 writer.Write(mData.Length);
                 writer.Write(mData);
+            }
+            else
+            {
+                writer.Write(0);
             }
             mDirty = false;
         }
@@ -719,6 +723,10 @@ public class SaveLoadManager
         catch (System.Exception e)
         {
             Debug.LogWarning("Error Initializing SaveLoadManager: " + e.Message);
+            if (mSaveLoadFile == null)
+            {
+                mSaveLoadFile = new SaveLoadFile();
+            }
         }
     }
 
@@ -761,6 +769,10 @@ public class SaveLoadManager
         catch (System.Exception e)
         {
             Debug.LogWarning("Error Initializing SaveLoadManager: " + e.Message);
+            if (mStaticSaveLoadFile == null)
+            {
+                mStaticSaveLoadFile = new SaveLoadFile();
+            }
         }
         finally
         {
@@ -796,6 +808,16 @@ public class SaveLoadManager
     private void WriteSaveFileToDisk(SaveLoadFile i_saveload, string fileName)
     {
         string saveName = fileName;
+        byte[] bytes;
+        using (MemoryStream memoryStream = new MemoryStream())
+        {
+            using (BinaryWriter memoryWriter = new BinaryWriter(memoryStream))
+            {
+                i_saveload.Save(memoryWriter);
+                memoryWriter.Flush();
+                bytes = memoryStream.ToArray();
+            }
+        }
         mSaveInProgress = true;
         JobQueue.Instance.AddBackgroundJob(new DelegateJob(() =>
             {
@@ -810,7 +832,7 @@ public class SaveLoadManager
                     {
                         using (BinaryWriter writer = new BinaryWriter(fileStream))
                         {
-                            i_saveload.Save(writer);
+                            writer.Write(bytes);
                         }
                     }
                 }
