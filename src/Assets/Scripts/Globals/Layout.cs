@@ -1156,7 +1156,6 @@ public class Layout
                 ActionGetters.GetNormalSwapActions(t1, t2, set);
                 group.AddCallback(() =>
                 {
-                    CascadeUtil.SwapsInProgress--;
                     t1.mStates.ForceSetState("Rest");
                     HandleNormalSwap(t1, index1, t2, index2, force);
                 });
@@ -1821,7 +1820,6 @@ public class Layout
         if (moveables.Count == 0)
         {
             Game.Instance.CurrentLevel.Goals.AdjustMoves(-1);
-            Wait.For(0.5f, () => { HandleRemainingMovesRecursive(end); });
         }
         else
         {
@@ -1859,7 +1857,6 @@ public class Layout
         int targetIndex = -1;
         if (moveables.Count == 0)
         {
-            Wait.For(0.5f, () => { HandleRemainingMovesRecursive(end); });
         }
         else
         {
