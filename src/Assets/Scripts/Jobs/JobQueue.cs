@@ -94,6 +94,7 @@ public class JobQueue
 
 			if(result == true)
 			{
+				JobQueue.Instance.ClearDependencyFromWaitingJobs(mMainThreadJob);
                 mSignal.Set();
             }
 			return result;
@@ -127,6 +128,7 @@ public class JobQueue
 	private WorkerThread[] mBackgroundThreads = null;
 	private Job mMainThreadActiveJob = null;
 	private int mMainThreadId;
+	private bool mShuttingDown = false;
 
 	/// <summary>
 	/// Initialize the job queue.  This hopefully is on a thread that good for processing because it must be done on the main thread.  We just assume you made the init
@@ -136,6 +138,7 @@ public class JobQueue
 	{
 
 		mMainThreadId = Thread.CurrentThread.ManagedThreadId;
+		mShuttingDown = false;
 		mMainThreadLockObject = new object();
 		mBackgroundThreadLockObject = new object();
 		mMainThreadWaitingJobs = new List<Job>();
@@ -157,10 +160,14 @@ public class JobQueue
 		{
 			return;
 		}
-		int count = mMainThreadWaitingJobs.Count;
-		for(int i = 0; i < count; ++i)
+		lock(mMainThreadLockObject)
 		{
-			mMainThreadWaitingJobs[i].Destroy();
+			mShuttingDown = true;
+			int count = mMainThreadWaitingJobs.Count;
+			for(int i = 0; i < count; ++i)
+			{
+				mMainThreadWaitingJobs[i].Destroy();
+			}
 		}
 
 		for(int i = 0; i < k_NumBackGroundThreads; ++i)
@@ -259,7 +266,7 @@ public class JobQueue
 						// Endless loop which is so bad but probably what the users intended.  
 						succeeded = job.DoWork();
 					}
-
+					ClearDependencyFromWaitingJobs(job);
 				}
 				else
 				{
@@ -267,6 +274,10 @@ public class JobQueue
 					lock(mMainThreadLockObject)
 					{
 						mMainThreadWaitingJobs.Add(switchThreadJob);
+						if(mShuttingDown)
+						{
+							switchThreadJob.Destroy();
+						}
 					}
 					switchThreadJob.Signal.WaitOne();
 				}
