@@ -731,7 +731,7 @@ public class Phrase
         for(int i = 0; i < mGameQuoteLetterSetter.Length; ++i)
         {
 			LetterTile letterTile = mGameQuoteLetterSetter.GetLetterAt(i) as LetterTile;
-            if(letterTile == null || endXPositions[i] == -1) { continue; }
+            if(letterTile == null || i >= endXPositions.Count || endXPositions[i] == -1) { continue; }
             
             int endPosInd = endXPositions[i];
         }
