@@ -102,7 +102,7 @@ public class SelectableManager
 
         void Resume(GameTile tile)
         {
-            if (Sequences.ContainsKey(tile.Index))
+            if (tile != null && Sequences.ContainsKey(tile.Index))
             {
                 Sequences[tile.Index].ForceKill();
                 TweenSequence s = Tween.CreateComp("test").AddSequence(tile.gameObject);
