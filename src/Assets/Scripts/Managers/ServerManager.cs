@@ -596,7 +596,7 @@ public class ServerManager
         {
             return;
         }
-        LogoutOfServer();
+        LogoutOfServer(mResultCallback);
         if (mFailedLogin == null)
         {
             LoginToServer(i_callback: mResultCallback);
@@ -801,7 +801,10 @@ public class ServerManager
 
             default: break;
         }
-        mFailedLogin = null;
+        if (!mRequestQueue.Contains(RetryLogin))
+        {
+            mFailedLogin = null;
+        }
 
         //make sure GET profile occurs after login
 		if(!HasProfileDetails)
@@ -903,7 +906,10 @@ public class ServerManager
 
     private bool HandlePUTSuccess()
     {
-        mFailedRequest = null;
+        if (!mRequestQueue.Contains(PUTRequest))
+        {
+            mFailedRequest = null;
+        }
         //we have server data to send back (local was out of date)
         if (!IsResponseEmpty(mREST.Details))
         {
