@@ -91,7 +91,7 @@ public class LetterTileManager
 		} //end for each letter on board
 		
 		//Pick Color Quota
-		for( int i = 0; i < mColorMax; i++ )
+		for( int i = 0; i < mColorMax && fill_list.Count > 0; i++ )
 		{
 			int rand = Random.Range( 0, fill_list.Count );
 			mDistributionLists[DistributionListType.Color].Add( fill_list[rand] );
