@@ -328,7 +328,7 @@ public class LevelCompleteController : DialogController
         mQuotePicRect.localScale = new Vector3(0f, 0f, 0f);
 
         TweenSequence quoteSeq = Tween.CreateSequence("PlayQuote Quick", mQuotePic.gameObject, null, 0f);
-        quoteSeq.AddClip(Tween.OnUpdate(PlayQuoteCardEnter, 0.5f, EaseType.EaseOutCubic, 0.25f));
+        quoteSeq.AddClip(Tween.OnUpdate((float val) => { mQuotePicRect.localScale = new Vector3(val, val, val); }, 0.5f, EaseType.EaseOutCubic, 0.25f));
         quoteSeq.Play();
     }
     // Trigger Buttons and FB login slide in. Remove overlay.
