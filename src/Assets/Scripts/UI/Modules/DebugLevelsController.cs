@@ -167,6 +167,7 @@ public class DebugLevelsController : DialogController
         {
             Object.Destroy(child.gameObject);
         }
+        LevelsPanel.transform.DetachChildren();
     }
 
     public void HandleEditLevel(int index)
