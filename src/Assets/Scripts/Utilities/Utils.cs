@@ -528,7 +528,7 @@ static public class Utils
 
     static public string ColorToString(Color c)
     {
-        return c.r + "," + c.g + "," + c.b + "," + c.a;
+        return Mathf.RoundToInt(c.r * 255f) + "," + Mathf.RoundToInt(c.g * 255f) + "," + Mathf.RoundToInt(c.b * 255f) + "," + Mathf.RoundToInt(c.a * 255f);
     }
 
     static public void PrintIntList(List<int> list, string Name)
