@@ -92,6 +92,10 @@ public class VirusManager
         {
             mRage--;
         }
+        else
+        {
+            return;
+        }
 
         if (Enraged)
         {
