@@ -97,7 +97,7 @@ public class ControlledDropItem
 			{
 				return false;
 			}
-			if (Game.Instance.CurrentLevel.DropItemManager.MercyTile != GameTileType.None)
+			if (Game.Instance.CurrentLevel.DropItemManager.MercyTile == this.Data.Type)
 			{
 				Game.Instance.CurrentLevel.DropItemManager.MercyTile = GameTileType.None;
 				this.AddItem();
