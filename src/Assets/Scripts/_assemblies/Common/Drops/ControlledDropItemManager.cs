@@ -135,6 +135,7 @@ public class ControlledDropItemManager
 		HintPhaseActive = true;
 		if (!mData.GamePlay.ColorLetterDrop)
 		{
+			mItems.Remove(GetItem(GameTileType.ColorLetter));
 			return;
 		}
 		GamePlayData play = mData.GamePlay;
