@@ -20,6 +20,7 @@ public class TrippleCrossClearEffect : MonoBehaviour
 
     public void Initialize(int index) {
         Flash.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
+        mColor = RightWave.color;
 
         gameObject.transform.position = Globals.Grid.GetPositionOf(index);
 
