@@ -559,7 +559,15 @@ public class ChapterEditorController : DialogController
 
         if (unassignedLevels != null)
         {
-            Game.Instance.FullLevelsData.LevelsList.AddRange(unassignedLevels.LevelsList);
+            for (int i = 0; i < unassignedLevels.LevelsList.Count; i++)
+            {
+                LevelData unassignedLevel = unassignedLevels.LevelsList[i];
+
+                if (!Game.Instance.FullLevelsData.LevelsList.Exists(l => l.ID == unassignedLevel.ID))
+                {
+                    Game.Instance.FullLevelsData.LevelsList.Add(unassignedLevel);
+                }
+            }
         }
 
         this.FindUnassigned();
