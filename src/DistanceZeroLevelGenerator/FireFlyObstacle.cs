@@ -120,7 +120,7 @@ public class FireFlyObstacle : ObstacleTile
 
     public void ApplyDamage(System.Action end)
     {
-        if (!mArmed) return;
+        if (!mArmed) { if (end != null) end(); return; }
         if (Health < 2)
         {
             Health += 1;
