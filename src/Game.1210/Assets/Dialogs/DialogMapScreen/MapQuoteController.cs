@@ -57,8 +57,12 @@ public class MapQuoteController : DialogController
 			return;
 		}
 
-		if (CurrentQuote != null && CurrentQuote.State == "Visible")
+		if (ShowingQuote)
 		{
+			if (TransitionQuote != null && TransitionQuote != CurrentQuote)
+			{
+				DialogManager.Instance.RemoveModule(TransitionQuote, this);
+			}
 			TransitionQuote = CurrentQuote;
 			TransitionQuote.Hide();
 		}
@@ -90,6 +94,10 @@ public class MapQuoteController : DialogController
 			return;
 		}
 
+		if (TransitionQuote != null && TransitionQuote != CurrentQuote)
+		{
+			DialogManager.Instance.RemoveModule(TransitionQuote, this);
+		}
 		TransitionQuote = CurrentQuote;
 		CurrentQuote = null;
 
