@@ -216,6 +216,7 @@ public class MapQuoteModuleController : DialogController
 			}
 
 			FadeContent.AnimateAlphaTo(1f, 0.5f, EaseMode.Out, EaseFunctionType.Exponential, null, 0f, EndShow);
+			mStates.ForceSetState("Showing");
 		}
 		else
 		{
@@ -223,8 +224,6 @@ public class MapQuoteModuleController : DialogController
 			FadeContent.SetActive(true);
 			EndShow();
 		}
-
-		mStates.ForceSetState("Showing");
 	}
 
 	public void Hide()
@@ -243,7 +242,10 @@ public class MapQuoteModuleController : DialogController
 
 	public void HideInstant()
 	{
-		mAnimationComp.Stop();
+		if (mAnimationComp != null)
+		{
+			mAnimationComp.Stop();
+		}
 		FadeContent.SetActive(false);
 	}
 
