@@ -343,8 +343,10 @@ public class ReplaceTileAction : BaseAction
 
 		if (tile == null)
 		{
+			End();
 			return;
 		}
+		End();
     }
 
     private void HandleRockDamage()
