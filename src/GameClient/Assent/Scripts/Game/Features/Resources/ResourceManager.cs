@@ -330,7 +330,11 @@ public class ResourceManager
 	{
 		if (mPools.ContainsKey(name))
 		{
-			return mPools[name].GetItem();
+			GameObject pooled = mPools[name].GetItem();
+			if (pooled != null)
+				pooled.transform.position = pos;
+
+			return pooled;
 		}
 		else
 		{
