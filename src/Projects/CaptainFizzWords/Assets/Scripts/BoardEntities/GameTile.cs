@@ -832,7 +832,7 @@ public class GameTile : BaseTile
 				return true;
 			}
 
-			mSpineAnim = SpineAnimManager.Instance.GetSpineAnim("ButterflyPrefab", null, false);
+			mSpineAnim = GetNewSpineAnim("ButterflyPrefab");
 			mSpineAnim.PlayAnimation("idle", true);
 		}
 		else if (Type == GameTileType.Box)
@@ -843,7 +843,7 @@ public class GameTile : BaseTile
 				return true;
 			}
 
-			mSpineAnim = SpineAnimManager.Instance.GetSpineAnim("SunflowerPrefab", null, false);
+			mSpineAnim = GetNewSpineAnim("SunflowerPrefab");
 			
 			mSpineAnim.PlayAnimation("appear", false, () =>
 			                           	{
@@ -858,7 +858,7 @@ public class GameTile : BaseTile
 				return true;
 			}
 
-			mSpineAnim = SpineAnimManager.Instance.GetSpineAnim("LineClearPrefab", null, false);
+			mSpineAnim = GetNewSpineAnim("LineClearPrefab");
 
 			mSpineAnim.PlayAnimation("appear", false, null);
 		}
@@ -870,7 +870,7 @@ public class GameTile : BaseTile
 				return true;
 			}
 
-			mSpineAnim = SpineAnimManager.Instance.GetSpineAnim("WaterDropPrefab", null, false);
+			mSpineAnim = GetNewSpineAnim("WaterDropPrefab");
 			mSpineAnim.PlayAnimation("idle", true);
 		}
 		else if (Type == GameTileType.Item)
@@ -881,7 +881,7 @@ public class GameTile : BaseTile
 				return true;
 			}
 
-			mSpineAnim = SpineAnimManager.Instance.GetSpineAnim("ShellPrefab", null, false);
+			mSpineAnim = GetNewSpineAnim("ShellPrefab");
 			mSpineAnim.PlayAnimation("idle", true);
 		}
 		else if (Type == GameTileType.ItemStrong)
@@ -892,7 +892,7 @@ public class GameTile : BaseTile
 				return true;
 			}
 			
-			mSpineAnim = SpineAnimManager.Instance.GetSpineAnim("AcornPrefab", null, false);
+			mSpineAnim = GetNewSpineAnim("AcornPrefab");
 			mSpineAnim.PlayAnimation("idle", true);
 		}
 		else if (Type == GameTileType.Snowball)
@@ -903,7 +903,7 @@ public class GameTile : BaseTile
 				return true;
 			}
 
-			mSpineAnim = SpineAnimManager.Instance.GetSpineAnim("SnowballPrefab", null, false);
+			mSpineAnim = GetNewSpineAnim("SnowballPrefab");
 			mSpineAnim.PlayAnimation("drop", false);
 
 			mSpineAnim.SetSpeed(0);
@@ -916,7 +916,7 @@ public class GameTile : BaseTile
 				return true;
 			}
 			
-			mSpineAnim = SpineAnimManager.Instance.GetSpineAnim("CactusPrefab", null, false);
+			mSpineAnim = GetNewSpineAnim("CactusPrefab");
 			mSpineAnim.PlayAnimation("dropLight", false, () =>
 			                                    	{
 			                                    		mSpineAnim.PlayAnimation("idle", false);
@@ -956,5 +956,15 @@ public class GameTile : BaseTile
 	{
 		mSpineAnim.Reset();
 		mSpineAnim.PlayAnimation(s, true);
+	}
+
+	private SpineAnim GetNewSpineAnim(string name)
+	{
+		if (mSpineAnim != null)
+		{
+			SpineAnimManager.Instance.ReturnSpineAnim(mSpineAnim);
+			mSpineAnim = null;
+		}
+		return SpineAnimManager.Instance.GetSpineAnim(name, null, false);
 	}
 }
