@@ -33,7 +33,8 @@ public class GridVisualizerController : DialogController {
 		Vector3 dist = Utils.GetDistanceForUI(bounds); // this is the distance.
 		panelTransform.sizeDelta = new Vector2(dist.x, dist.y); // this is the size in pixels.
 
-		newPanel.transform.SetParent(newPanel.transform, false);
-		newPanel.AddComponent<RectTransform>();
+		var gridObject = new GameObject("Grid");
+		gridObject.transform.SetParent(newPanel.transform, false);
+		gridObject.AddComponent<RectTransform>();
 	}
 }
