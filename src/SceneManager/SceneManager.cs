@@ -130,7 +130,7 @@ public class SceneManager : MonoBehaviour
 		if(!mLoading && mLoadQueue.Count > 0)
 		{
 			SceneToLoad scene = mLoadQueue.Dequeue();
-			StartCoroutine(LoadSceneAsync(scene.name, scene.centerCamera, scene.onComplete));
+			LoadScene(scene.name, scene.centerCamera, scene.onComplete);
 		}
 
 		if(mLoadScreen != null)
@@ -298,6 +298,7 @@ public class SceneManager : MonoBehaviour
 				if(!AssetBundleManager.Instance.Assets.PackToPath.ContainsKey(pack))
 				{
 					Logger.Log ("The Scene " + name + " isnt in PackToPath", 2, LogTag.FileLoading);
+					mLoading = false;
 					if(onFail != null)
 					{
 						onFail();
@@ -308,6 +309,7 @@ public class SceneManager : MonoBehaviour
 			else
 			{
 				Logger.Log ("The Scene " + name + " isnt in AssetToPack", 2, LogTag.FileLoading);
+				mLoading = false;
 				if(onFail != null)
 				{
 					onFail();
