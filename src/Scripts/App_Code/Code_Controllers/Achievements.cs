@@ -97,7 +97,7 @@ public class Achievement
             case AchievementType.Stars:
                 return (CheckStars());
             case AchievementType.Score:
-                return (CheckStars());
+                return (CheckScore());
             case AchievementType.Quotes:
                 return (CheckStars());
             default:
@@ -132,7 +132,14 @@ public class Achievement
 
     public bool CheckScore()
     {
-        return true;
+        int totalScoreCheck = 0;
+
+        for (int index = Game.Instance.LevelsList.Count, i = 0; i < index; ++i)
+        {
+            totalScoreCheck += SaveUtils.GetLevelSaveData(Game.Instance.LevelsList[i].ID).Score;
+        }
+
+        return totalScoreCheck >= Target;
     }
 
     public bool CheckQuotes()
