@@ -29,7 +29,7 @@ namespace AppsFlyerContol
             
             Dictionary<string, string> eventValue = new Dictionary<string, string>();
             eventValue.Add("af_currency", currency);
-            eventValue.Add("af_revenue", price.ToString());
+            eventValue.Add("af_revenue", price.ToString(System.Globalization.CultureInfo.InvariantCulture));
             eventValue.Add("af_quantity", quantity.ToString());
             eventValue.Add("af_content_type", contentType);
             eventValue.Add("af_content_id", contentId);

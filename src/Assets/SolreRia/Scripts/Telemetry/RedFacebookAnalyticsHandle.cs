@@ -168,7 +168,7 @@ public class RedFacebookAnalyticsHandle : TelemetrySystemInterface
 			TelemetryRMTEvent eventdata = rmtEvents[i] as TelemetryRMTEvent;
 
 			float price = eventdata.USPenniesCost / 100.0f;
-			mParameters.Add( "price", price.ToString() );
+			mParameters.Add( "price", price.ToString(System.Globalization.CultureInfo.InvariantCulture) );
 			mParameters.Add( "identity", eventdata.Item.UniqueName );
 			mParameters.Add( "path", eventdata.Path.ToString() );
 			mParameters.Add( "level_name", eventdata.LevelName );
