@@ -39,6 +39,7 @@ public class LoadingLightController : DialogController
     public override void Enter()
     {
         base.Enter();
+        mActive = true;
         mFadeSeq = Tween.CreateSequence("Fade in", gameObject, delegate
         {
             mFadeSeq = null;
