@@ -389,7 +389,7 @@ public class LogDialogController : DialogController
     }
     public void StartDrag()
     {
-        mStartTouchPos = Input.GetTouch(0).position;
+        mStartTouchPos = InputManager.Instance.InputPosition;
         mStartDialogPos = Content.anchoredPosition;
         mHolding = true;
     }
