@@ -274,8 +274,8 @@ public class VFXEmitterDesc : ScriptableObject
         mLifetime = source.mLifetime;
         mEmitRate = source.mEmitRate;
         mVelStretch = source.mVelStretch;
-        mEmitOps = source.mEmitOps.Clone() as VFXOp[];
-        mUpdateOps = source.mUpdateOps.Clone() as VFXOp[];
+        mEmitOps = CloneOps(source.mEmitOps);
+        mUpdateOps = CloneOps(source.mUpdateOps);
         mEmitType = source.mEmitType;
         mBurstParticleCount = source.mBurstParticleCount;
 
@@ -293,6 +293,27 @@ public class VFXEmitterDesc : ScriptableObject
         mEmitVelArg5 = source.mEmitVelArg5;
 
         mEmitColor = source.mEmitColor;
+        mBlendType = source.mBlendType;
+    }
+
+    private static VFXOp[] CloneOps(VFXOp[] ops)
+    {
+        VFXOp[] result = new VFXOp[ops.Length];
+        for (int i = 0; i < ops.Length; ++i)
+        {
+            VFXOp op = ops[i];
+            result[i] = op == null ? null : new VFXOp
+            {
+                mArg0 = op.mArg0,
+                mArg1 = op.mArg1,
+                mArg2 = op.mArg2,
+                mArg3 = op.mArg3,
+                mArg4 = op.mArg4,
+                mArg5 = op.mArg5,
+                mType = op.mType
+            };
+        }
+        return result;
     }
 
     public void CalculateMaxParticleCountAndFieldMask()
