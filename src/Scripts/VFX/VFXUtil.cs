@@ -42,7 +42,7 @@ public static class VFXUtil
             for (int i = 1; i < numRanges; i++)
             {
                 float step = stepSize * i;
-                points[i] = start + dir * dirMagnitude2d * step + Mathf.Sin(step) * radius * perpDir;
+                points[i] = start + dir * dirMagnitude2d * step + Mathf.Sin(step * Mathf.PI) * radius * perpDir;
             }
         }
         else
