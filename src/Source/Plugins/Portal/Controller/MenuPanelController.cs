@@ -276,7 +276,10 @@ public class MenuPanelController : DialogController
 
       //Hide the previous module
       if (mMenuModule != null)
+      {
         DialogManager.Instance.RemoveModule(mMenuModule, this);
+        mMenuModule = null;
+      }
 
       switch (index)
       {
@@ -354,7 +357,8 @@ public class MenuPanelController : DialogController
     {
       SlideToHide();
 
-      Game.Instance.CurrentMapManager.ModalUnlock();
+      if (Game.Instance.CurrentMapManager != null)
+        Game.Instance.CurrentMapManager.ModalUnlock();
 
 
       
