@@ -71,6 +71,7 @@ public class SpineAnim
 	public void PlayAnimation(string name, bool loop = false, System.Action endAction = null)
 	{
 		mEndAction = endAction;
+		mSkeletonAnimation.state.Complete -= AnimationEndEvent;
 		
 		mSkeletonAnimation.loop = loop;
 		mSkeletonAnimation.timeScale = 1.0f;
