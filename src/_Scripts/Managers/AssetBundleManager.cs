@@ -182,8 +182,14 @@ public class AssetBundleManager : MonoBehaviour
 		while(!Caching.ready)
 				yield return null;
 		Logger.Log("waiting on www fetch for: "+url,LogType.Log,LogTag.AssetBundles);
-		www = WWW.LoadFromCacheOrDownload(url,0);
-		yield return www;
+		WWW request = WWW.LoadFromCacheOrDownload(url,0);
+		www = request;
+		yield return request;
+		if(www!=request)
+		{
+			request.Dispose();
+			yield break;
+		}
 		Logger.Log("www finished for "+url,LogType.Log,LogTag.AssetBundles);
 		mTimeoutEngaged=false;
 		if(www==null || !string.IsNullOrEmpty(www.error) )
