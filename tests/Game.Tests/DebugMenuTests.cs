@@ -1,3 +1,4 @@
+using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -41,6 +42,7 @@ public class DebugMenuTests
 
 		// Clear Save Data (2): the next start is a fresh install's
 		new PlayerRun(run.DataFolder).Run("frames 600\n" + OpenMenu + Slot + "2\nframes 60\nquit\n");
+		File.Delete(Path.Combine(run.DataFolder, "GameServer.json"));		// else the server's account, if it got the unlocked scores, gives them back
 		string fresh = new PlayerRun(run.DataFolder).Run("frames 600\nscreen\nquit\n").Screen();
 		Assert.Contains("AreaName \"Map_1\"", fresh);
 		Assert.Contains("Lock [LevelMarker_Lock]", fresh);
