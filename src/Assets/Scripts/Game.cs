@@ -338,7 +338,7 @@ public class Game
     {
         if( pauseStatus )
         {
-            NotificationManager.Instance.DoYourThing();
+            NotificationManager.Instance.RescheduleNotifications();
 
             // Track when the app was backgrounded instead of passing notifications
             if( Globals.FirstPlay && Time.time > 5f)

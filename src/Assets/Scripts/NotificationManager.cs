@@ -68,7 +68,7 @@ public class NotificationManager
 	{
 	}
 	
-	public void DoYourThing()
+	public void RescheduleNotifications()
 	{
 		CancelAllNotifications();
 		ScheduleLivesFullNotification();

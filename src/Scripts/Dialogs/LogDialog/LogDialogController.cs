@@ -434,7 +434,7 @@ public class LogDialogController : DialogController
     {
         for (int i = 0; i < mModules.Count; i++)
         {
-            mModules[i].SetLevelIfLower(level);
+            mModules[i].SetLevel(level);
         }
         UpdateMasterToggles();
         Logger.FilterHistory();

@@ -99,7 +99,7 @@ public class LogModuleController : DialogController
         Level = Logger.GetLevelOfTag(tag);
         Rect.anchoredPosition = new Vector2(0, -30 * i);
     }
-    public void SetLevelIfLower(int level)
+    public void SetLevel(int level)
     {
         Level = level;
     }

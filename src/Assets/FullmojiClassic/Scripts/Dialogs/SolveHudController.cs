@@ -253,7 +253,7 @@ public class SolveHudController : LetterHudController {
 		SlideUp(ExitButton, 200f, 0.5f, null, 0f, EaseType.EaseInQuart);
 	}
 
-	public void SprayAndPray() {
+	public void CommitToSolveInstant() {
 		mExitAllowed = false;
 		FadeContents(ExitButton, 0f, 0f, 0f, null, 0f, EaseType.EaseOutQuart);
 	}

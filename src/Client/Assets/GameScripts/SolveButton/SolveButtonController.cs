@@ -264,7 +264,7 @@ public class SolveButtonController : MonoBehaviour
 			DialogManager.Instance.Remove("LevelContinueDialog", () =>
 			{
                 SolveHudController hud = (SolveHudController)DialogManager.Instance.Show("SolveHUD");
-                hud.SprayAndPray();
+                hud.CommitToSolveInstant();
 
 			});
         }
