@@ -2382,9 +2382,9 @@ public class Game
 
 
         // Find any levels the phone has that the server does not, and push them to the dirty list
-        Dictionary<string, int> levelv = new Dictionary<string, int>();
-        GetLocalLevelData( ref levelv );
-        foreach( KeyValuePair<string, int> ls in levelv )
+        Dictionary<string, int> localLevels = new Dictionary<string, int>();
+        GetLocalLevelData( ref localLevels );
+        foreach( KeyValuePair<string, int> ls in localLevels )
         {
             if( !i_server.ContainsKey( ls.Key ) )
             {
@@ -2423,9 +2423,9 @@ public class Game
         bool clientDirty = false;
         // Find any packs the server has that the phone doesn't, or has more than the phone...
 
-        foreach( KeyValuePair<string, int> bas in i_server )
+        foreach( KeyValuePair<string, int> serverSlice in i_server )
         {
-            string[] key = bas.Key.Split(':');
+            string[] key = serverSlice.Key.Split(':');
 
             // Validate index
             int pie = int.Parse( key[0] );
@@ -2434,14 +2434,14 @@ public class Game
             // Test for local change
             SliceSaveData localData = SaveUtils.GetSliceSaveData( pie, slice );
 
-            if( (int)(localData.Theme) != bas.Value )
+            if( (int)(localData.Theme) != serverSlice.Value )
             {
                 clientDirty = true;
 
                 // Push new to local version
                 Instance.Progress.SaveThemeProgress( pie,
                                                     slice,
-                                                    (LifeFocusType)bas.Value, false );
+                                                    (LifeFocusType)serverSlice.Value, false );
             }
 
         }

@@ -135,8 +135,8 @@ public class TileCascadeAction : BaseAction
 
         if (IsDispenser)
         {
-            TweenSequence opa = mTween.AddSequence(Tile.gameObject, null, delay);
-            opa.AddClip(Tween.OnUpdate(FadeTile, 0.175f, EaseType.Linear, 0f));
+            TweenSequence fadeSeq = mTween.AddSequence(Tile.gameObject, null, delay);
+            fadeSeq.AddClip(Tween.OnUpdate(FadeTile, 0.175f, EaseType.Linear, 0f));
         }
 
         mTween.OnComplete = EndAnimation;
@@ -168,8 +168,8 @@ public class TileCascadeAction : BaseAction
 
         if (IsDispenser)
         {
-            TweenSequence opa = mTween.AddSequence(Tile.gameObject, null, delay);
-            opa.AddClip(Tween.OnUpdate(FadeTile, 0.175f, EaseType.Linear, 0f));
+            TweenSequence fadeSeq = mTween.AddSequence(Tile.gameObject, null, delay);
+            fadeSeq.AddClip(Tween.OnUpdate(FadeTile, 0.175f, EaseType.Linear, 0f));
         }
 
         mTween.OnComplete = EndAnimation;
@@ -192,8 +192,8 @@ public class TileCascadeAction : BaseAction
 
         if (IsDispenser)
         {
-            TweenSequence opa = tween.AddSequence(Tile.gameObject, null, delay);
-            opa.AddClip(Tween.OnUpdate(FadeTile, 0.175f, EaseType.Linear, 0f));
+            TweenSequence fadeSeq = tween.AddSequence(Tile.gameObject, null, delay);
+            fadeSeq.AddClip(Tween.OnUpdate(FadeTile, 0.175f, EaseType.Linear, 0f));
         }
 
         tween.OnComplete = EndAll;

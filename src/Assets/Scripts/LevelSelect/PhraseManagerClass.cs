@@ -486,8 +486,8 @@ public class Phrase
         {
             if(mLetters[i].Available)
             {
-                bool us = mLetters[i].ActualValue > 0;
-                if(us == useable)
+                bool isUseable = mLetters[i].ActualValue > 0;
+                if(isUseable == useable)
                 {
                     list.Add(mLetters[i].Type);
                 }
@@ -526,17 +526,17 @@ public class Phrase
         {
             if(!mLetters[i].Available) { continue; }
             
-            bool ins = false;
+            bool inserted = false;
             for(int j = 0; j < usefulLetters.Count; ++j)
             {
                 if(mLetters[i].ActualValue > usefulLetters[j].ActualValue)
                 {
                     usefulLetters.Insert(j, mLetters[i]);
-                    ins = true;
+                    inserted = true;
                     break;
                 }
             }
-            if(!ins)
+            if(!inserted)
             {
                 usefulLetters.Add(mLetters[i]);
             }
@@ -839,15 +839,15 @@ public class Phrase
 		}
 
 		// then offset it accordingly
-		float samp = 0;
+		float showcaseDelay = 0;
         for(int i = 0; i < tiles.Count; ++i)
         {
             float delta = tiles[i].CardObj.transform.position.x - startX;
-            samp = delta * 0.08f;
-			tiles[i].Showcase(samp);
+            showcaseDelay = delta * 0.08f;
+			tiles[i].Showcase(showcaseDelay);
         }
 
-		Wait.For(samp + 0.5f, () => 
+		Wait.For(showcaseDelay + 0.5f, () => 
                  {
                     DialogManager.Instance.Show("MovesBonusDialog");
 			        TightenGameQuote();

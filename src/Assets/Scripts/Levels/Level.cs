@@ -284,9 +284,9 @@ public class Level
 
             TelemetryManager.StartLevelSession();
 
-            SaveLoadManager.SaveLoadField _sD = SaveLoadManager.Instance.GetSaveLoadFile().GetSaveLoadRecord("Player", true).GetSaveLoadField("DoomedToLoseLife", true);
+            SaveLoadManager.SaveLoadField doomedToLoseLife = SaveLoadManager.Instance.GetSaveLoadFile().GetSaveLoadRecord("Player", true).GetSaveLoadField("DoomedToLoseLife", true);
 
-            _sD.Boolean = true;
+            doomedToLoseLife.Boolean = true;
 
             Lock();
             this.BoosterPauseTimer = false;

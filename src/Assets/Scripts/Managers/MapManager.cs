@@ -858,9 +858,9 @@ public class MapManager : MonoBehaviour
 		}
 
 		Vector3 pointOnScreen = MapCamera.GetComponentInChildren<Camera>().ScreenToWorldPoint(new Vector3(pos.x, pos.y, LevelsPath.GetPath()[0].z));	
-		Vector3 blah = CameraManager.Instance.GetCamera("UI").ScreenToWorldPoint(new Vector3(pos.x, pos.y));
+		Vector3 uiPoint = CameraManager.Instance.GetCamera("UI").ScreenToWorldPoint(new Vector3(pos.x, pos.y));
 		BoxCollider2D quoteBounds = QuoteControl.GetQuoteBoundingBox();
-		if(quoteBounds != null &&  quoteBounds.OverlapPoint(new Vector2(blah.x, blah.y))) {
+		if(quoteBounds != null &&  quoteBounds.OverlapPoint(new Vector2(uiPoint.x, uiPoint.y))) {
 			QuoteControl.LaunchQuoteJournal();
 		}
 		

@@ -364,14 +364,14 @@ public class ReplaceTileAction : BaseAction
     
     private void MakeRemoveSparkles(GameTile toRemove)
     {
-        GameObject tobboOBJPS = ResourceManager.Instance.GetPrefab("MatchEffect");
+        GameObject matchEffectPrefab = ResourceManager.Instance.GetPrefab("MatchEffect");
         
-        if (tobboOBJPS == null)
+        if (matchEffectPrefab == null)
         {
             return;
         }
     
-        GameObject match = tobboOBJPS.transform.GetChild(0).gameObject;
+        GameObject match = matchEffectPrefab.transform.GetChild(0).gameObject;
         
         ParticleSystem ps = match.GetComponent<ParticleSystem>();
         ParticleSystem.TextureSheetAnimationModule parti = ps.textureSheetAnimation;
@@ -381,7 +381,7 @@ public class ReplaceTileAction : BaseAction
         
         renderer.material = UnityEngine.Resources.Load("VFX/Materials/Multi" + toRemove.Type.ToString() + "StarMaterial") as Material;
         
-        GameObject go = UnityEngine.Object.Instantiate(tobboOBJPS, toRemove.gameObject.transform.position, Quaternion.identity) as GameObject;
+        GameObject go = UnityEngine.Object.Instantiate(matchEffectPrefab, toRemove.gameObject.transform.position, Quaternion.identity) as GameObject;
         Wait.For(1.25f,()=> { UnityEngine.Object.Destroy(go); });
     }
 

@@ -90,9 +90,9 @@ public class PropogateAction : BaseAction
 			float startTime = CascadeUtil.PropogateStepTime * mData.PropoStepStart;
 			float endTime = CascadeUtil.PropogateStepTime;
 
-			TweenSequence two = fade.AddSequence(mTile.gameObject, null, mDelay);
+			TweenSequence fadeSeq = fade.AddSequence(mTile.gameObject, null, mDelay);
 			
-			two.AddClip(Tween.OnUpdate(FadeIn, endTime, EaseType.Linear));
+			fadeSeq.AddClip(Tween.OnUpdate(FadeIn, endTime, EaseType.Linear));
 			fade.Play();
 		}
 	}

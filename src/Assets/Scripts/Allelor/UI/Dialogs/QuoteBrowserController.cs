@@ -482,13 +482,13 @@ public class QuoteBrowserController : DialogController
 		
 		float cardDelay = 0.2f;
 		
-		bool spilly = false;
+		bool startInRightColumn = false;
 		float n_x = Utils.ScreenRatio() > 0.65 ? 177 : 150;
 		
 		mQualifiedLevels = GetFilteredLevelList();
 		
 		///Calculate positions for thumbnails
-		bool left = !spilly;
+		bool left = !startInRightColumn;
 		for(int i = 0;i < mQualifiedLevels.Count;i++)
 		{
 			mThumbnailPositions.Add(mQualifiedLevels[i], new Vector2(left ? -n_x : n_x, -startY));
@@ -557,7 +557,7 @@ public class QuoteBrowserController : DialogController
 		}
 		
 		///Set scroll rect
-		VertScrollContent.GetComponent<RectTransform>().sizeDelta = new Vector2(0, (mQualifiedLevels.Count + 1 + (spilly ? 1 : 0))/2 * spacing + 100);
+		VertScrollContent.GetComponent<RectTransform>().sizeDelta = new Vector2(0, (mQualifiedLevels.Count + 1 + (startInRightColumn ? 1 : 0))/2 * spacing + 100);
 	}
 	
 	private void FadeInNoResults(float f)
