@@ -584,22 +584,22 @@ public class InputManager : MonoBehaviour
 
 		if( Input.GetKeyDown( KeyCode.N ) )
 		{
-			GameObject goutilTest = ResourceManager.Create("GameTile");
-			goutilTest.transform.localPosition = Vector3.zero;
+			GameObject testTile = ResourceManager.Create("GameTile");
+			testTile.transform.localPosition = Vector3.zero;
 			
-			TweenComp sequtilTest = Tween.CreateComp("test");
-			TweenSequence utilTest = sequtilTest.AddSequence( goutilTest, null );
-			utilTest.AddClip( Tween.Shake( 8f, new Vector2(0.05f, 0.05f), 7f ) );
+			TweenComp testComp = Tween.CreateComp("test");
+			TweenSequence shakeSeq = testComp.AddSequence( testTile, null );
+			shakeSeq.AddClip( Tween.Shake( 8f, new Vector2(0.05f, 0.05f), 7f ) );
 			
-			sequtilTest.OnComplete = delegate {
-				Destroy(goutilTest);
+			testComp.OnComplete = delegate {
+				Destroy(testTile);
 			};
 			
-			sequtilTest.Play();
+			testComp.Play();
 			
 			Wait.For( 10f, delegate {
 				
-				sequtilTest.Stop();
+				testComp.Stop();
 			});
 		}
 
@@ -664,19 +664,19 @@ public class InputManager : MonoBehaviour
 		{
 			GameObject g = ResourceManager.Create("GameTile");
 			
-			TweenComp teseqTestDebug = Tween.CreateComp("test");
-			TweenSequence teseTestDebug = teseqTestDebug.AddSequence( g, null );
-			teseTestDebug.AddClip( Tween.MoveTo( new Vector3(4,0,0), 4f, EaseType.Linear) );
+			TweenComp testComp = Tween.CreateComp("test");
+			TweenSequence moveSeq = testComp.AddSequence( g, null );
+			moveSeq.AddClip( Tween.MoveTo( new Vector3(4,0,0), 4f, EaseType.Linear) );
 			
-			TweenSequence te2TestDebug = teseqTestDebug.AddSequence( g, null );
-			te2TestDebug.AddClip( Tween.ScaleTo( new Vector3(1.9f, 0.25f, 1f), 1.5f, EaseType.EaseOutCubic).RelativeTo(new Vector3(0f, -0.75f, 0f), true) );
-			te2TestDebug.AddClip( Tween.ScaleTo( new Vector3(0.25f, 1.9f, 1f), 1.5f, EaseType.EaseInCubic).RelativeTo(new Vector3(0f, -0.75f, 0f), true) );
+			TweenSequence squashSeq = testComp.AddSequence( g, null );
+			squashSeq.AddClip( Tween.ScaleTo( new Vector3(1.9f, 0.25f, 1f), 1.5f, EaseType.EaseOutCubic).RelativeTo(new Vector3(0f, -0.75f, 0f), true) );
+			squashSeq.AddClip( Tween.ScaleTo( new Vector3(0.25f, 1.9f, 1f), 1.5f, EaseType.EaseInCubic).RelativeTo(new Vector3(0f, -0.75f, 0f), true) );
 			
-			teseqTestDebug.OnComplete = delegate {
+			testComp.OnComplete = delegate {
 				Destroy(g);
 			};
 			
-			teseqTestDebug.Play();
+			testComp.Play();
 		}
 
 		if ( Input.GetKeyDown( KeyCode.V ) )
@@ -687,50 +687,50 @@ public class InputManager : MonoBehaviour
 		
 		if ( Input.GetKeyDown( KeyCode.W ) )
 		{
-			GameObject goutilTest = GameObject.Find ("Main Camera");
-			if (goutilTest != null) {
-				goutilTest.transform.Translate (new Vector3 (0f, Time.deltaTime, 0f));
+			GameObject mainCamera = GameObject.Find ("Main Camera");
+			if (mainCamera != null) {
+				mainCamera.transform.Translate (new Vector3 (0f, Time.deltaTime, 0f));
 			}
 		}
 
 		if ( Input.GetKeyDown( KeyCode.X ) )
 		{
-			GameObject goutilTest = ResourceManager.Create("GameTile");
+			GameObject testTile = ResourceManager.Create("GameTile");
 			
-			TweenSequence sequtilTest = Tween.CreateComp("test").AddSequence( goutilTest, delegate {
+			TweenSequence testSeq = Tween.CreateComp("test").AddSequence( testTile, delegate {
 				
-				Destroy(goutilTest);
+				Destroy(testTile);
 			});
 			
-			sequtilTest.AddClip( Tween.MoveTo( new Vector3(2, 0, 0), 1f, EaseType.Linear ) );
-			sequtilTest.AddClip( Tween.MoveTo( new Vector3(0, 2, 0), 1f, EaseType.Linear, 0f, true ).PingPong(2) );
-			sequtilTest.PingPong(3);
-			sequtilTest.Play();
+			testSeq.AddClip( Tween.MoveTo( new Vector3(2, 0, 0), 1f, EaseType.Linear ) );
+			testSeq.AddClip( Tween.MoveTo( new Vector3(0, 2, 0), 1f, EaseType.Linear, 0f, true ).PingPong(2) );
+			testSeq.PingPong(3);
+			testSeq.Play();
 		}
 
 		if ( Input.GetKeyDown( KeyCode.Y ) )
 		{
-			GameObject goTMD = ResourceManager.Create("GameTile");
+			GameObject testTile = ResourceManager.Create("GameTile");
 			
-			TweenComp seqTMD = Tween.CreateComp("test");
-			TweenSequence TMD = seqTMD.AddSequence( goTMD, null );
-			TMD.AddClip( Tween.Hold( Vector3.zero, 0.73f, true ) );
-			TMD.AddClip( Tween.MoveTo( new Vector3(0, 6, 0), 0.8f, EaseType.EaseOutQuad) );
-			TMD.AddClip( Tween.MoveTo( new Vector3(0, 0, 0), 1f, EaseType.EaseInCubic) );
+			TweenComp testComp = Tween.CreateComp("test");
+			TweenSequence bounceSeq = testComp.AddSequence( testTile, null );
+			bounceSeq.AddClip( Tween.Hold( Vector3.zero, 0.73f, true ) );
+			bounceSeq.AddClip( Tween.MoveTo( new Vector3(0, 6, 0), 0.8f, EaseType.EaseOutQuad) );
+			bounceSeq.AddClip( Tween.MoveTo( new Vector3(0, 0, 0), 1f, EaseType.EaseInCubic) );
 			
-			TweenSequence TM2D = seqTMD.AddSequence( goTMD, null );
-			TM2D.AddClip( Tween.ScaleTo( new Vector3(1.4f, 0.25f, 1f), 0.5f, EaseType.EaseOutCubic).RelativeTo(new Vector3(0f, -0.75f, 0f), true) );
-			TM2D.AddClip( Tween.ScaleTo( new Vector3(0.75f, 1.5f, 1f), 0.4f, EaseType.EaseInCubic).RelativeTo(new Vector3(0f, -0.75f, 0f), true) );
-			TM2D.AddClip( Tween.ScaleTo( new Vector3(1.2f, 0.8f, 1f), 0.9f, EaseType.EaseInOutCubic) );
-			TM2D.AddClip( Tween.ScaleTo( new Vector3(1f, 1f, 1f), 0.7f, EaseType.EaseInOutCubic) );
-			TM2D.AddClip( Tween.ScaleTo( new Vector3(1.6f, 0.2f, 1f), 0.3f, EaseType.EaseOutCubic).RelativeTo(new Vector3(0f, -0.75f, 0f), true) );
-			TM2D.AddClip( Tween.ScaleTo( new Vector3(0.75f, 1.4f, 1f), 0.3f, EaseType.EaseInCubic).RelativeTo(new Vector3(0f, -0.75f, 0f), true) );
+			TweenSequence squashSeq = testComp.AddSequence( testTile, null );
+			squashSeq.AddClip( Tween.ScaleTo( new Vector3(1.4f, 0.25f, 1f), 0.5f, EaseType.EaseOutCubic).RelativeTo(new Vector3(0f, -0.75f, 0f), true) );
+			squashSeq.AddClip( Tween.ScaleTo( new Vector3(0.75f, 1.5f, 1f), 0.4f, EaseType.EaseInCubic).RelativeTo(new Vector3(0f, -0.75f, 0f), true) );
+			squashSeq.AddClip( Tween.ScaleTo( new Vector3(1.2f, 0.8f, 1f), 0.9f, EaseType.EaseInOutCubic) );
+			squashSeq.AddClip( Tween.ScaleTo( new Vector3(1f, 1f, 1f), 0.7f, EaseType.EaseInOutCubic) );
+			squashSeq.AddClip( Tween.ScaleTo( new Vector3(1.6f, 0.2f, 1f), 0.3f, EaseType.EaseOutCubic).RelativeTo(new Vector3(0f, -0.75f, 0f), true) );
+			squashSeq.AddClip( Tween.ScaleTo( new Vector3(0.75f, 1.4f, 1f), 0.3f, EaseType.EaseInCubic).RelativeTo(new Vector3(0f, -0.75f, 0f), true) );
 			
-			seqTMD.OnComplete = delegate {
-				Destroy(goTMD);
+			testComp.OnComplete = delegate {
+				Destroy(testTile);
 			};
 			
-			seqTMD.Play();
+			testComp.Play();
 		}
 		
 		if ( Input.GetKeyDown( KeyCode.Z ) )
