@@ -1497,9 +1497,9 @@ public class Game
         }
 
 
-        if ( saveVersion.Integer != 3 || saveBuild.String != Globals.BuildType )
+        if ( saveVersion.Integer != Globals.kSaveDataVersion || saveBuild.String != Globals.BuildType )
         {
-            Logger.Log( "Your Data Version Is out of Date.\n Version is " + 3 + " - Data Version is " +saveVersion.Integer+
+            Logger.Log( "Your Data Version Is out of Date.\n Version is " + Globals.kSaveDataVersion + " - Data Version is " +saveVersion.Integer+
                        "\nBuild is: " + Globals.BuildType + " - Data Build is: " + saveBuild.String,2, LogTag.Data );
             return false;
         }
@@ -1523,7 +1523,7 @@ public class Game
 
         // Debug out
         Logger.Log( "Updating Save Data version from " + saveVersion.Integer.ToString() +
-                    " to " + 3.ToString(), 2, LogTag.SaveData );
+                    " to " + Globals.kSaveDataVersion.ToString(), 2, LogTag.SaveData );
         if (saveBuild == null)
         {
             Logger.Log( "This should never, ever happen.", 3, LogTag.SaveData );
@@ -1533,7 +1533,7 @@ public class Game
                     " to " + Globals.BuildType, 2, LogTag.SaveData );
 
         // Set updated meta
-        saveVersion.Integer = 3;
+        saveVersion.Integer = Globals.kSaveDataVersion;
         saveBuild.String = Globals.BuildType;
     }
 

@@ -356,7 +356,7 @@ public class SaveUtils
 
         bool alreadyRated =  stats.GetSaveLoadField("RatedBefore").Boolean;
 
-        if (stats.GetSaveLoadField("LastVersionRated").Integer != 1001)
+        if (stats.GetSaveLoadField("LastVersionRated").Integer != Globals.RateVersion)
         {
             // Previous version handling
             if (alreadyRated)
@@ -373,7 +373,7 @@ public class SaveUtils
             //Set the correct values present in the save
             stats.GetSaveLoadField("RatedBefore").Boolean = true;
             stats.GetSaveLoadField("RatedOldVersion").Boolean = true;
-            stats.GetSaveLoadField("LastVersionRated").Integer = 1001;
+            stats.GetSaveLoadField("LastVersionRated").Integer = Globals.RateVersion;
             SaveLoadManager.Instance.RequestSave();
             return true;
         }

@@ -555,7 +555,7 @@ public class ChapterEditorController : DialogController
 
     public void AddUnassigned()
     {
-        LevelsPackData unassignedLevels = DataManager.Instance.GetData<LevelsPackData>(DataType.LevelsPack, "u");
+        LevelsPackData unassignedLevels = DataManager.Instance.GetData<LevelsPackData>(DataType.LevelsPack, Globals.UnassignedTag);
 
         if (unassignedLevels != null)
         {
@@ -661,9 +661,9 @@ public class ChapterEditorController : DialogController
             }
 
             //Save Dev Unassigned
-            DataManager.Instance.SerializeAndSaveNewVersion(DataType.LevelsPack, packed, "u");
+            DataManager.Instance.SerializeAndSaveNewVersion(DataType.LevelsPack, packed, Globals.UnassignedTag);
 
-            DataManager.Instance.SaveUnversionedDataForConversionEditor(DataType.LevelsPack, packed, "u");
+            DataManager.Instance.SaveUnversionedDataForConversionEditor(DataType.LevelsPack, packed, Globals.UnassignedTag);
 
             //Save and Overwrite Normal
             DataManager.Instance.SerializeAndSaveNewVersion(DataType.Levels, Game.Instance.FullLevelsData, "c");
