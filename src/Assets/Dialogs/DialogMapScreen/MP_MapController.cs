@@ -238,7 +238,7 @@ public class MP_MapController : DialogController
 		player.SetPicture();
 		player.SetPosition(PathPosition(chapterIndex, percent));
 
-		RectTransform contentRectTrans = (RectTransform)ScrollContent.GetComponent<RectTransform>();
+		RectTransform contentRectTrans = ScrollContent.GetComponent<RectTransform>();
 		float totalHeight = contentRectTrans.sizeDelta.y;
 		float hudSize = 1136f;
 

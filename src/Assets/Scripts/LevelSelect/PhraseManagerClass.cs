@@ -116,7 +116,7 @@ public class Phrase
         InitializeLetters();
         ClearAvailable();
 
-		GameObject obj = ResourceManager.Create("QuoteHighlight") as GameObject;
+		GameObject obj = ResourceManager.Create("QuoteHighlight");
 		mHighlight = obj.GetComponent<QuoteHighlight>();
     }
     
@@ -246,8 +246,7 @@ public class Phrase
         if(c == ' ')    { return LetterType.None; } // don't really care
 
         string letter = c.ToString().ToUpper();
-        LetterType snds = Utils.ParseEnum<LetterType>(letter, true);
-        return snds;
+        return Utils.ParseEnum<LetterType>(letter, true);
     }
     
     // we go through all the letters in the game quote and see if they are ALREADY filled
@@ -666,7 +665,7 @@ public class Phrase
         }
         else
         {
-            GameObject go = ResourceManager.Create("LetterBanner") as GameObject;
+            GameObject go = ResourceManager.Create("LetterBanner");
             go.GetComponent<LetterBanner>().SetLetter(type);
             go.GetComponent<LetterBanner>().Play(tiles, originPos, delay ? 0.3f : 0f);
 
@@ -685,8 +684,7 @@ public class Phrase
     
     public bool AllCorrectLettersGuessed()
     {
-        bool going = MissingLetterCount == 0;
-        return going;
+        return MissingLetterCount == 0;
     }
     
     public bool AllClear()

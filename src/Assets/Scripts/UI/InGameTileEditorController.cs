@@ -247,7 +247,7 @@ public class InGameTileEditorController : DialogController
 	private Vector2 GetAnchoredMin(int i)
 	{
 		float x = (i % columns) * (buttonWidth + horzGap);
-		float y = 1.0f - buttonHeight - ((int)(i / columns) * (buttonHeight + vertGap));
+		float y = 1.0f - buttonHeight - ((i / columns) * (buttonHeight + vertGap));
 		
 		return new Vector2(x, y);
 	}

@@ -79,9 +79,7 @@ static public class Utils
             }
         }
 
-        T plainres;
-        plainres = (T)Enum.Parse(typeof(T), s, true);
-        return plainres;
+        return (T)Enum.Parse(typeof(T), s, true);
     }
 
     static public string[] GetEnumStringValues(string enumName)
@@ -234,7 +232,7 @@ static public class Utils
         Vector3 rt = WorldTopRight("UI");
         Vector3 bl = WorldBottomLeft("UI");
 
-        float scale = (float)(rt.x - bl.x) / (float)Screen.width;
+        float scale = (rt.x - bl.x) / (float)Screen.width;
 
         float multiplier = 1 / scale;
 

@@ -29,7 +29,7 @@ public class UIBindings : MonoBehaviour
                 {
                     return null;
                 }
-                _instance = (UIBindings)go.GetComponent<UIBindings>();
+                _instance = go.GetComponent<UIBindings>();
             }
 
             return _instance;

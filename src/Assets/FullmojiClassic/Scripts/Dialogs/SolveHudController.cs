@@ -168,7 +168,7 @@ public class SolveHudController : LetterHudController {
 
 			int arrayPosition = i < 24 ? i : (i + 2);
 			float x = (arrayPosition % rowCount) * colAdvance + side;		// normal version for linear grid layering
-			float y = 1.0F - ((((int)(i/rowCount)) + 0.5f) * 0.21f);
+			float y = 1.0F - (((i/rowCount) + 0.5f) * 0.21f);
 			letter.SetAnchoredPosition(new Vector2(x,y), new Vector2(x,y));
 			letter.SetLetter(playableLetters[i], randomCount);
 			letter.SetParent(this);

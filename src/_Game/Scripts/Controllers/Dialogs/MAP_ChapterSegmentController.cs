@@ -86,7 +86,7 @@ public class MAP_ChapterSegmentController : DialogController
 
 	public void MakePortal()
 	{
-		mPortal = (GameObject)ResourceManager.Create("UIPortalPrefab");
+		mPortal = ResourceManager.Create("UIPortalPrefab");
 		SceneManager.Instance.MoveToScene(mPortal, "Game");
 		mPortal.GetComponent<UIPortalPrefab>().Initialize(mChapter);
 	}
