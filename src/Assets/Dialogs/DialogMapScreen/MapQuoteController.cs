@@ -59,12 +59,7 @@ public class MapQuoteController : DialogController
 
 		if (ShowingQuote)
 		{
-			if (TransitionQuote != null && TransitionQuote != CurrentQuote)
-			{
-				DialogManager.Instance.RemoveModule(TransitionQuote, this);
-			}
-			TransitionQuote = CurrentQuote;
-			TransitionQuote.Hide();
+			HideCurrent();
 		}
 
 		CurrentQuote = (MapQuoteModuleController)DialogManager.Instance.AddModule("MapQuoteModule", this, Content);
