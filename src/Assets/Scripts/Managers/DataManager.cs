@@ -188,6 +188,41 @@ public class DataManager
 
 	private static string _path;
 
+    /// <summary>
+    /// Only allows the game's own data types, and the lists and dictionaries that hold them, when reading a data file
+    /// </summary>
+    private sealed class DataFileBinder : System.Runtime.Serialization.SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (type != null && IsDataType(type))
+            {
+                return type;
+            }
+            throw new System.Runtime.Serialization.SerializationException("Unexpected type in data file: " + typeName);
+        }
+
+        private static bool IsDataType(Type type)
+        {
+            if (type.IsArray)
+            {
+                return IsDataType(type.GetElementType());
+            }
+            if (type.IsGenericType)
+            {
+                Type definition = type.GetGenericTypeDefinition();
+                if (definition != typeof(List<>) && definition != typeof(Dictionary<,>) && definition != typeof(KeyValuePair<,>)
+                    && !(definition.Namespace == "System.Collections.Generic" && definition.Name.EndsWith("EqualityComparer`1")))
+                {
+                    return false;
+                }
+                return Array.TrueForAll(type.GetGenericArguments(), IsDataType);
+            }
+            return type.IsPrimitive || type == typeof(string) || type.Assembly == typeof(DataFile).Assembly;
+        }
+    }
+
     public DataManager()
     {
         SetUpDataTypes();
@@ -739,6 +774,7 @@ public class DataManager
 			byte [] data = CLZF2.Decompress(i_bytes);
 			
 			BinaryFormatter bf = new BinaryFormatter();
+			bf.Binder = new DataFileBinder();
 			using (MemoryStream ms = new MemoryStream(data))
 			{
 				ret = (T)bf.Deserialize(ms);
