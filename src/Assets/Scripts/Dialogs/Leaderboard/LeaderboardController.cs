@@ -40,11 +40,11 @@ public class LeaderboardController : DialogController {
     }
 
     void LeaderboardCallback( bool result ) {
-        this.SlideUp( ContentPanel, 1100, 0.75f, Entered, 0.2f, EaseType.EaseOutQuint );
-
         if( IsExited ) {
             return;
         }
+
+        this.SlideUp( ContentPanel, 1100, 0.75f, Entered, 0.2f, EaseType.EaseOutQuint );
 
         if( result ) {
 
