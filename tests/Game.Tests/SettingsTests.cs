@@ -95,6 +95,18 @@ public class SettingsTests
 		Assert.True(log.IndexOf("[LocalNotification] cancelled 1\n", StringComparison.Ordinal) > full.Index, log);
 	}
 
+	/// <summary>An hour of infinite lives (the debug menu's Infinite Lives), the app backgrounded: the warning of the last half hour, due in half an hour.</summary>
+	[Fact]
+	public void InTheBackgroundAnHourOfInfiniteLivesWarnsOfItsLastHalfHour()
+	{
+		PlayerRun run = new PlayerRun().Run("frames 600\nfingers 5 100 600\nframes 30\nclick DebugMainMenu/MainPanel/Buttons/Slot5\nframes 30\npause\nframes 10\nquit\n");
+		System.Text.RegularExpressions.Match warning = Regex.Match(run.Log, @"\[LocalNotification\] scheduled (\d+) in (\d+) s: BoldMoves: Only (\d+) minutes of infinite lives left!");
+		Assert.True(warning.Success, run.Log);
+		Assert.Equal(((int)NotificationType.InfLives30Min).ToString(), warning.Groups[1].Value);
+		Assert.Equal("30", warning.Groups[3].Value);
+		Assert.InRange(int.Parse(warning.Groups[2].Value), 25 * 60, 30 * 60);
+	}
+
 	[Fact]
 	public void ASaveWithTwoLevelsWonPicksTheNextThemeAndAsksForARatingOnceAndRemembersTheAnswer()
 	{

@@ -132,38 +132,37 @@ public class NotificationManager
 			return;
 		}
 		
-		DateTime fiveHours =  infiniteLifeEndTime.AddHours(-5);
 		DateTime twoHours = infiniteLifeEndTime.AddHours(-2);
 		DateTime oneHour = infiniteLifeEndTime.AddHours(-1);
-		DateTime fortyFiveMinutes = infiniteLifeEndTime.AddMinutes(-30);
+		DateTime thirtyMinutes = infiniteLifeEndTime.AddMinutes(-30);
 		DateTime fifteenMinutes = infiniteLifeEndTime.AddMinutes(-15);		
 		
 		
-		if(fiveHours > timeNow)
+		if(twoHours > timeNow)
 		{
 			string message = Game.Instance.Notifications.GetRandomNotification(NotificationType.InfLives2Hour).Message;
-			long totalSeconds = fiveHours.Ticks - DateTime.UtcNow.Ticks;
+			long totalSeconds = twoHours.Ticks - DateTime.UtcNow.Ticks;
 			TimeSpan span = new TimeSpan(totalSeconds);
 			SetLocalNotification(NotificationType.InfLives2Hour, (int)span.TotalSeconds, "BoldMoves",  message, false);			
 		}
-		else if(twoHours > timeNow)
+		else if(oneHour > timeNow)
 		{
 			string message = Game.Instance.Notifications.GetRandomNotification(NotificationType.InfLives1Hour).Message;
-			long totalSeconds = twoHours.Ticks - DateTime.UtcNow.Ticks;
+			long totalSeconds = oneHour.Ticks - DateTime.UtcNow.Ticks;
 			TimeSpan span = new TimeSpan(totalSeconds);
 			SetLocalNotification(NotificationType.InfLives1Hour, (int)span.TotalSeconds, "BoldMoves",  message, false);
 		}
-		else if(oneHour > timeNow)
+		else if(thirtyMinutes > timeNow)
 		{
 			string message = Game.Instance.Notifications.GetRandomNotification(NotificationType.InfLives30Min).Message;
-			long totalSeconds = oneHour.Ticks - DateTime.UtcNow.Ticks;
+			long totalSeconds = thirtyMinutes.Ticks - DateTime.UtcNow.Ticks;
 			TimeSpan span = new TimeSpan(totalSeconds);
 			SetLocalNotification(NotificationType.InfLives30Min, (int)span.TotalSeconds, "BoldMoves",  message, false);
 		}
-		else if(fortyFiveMinutes > timeNow)
+		else if(fifteenMinutes > timeNow)
 		{
 			string message = Game.Instance.Notifications.GetRandomNotification(NotificationType.InfLives15Min).Message;
-			long totalSeconds = fortyFiveMinutes.Ticks - DateTime.UtcNow.Ticks;
+			long totalSeconds = fifteenMinutes.Ticks - DateTime.UtcNow.Ticks;
 			TimeSpan span = new TimeSpan(totalSeconds);
 			SetLocalNotification(NotificationType.InfLives15Min, (int)span.TotalSeconds, "BoldMoves",  message, false);
 		}
