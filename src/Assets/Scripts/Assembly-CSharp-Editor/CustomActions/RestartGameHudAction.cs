@@ -23,10 +23,10 @@ public class RestartGameHudAction : BaseAction
     {
         DialogManager.Instance.Show("GameHUD", EndShowHuds);
         GameInfoController controller = (GameInfoController)DialogManager.Instance.Show("GameInfoHUD");
-        controller.ResetScoreBar();
 
         if(controller != null)
         {
+            controller.ResetScoreBar();
             controller.PlayDeActivate();
         }
 

@@ -37,10 +37,10 @@ public class ShowGameHudAction : BaseAction
         DialogManager.Instance.Show("GameHUD", HUD1);
 
         GameInfoController controller = (GameInfoController)DialogManager.Instance.Show("GameInfoHUD",HUD2);
-        controller.ResetScoreBar();
 
         if(controller != null)
         {
+            controller.ResetScoreBar();
             controller.PlayDeActivate();
         }
 
