@@ -57,6 +57,19 @@ public class MapTests
 		Assert.Contains("LevelNumber \"1\"", back);
 	}
 
+	/// <summary>The menu's map lists the chapters; a tap on one goes there once its first slice has its theme (the debug menu's Unlock All Levels).</summary>
+	[Fact]
+	public void TheMenusMapGoesToAChapterOnlyOnceItIsReached()
+	{
+		const string SecondSegment = "click UI/MenuPanelDialog/Content/Handle\nframes 60\nclick UI/MenuPanelDialog/Content/ModulePanel/MP_MapModule/ScrollView/ScrollContent/MAP_ChapterSegment[1]/GoToChapter\nframes 600\nscreen\n";
+		PlayerRun run = new PlayerRun().Run("frames 600\n" + SecondSegment + "click UI/MenuPanelDialog/Content/Handle\nframes 60\n"
+			+ "fingers 5 100 600\nframes 30\nclick DebugMainMenu/MainPanel/Buttons/Slot7\nframes 200\n" + SecondSegment + "quit\n");
+
+		Assert.Contains("LevelRange \"LEVELS 7-12\"", run.Screen(0));
+		Assert.DoesNotContain("Map_2", run.Screen(0));
+		Assert.Contains("AreaName \"Map_2\"", run.Screen(1));
+	}
+
 	[Fact]
 	public void UnlockLevelsBeatsTheLevelsUpToTheLastWhosePreGameOpensAndTheChapterCardCountsTheirStars()
 	{

@@ -43,6 +43,7 @@ public class MAP_ChapterSegmentController : DialogController
 		mChapter = chapter;
 
 		Chapter chap = Game.Instance.ChapterList[mChapter];
+		Game.Instance.Progress.GetPieAndSliceOfLevel(chap.Levels[0], out mPie, out mSlice);
 
 		if (mChapter == 0)
 			Fade.GetComponent<RectTransform>().sizeDelta = new Vector2(500, 500);
