@@ -140,6 +140,20 @@ public class LevelEditorTests
 		Assert.DoesNotContain("MovesRemaining", played);
 	}
 
+	/// <summary>A time limit saved (the tab left), then moves set: the level is no longer played against the clock.</summary>
+	[Fact]
+	public void MovesSetAfterATimeLimitTestPlayAgainstTheMoves()
+	{
+		PlayerRun run = new PlayerRun().Run(NewLevel + "click LevelEditorMenu/Objectives\nframes 60\n"
+			+ "down LevelObjectivesDialog/Limits/TimeLimit/NumberScrollModule/Button\nmove 410 568\nup 410 568\n"
+			+ "click LevelEditorMenu/Settings\nframes 60\nclick LevelEditorMenu/Objectives\nframes 60\n" + Moves20
+			+ "click LevelEditorMenu/Play\nframes 200\nscreen\nquit\n");
+
+		string played = run.Screen();
+		Assert.Contains("MovesRemaining \"20\"", played);
+		Assert.DoesNotContain("OUT OF TIME", played);
+	}
+
 	private static string ShippedFolder()
 	{
 		return Path.Combine(PlayerRun.AssetsFolder(), "Resources", "Data");

@@ -339,6 +339,10 @@ public class LevelObjectivesController : DialogController
 		{
 			LevelEditor.Instance.mThisLevel.GamePlay.Moves = MovesLimit;
 			LevelEditor.Instance.mThisLevel.GamePlay.Seconds = 0;
+			if (LevelEditor.Instance.mThisLevel.Mode == LevelModeType.Speed)
+			{
+				LevelEditor.Instance.mThisLevel.Mode = LevelModeType.Normal;
+			}
 		}
 		else
 		{
